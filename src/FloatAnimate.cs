@@ -1,0 +1,86 @@
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+
+public class FloatAnimate : MonoBehaviour {
+	public float amount;
+	public float duration;
+	public bool fadeOut;
+	public float alphaTo;
+
+	[HideInInspector]
+	public float baseAlpha;
+
+	private Tween _tween;
+
+	/// <summary>
+	/// The object is first shifted down by amount and then tweened back up, so it rises into its
+	/// resting position.
+	/// </summary>
+	public void Animate() {
+		CanvasGroup canvasGroup = GetComponent<CanvasGroup>();
+		Image image = GetComponent<Image>();
+
+		if (amount != 0) {
+			Vector3 tempPos = transform.localPosition;
+			tempPos.y -= amount;
+			transform.localPosition = tempPos;
+			transform.DOLocalMoveY(transform.localPosition.y + amount, duration);
+		}
+
+		// When both a CanvasGroup and an Image exist, _tween ends up holding only the image fade.
+		if (canvasGroup != null) {
+			canvasGroup.alpha = baseAlpha;
+			_tween = canvasGroup.DOFade(alphaTo, duration);
+		}
+
+		if (image != null) {
+			Color colorTemp = image.color;
+			colorTemp.a = baseAlpha;
+			image.color = colorTemp;
+			_tween = image.DOFade(alphaTo, duration);
+		}
+	}
+
+	private void OnDestroy() {
+		if (_tween != null && _tween.IsPlaying()) {
+			_tween.Kill();
+		}
+		_tween = null;
+		transform.DOKill();
+	}
+
+	/// <summary>
+	/// With fadeOut set, Stop fades back to baseAlpha over duration; otherwise it snaps there at
+	/// once.
+	/// </summary>
+	public void Stop() {
+		if (_tween != null) {
+			_tween.Kill();
+		}
+		_tween = null;
+		transform.DOKill();
+		CanvasGroup canvasGroup = GetComponent<CanvasGroup>();
+		Image image = GetComponent<Image>();
+
+		if (canvasGroup != null) {
+			canvasGroup.DOKill();
+			if (fadeOut) {
+				_tween = canvasGroup.DOFade(baseAlpha, duration);
+			} else {
+				canvasGroup.alpha = baseAlpha;
+			}
+		}
+
+		if (image != null) {
+			image.DOKill();
+			if (fadeOut) {
+				_tween = image.DOFade(baseAlpha, duration);
+			} else {
+				Color colorTemp = image.color;
+				colorTemp.a = baseAlpha;
+				image.color = colorTemp;
+			}
+		}
+	}
+}
