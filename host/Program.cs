@@ -1,0 +1,135 @@
+// The start: loads the scene, runs frames, turns typed lines (standard input) into input, prints the screen.
+// Typed commands, one a line (after each the host runs a frame, then frames until nothing is pending, at most 60 s, and prints the screen):
+//   screen                       print the screen only
+//   wait <seconds>               run frames for that much simulated time
+//   key <KeyCode>                press a key for one frame (key Return, key A, key Alpha1 ...)
+//   swipe <up|down|left|right|upleft|upright|downleft|downright>, tap, longtap   a touch gesture
+//   type <field> <text>          set the text of the active input field whose name or placeholder contains <field>
+//   press <label>                click the active button with that label (exact, else contains, else object name)
+//   <Type>.<Method> [args]       call a scene handler on Type.instance (MainMenuManager.ShowSoloDialog)
+//   <Command> [args]             a debug console command ([CommandHandler]: AIOnly, LoginConsole name "pass word" ...)
+//   # ...                        a comment; blank lines are skipped
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Opencoding.CommandHandlerSystem;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+static class Program {
+	static void Main() {
+		CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		PlayerLoop.Reset();
+		GameScene.Load();
+		PlayerLoop.RunUntilSettled();
+		PrintScreen();
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			try {
+				if (!Interpret(line)) Console.WriteLine("Unknown command: " + line);
+			} catch (Exception e) {
+				Console.WriteLine("Error: " + e.Message);
+			}
+			if (line != "screen") {
+				PlayerLoop.Step();
+				PlayerLoop.RunUntilSettled(60);
+			}
+			PrintScreen();
+		}
+	}
+
+	static bool Interpret(string line) {
+		List<string> words = CommandHandlers.Split(line);
+		string rest = line.Substring(Math.Min(words[0].Length, line.Length)).Trim();
+		switch (words[0].ToLowerInvariant()) {
+		case "screen": return true;
+		case "wait": PlayerLoop.RunFor(float.Parse(rest)); return true;
+		case "key": PlayerLoop.PressKey(Enum.Parse<KeyCode>(rest, true)); return true;
+		case "tap": TouchGesture.Tap(); return true;
+		case "longtap": TouchGesture.LongTap(); return true;
+		case "swipe": TouchGesture.Swipe(Direction(rest)); return true;
+		case "type": TypeInto(words[1], words.Count > 2 ? string.Join(" ", words.Skip(2)) : ""); return true;
+		case "press": Press(rest.Trim('"')); return true;
+		}
+		return CallHandler(words) || CommandHandlers.Execute(line);
+	}
+
+	static Vector2 Direction(string name) {
+		switch (name.ToLowerInvariant()) {
+		case "up": return new Vector2(0, 1);
+		case "down": return new Vector2(0, -1);
+		case "left": return new Vector2(-1, 0);
+		case "right": return new Vector2(1, 0);
+		case "upleft": return new Vector2(-1, 1);
+		case "upright": return new Vector2(1, 1);
+		case "downleft": return new Vector2(-1, -1);
+		case "downright": return new Vector2(1, -1);
+		}
+		throw new ArgumentException("swipe up|down|left|right|upleft|upright|downleft|downright");
+	}
+
+	static IEnumerable<T> Active<T>() where T : Behaviour {
+		return PlayerLoop.AllGameObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).Where(c => c != null && c.isActiveAndEnabled);
+	}
+
+	static string Strip(string text) {
+		return Regex.Replace(text ?? "", "</?[a-zA-Z]+(=[^>]*)?>", "").Trim();
+	}
+
+	static void TypeInto(string field, string text) {
+		InputField input = Active<InputField>().LastOrDefault(f => Has(f.gameObject.name, field) || f.placeholder != null && Has(f.placeholder.GetComponent<Text>()?.text, field));
+		if (input == null) throw new ArgumentException("No input field " + field);
+		input.text = text;
+	}
+
+	static bool Has(string s, string part) {
+		return s != null && s.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
+	}
+
+	static void Press(string label) {
+		List<(Button button, string text)> buttons = Active<Button>().Where(b => b.interactable).Select(b => (b, Strip(b.GetComponentInChildren<Text>()?.text))).ToList();
+		var pick = buttons.LastOrDefault(b => string.Equals(b.text, label, StringComparison.OrdinalIgnoreCase));
+		if (pick.button == null) pick = buttons.LastOrDefault(b => Has(b.text, label));
+		if (pick.button == null) pick = buttons.LastOrDefault(b => Has(b.button.gameObject.name, label));
+		if (pick.button == null) throw new ArgumentException("No button " + label);
+		pick.button.onClick.Invoke();
+	}
+
+	// Type.Method args: a handler on the scene object Type.instance (or a static one).
+	static bool CallHandler(List<string> words) {
+		string[] parts = words[0].Split('.');
+		if (parts.Length != 2) return false;
+		Type type = typeof(GameScene).Assembly.GetTypes().FirstOrDefault(t => t.Name == parts[0]);
+		if (type == null) return false;
+		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+		MethodInfo method = type.GetMethods(all).Where(m => m.Name == parts[1]).OrderBy(m => Math.Abs(m.GetParameters().Length - (words.Count - 1))).FirstOrDefault();
+		if (method == null) return false;
+		object target = null;
+		if (!method.IsStatic) {
+			MemberInfo member = type.GetMember("instance", all).FirstOrDefault();
+			target = member is FieldInfo f ? f.GetValue(null) : (member as PropertyInfo)?.GetValue(null);
+			if (target == null || target is UnityEngine.Object o && o == null) throw new InvalidOperationException(parts[0] + ".instance is not there");
+		}
+		CommandHandlers.Invoke(method, target, CommandHandlers.ParseArgs(method, words.Skip(1).ToList()));
+		return true;
+	}
+
+	static void PrintScreen() {
+		Console.WriteLine("--- screen ---");
+		List<InputField> fields = Active<InputField>().Where(f => f.text != "").ToList();
+		foreach (Text t in Active<Text>()) {
+			InputField field = fields.FirstOrDefault(f => f.placeholder == t);
+			string text = field == null ? Strip(t.text) : field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
+			if (text.Length == 0) continue;
+			Button b = t.GetComponentInParent<Button>();
+			Console.WriteLine(b != null && b.isActiveAndEnabled && b.interactable ? "[" + text + "]" : text);
+		}
+		Console.WriteLine("---");
+	}
+}

@@ -1,0 +1,12 @@
+using Xunit;
+
+public class WordFilterTests
+{
+	[Fact]
+	public void FiltersATypedNameWithTheScenesWordList()
+	{
+		TestScene.Load();
+		Assert.Equal("Greatmaster", WordFilter.instance.FilterText("GreatCRAPmaster!", true));
+		Assert.Equal("", WordFilter.instance.FilterText(null, true));
+	}
+}
