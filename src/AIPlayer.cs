@@ -614,7 +614,7 @@ public class AIPlayer : MonoBehaviour
 			{
 				RarityEnum rarity = GameData.instance.GetCardRarity(cardID);
 
-				if ((common && (rarity == RarityEnum.RARITY_BASIC_CARD || rarity == RarityEnum.RARITY_COMMON_CARD)) ||
+				if ((common && (rarity == RarityEnum.RARITY_STARTER_CARD || rarity == RarityEnum.RARITY_COMMON_CARD)) ||
 					(!common && (rarity == RarityEnum.RARITY_RARE_CARD || rarity == RarityEnum.RARITY_EPIC_CARD)))
 				{
 					if (rival.slots[i].IsCardEligible(cardID) && !result.Contains(cardID))

@@ -188,7 +188,7 @@ public class Ability : MonoBehaviour
 
         // trackedCardTargets is passed as the exclusion list, so no card is targeted twice while
         // tracking holds.
-        this.FindTargets(this, this.target, out this.currentTargetCards, this.trackedCardTargets, triggerer, false);
+        FindTargets(this, this.target, out this.currentTargetCards, this.trackedCardTargets, triggerer, false);
         this.InvokeDoAbility(invoker, this.currentTargetCards, trigger);
         // doNotTrackTargets leaves both lists unchanged. IsComplete and later undo checks then
         // never see these targets.
@@ -411,7 +411,7 @@ public class Ability : MonoBehaviour
             return (goldAmount >= this.target.minValue && (this.target.maxValue == -1 || goldAmount <= this.target.maxValue));
         }
 
-        this.FindTargets(this, this.condition, out this.currentConditionCards, new List<Card>(), triggerer, false);
+        FindTargets(this, this.condition, out this.currentConditionCards, new List<Card>(), triggerer, false);
         bool exists = false;
         // An absence condition holds only when no matching cards are found. A presence condition
         // needs at least one match and at least minCount matches.

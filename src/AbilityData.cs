@@ -55,6 +55,7 @@ public enum AbilityTargetType
 public enum AbilityTargetSide
 {
     ALLIES,
+    FRIENDLY = ALLIES,
     ENEMIES,
     BOTH
 }

@@ -8,5 +8,6 @@ public class AllianceMember {
     public int timeWonYesterday;
     public int timeWonToday;
     public int memberStatus;
+    public enum Status { Invited = (int)AllianceMemberStatus.INVITED, InviteAccepted = (int)AllianceMemberStatus.INVITED, Admin = (int)AllianceMemberStatus.OWNER, Requesting = (int)AllianceMemberStatus.REQUESTED }
 
 }

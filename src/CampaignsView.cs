@@ -300,7 +300,7 @@ public class CampaignsView : MonoBehaviour {
                 // behind "Play Campaign".
                 payload.numParts = 3;
 
-                payload.GrantItemToUser();
+                payload.GrantItemToUser(0);
             }
         });
     }

@@ -77,8 +77,8 @@ public class DialogManager : MonoBehaviour
         return dialog;
     }
 
-    public Dialog Show(string title, string content, string button1Label, string button2Label,
-            string button3Label, bool showCloseButton, Action<Dialog> onSubmit)
+    public Dialog Show(string title, string content = null, string button1Label = null, string button2Label = null,
+            string button3Label = null, bool showCloseButton = false, Action<Dialog> onSubmit = null)
     {
         // The three-button layout comes from its own prefab, dialog3Prefab.
         Dialog dialog = Instantiate(dialog3Prefab).GetComponent<Dialog>();

@@ -67,7 +67,7 @@ using Opencoding.CommandHandlerSystem;
 
 		#region Player Management
 		///Allows you to send email and communicate with the user
-		public void SaveEmail(string email, System.Action<bool> onComplete) {
+		public void SaveEmail(string email, System.Action<bool> onComplete = null) {
 			new GameSparks.Api.Requests.LogEventRequest().SetEventKey("SaveEmail").SetEventAttribute("email", email)
 				.Send((response) => {
 					if (!response.HasErrors) {
@@ -771,7 +771,7 @@ using Opencoding.CommandHandlerSystem;
 		/// <param name="userName"></param>
 		/// <param name="password"></param>
 		/// <param name="onComplete"></param>
-		public void LoginOrRegister(string userName, string password, System.Action<bool> onComplete) {
+		public void LoginOrRegister(string userName, string password, System.Action<bool> onComplete = null) {
 
 			AuthenticatePlayer(userName, password, (authSuccess) => {
 				if( !authSuccess ) {

@@ -14,6 +14,6 @@ public class GiveBuff : Ability {
 	}
 	
 	protected override void DoAbility (PendingAction2 invoker, List<Card> targetCards, AbilityTrigger trigger) {
-		AnimateAndBuffFromValue(invoker, targetCards, add: false, defaultToOne: true, makeSpells: false);
+		AnimateAndBuffFromValue(invoker, targetCards, floatAnimation: false, permanent: true, undo: false);
 	}
 }

@@ -15,10 +15,10 @@ public class HasBuff : Ability {
 	}
 	
 	protected override void DoAbility (PendingAction2 invoker, List<Card> targetCards, AbilityTrigger trigger) {
-		AnimateAndBuffFromValue(invoker, targetCards, add: false, defaultToOne: false, makeSpells: false);
+		AnimateAndBuffFromValue(invoker, targetCards, floatAnimation: false, permanent: false, undo: false);
 	}
 
 	protected override void UndoAbility (PendingAction2 invoker, List<Card> targetCards, AbilityTrigger trigger) {
-		AnimateAndBuffFromValue(invoker, targetCards, add: true, defaultToOne: false, makeSpells: true);
+		AnimateAndBuffFromValue(invoker, targetCards, floatAnimation: false, permanent: false, undo: true);
 	}
 }

@@ -27,7 +27,7 @@ public class IconInText : MonoBehaviour
     /// Does nothing while the object is inactive, since coroutines cannot start on inactive
     /// objects. Once initialised, later calls only re-place icons.
     /// </summary>
-    public void Init(Canvas canvas, Card card, bool forceInit)
+    public void Init(Canvas canvas, Card card = null, bool forceInit = true)
     {        
         if (!gameObject.activeInHierarchy)
         {

@@ -171,7 +171,7 @@ public class Kongregate : MonoBehaviour
 	public IEnumerator processUsedItemAfterDelay(ShopItemPayload data)
 	{
 		yield return new WaitForSeconds(0.1f);
-   		data.GrantItemToUser();
+   		data.GrantItemToUser(0);
 	}
 	
 	public void UsedItemFailure(string id)

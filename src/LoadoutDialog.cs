@@ -250,8 +250,7 @@ public class LoadoutDialog : MonoBehaviour
 
     public void HandleEditButton()
     {
-        // The button labelled via button3Label is reported as button2Pressed.
-        DialogManager.instance.Show("Guaranteed Cards", "You can change which cards you bring into the game with you in the Rivals view.", button3Label: "Choose Cards", callback: delegate(Dialog dlg)
+        DialogManager.instance.Show("Guaranteed Cards", "You can change which cards you bring into the game with you in the Rivals view.", button2Label: "Choose Cards", showCloseButton: true, onSubmit: delegate(Dialog dlg)
         {
             if (dlg.button2Pressed)
             {

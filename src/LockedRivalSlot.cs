@@ -74,7 +74,7 @@ public class LockedRivalSlot : MonoBehaviour
                 lockedText.text = "x " + xpUntilNextLevel;
             }
 
-            DialogManager.instance.Show("Unlock New Card Slot", "You need " + xpUntilNextLevel + " cards to unlock the next slot", button3Label: "Buy", button3WidgetToInclude: lockedRivalCardHolder, callback: delegate (Dialog dialog)
+            DialogManager.instance.Show("Unlock New Card Slot", "You need " + xpUntilNextLevel + " cards to unlock the next slot", null, "Buy", null, null, lockedRivalCardHolder, true, delegate (Dialog dialog)
             {
                 if (dialog.button2Pressed)
                 {

@@ -8,7 +8,7 @@ public static class LogError
 {
     public static int loggedErrors = 0;
 
-    public static void Log(string message, bool fatal)
+    public static void Log(string message, bool fatal = false)
     {
         Debug.Log("<color=red>" + message + " #" + loggedErrors + "</color>");
         if (loggedErrors < 5)

@@ -618,7 +618,7 @@ public class MainMenuManager : MonoBehaviour {
     public void OnNetworkPlayerDestroyed(NetworkPlayer networkPlayer) {
         // Disconnects only count during a live game on the visible game canvas, not before the
         // game starts or after it ends.
-        if(GameEngine.instance && GameEngine.instance.state != StateEnum.STATE_POSTGAME && GameEngine.instance.state != StateEnum.STATE_INIT && gameCanvasVisible) {
+        if(GameEngine.instance && GameEngine.instance.state != StateEnum.STATE_POSTGAME && GameEngine.instance.state != StateEnum.STATE_PREGAME && gameCanvasVisible) {
             // show message
             if (GameEngine.instance.GetLocalPlayer() && GameEngine.instance.GetLocalPlayer().networkPlayer != null && !instance.isFakeMP) {
                 // The remotePlayerDisconnected check keeps repeated destroy callbacks from logging

@@ -567,7 +567,7 @@ public class Player : MonoBehaviour {
 			cityDiscards.Remove(card);
 			AnimationManager2.AddAction( 
 			(PendingAction2 tempInvoker) => {
-				district.PlaceCard(tempInvoker, card);
+				district.PlaceCard(tempInvoker, card, false);
 			}
 			, invoker );
 		}

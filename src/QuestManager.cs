@@ -189,7 +189,7 @@ public class QuestManager : MonoBehaviour
 		return null;
 	}
 	
-	public void SaveCurrentQuests(string completedIntroQuestID, int? lastQuestTime, int? lastQuestDismissTime, Action onComplete)
+	public void SaveCurrentQuests(string completedIntroQuestID, int? lastQuestTime, int? lastQuestDismissTime, Action onComplete = null)
 	{
 		GameSparksManager.instance.SetCurrentQuests(MainMenuManager.instance.user.currentQuests, completedIntroQuestID, lastQuestTime, lastQuestDismissTime, delegate(bool success) {
 			Debug.Log("Saved new quest data");
@@ -202,7 +202,7 @@ public class QuestManager : MonoBehaviour
 	/// Quests already at their count are skipped, but a single large amount can push progress past
 	/// the count.
 	/// </summary>
-	public bool UpdateQuestProgress(Quest.QuestType questType, int? gameType, string rivalID, List<string> cardIDs, int amount, bool doNotSave, Action onComplete)
+	public bool UpdateQuestProgress(Quest.QuestType questType, int? gameType = null, string rivalID = null, List<string> cardIDs = null, int amount = 1, bool doNotSave = false, Action onComplete = null)
 	{
 		bool progressFound = false;
 		
@@ -238,7 +238,7 @@ public class QuestManager : MonoBehaviour
 	/// quest only. Otherwise, each quest added uses up one refill interval of elapsed time: with
 	/// 2.5 intervals elapsed, two quests are added.
 	/// </summary>
-	public void CheckAndRefillQuests(string completedIntroQuestID, int? lastQuestDismissTime, Action onComplete, bool forceSave = false)
+	public void CheckAndRefillQuests(string completedIntroQuestID, int? lastQuestDismissTime = null, Action onComplete = null, bool forceSave = false)
 	{
 		bool changesMade = forceSave;
 		int? lastQuestTime = null;

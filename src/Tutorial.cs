@@ -5,7 +5,7 @@ using UnityEngine;
 /// Base for scripted lessons. A subclass fills tutorialData in Setup, in play order, then answers
 /// runtime keys in RuntimeStepSetup.
 /// </summary>
-public class Tutorial
+public partial class Tutorial
 {
     public enum TutorialFlag 
     {
@@ -196,7 +196,7 @@ public class Tutorial
     /// <summary>
     /// Always returns the "click" wording. The ing form gives "Clicking" or "clicking".
     /// </summary>
-    public static string GetTapOrClickText(bool capitalize, bool ing)
+    public static string GetTapOrClickText(bool capitalize, bool ing = false)
     {
         string result = string.Empty;
         result = capitalize ? "Click" : "click";

@@ -380,7 +380,7 @@ public class User
             }
         }
 
-        GameSparksManager.instance.SetRivalData(rivalID, GetRivalData(rivalID));
+        GameSparksManager.instance.SetRivalData(rivalID, GetRivalData(rivalID), 0);
     }
 
     // Return true/false whether a specific flagID is found in flags list
@@ -393,7 +393,7 @@ public class User
     {
         // Intro-line quests cannot be dismissed, except iComplete1Friend. Any dismissal needs more
         // than 86400 seconds (24 hours) since the last one.
-        return ((quest.questLine != QuestManager.questLine.Intro || quest.id == "iComplete1Friend") && GameEngine.instance.UnixTimestamp(true) - lastQuestDismissTime > 86400);
+        return ((quest.questLine != Quest.QuestLine.Intro || quest.id == "iComplete1Friend") && GameEngine.instance.UnixTimestamp(true) - lastQuestDismissTime > 86400);
     }
 
     public bool HasACompleteQuest()

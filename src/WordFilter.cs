@@ -20,7 +20,7 @@ public class WordFilter : MonoBehaviour
 		filteredWords = text.Split("\n"[0]);
 	}
 	
-    public string FilterText(string text, bool removeNonAlphaNumeric)
+    public string FilterText(string text, bool removeNonAlphaNumeric = false)
     {
 		if (text == null) return string.Empty;
 		

@@ -176,7 +176,7 @@ namespace DG.Tweening {
 		static List<Tween> tweens = new List<Tween>();
 
 		static DOTween() {
-			PlayerLoop.RegisterSystem("DOTween", Tick, Pending, () => tweens.Clear());
+			PlayerLoop.RegisterSystem("DOTween", Tick, Pending, Clear);
 		}
 
 		internal static void Add(Tween t) {
@@ -185,6 +185,11 @@ namespace DG.Tweening {
 		}
 
 		internal static void Remove(Tween t) { tweens.Remove(t); }
+
+		static void Clear() {
+			foreach (Tween t in tweens) t.alive = false;
+			tweens.Clear();
+		}
 
 		internal static List<Tween> Live() { return tweens.FindAll(t => t.alive); }
 

@@ -53,11 +53,12 @@ namespace UnityEngine {
 			return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
 		}
 
-		internal T FindInChildren<T>(bool includeInactive) {
-			if (!includeInactive && !go.activeInHierarchy) return default(T);
+		// The object itself is always searched, as newer Unity does; inactive children are skipped.
+		internal T FindInChildren<T>(bool includeInactive, bool self = true) {
+			if (!self && !includeInactive && !go.activeInHierarchy) return default(T);
 			foreach (Component c in go.components) if (!c.destroyed && c is T t) return t;
 			foreach (Transform child in children) {
-				T found = child.FindInChildren<T>(includeInactive);
+				T found = child.FindInChildren<T>(includeInactive, false);
 				if (found != null) return found;
 			}
 			return default(T);

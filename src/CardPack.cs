@@ -1,0 +1,14 @@
+// Missing from the first commit: the card pack button of the main menu, showing the unopened packs (MainMenuManager.cs).
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CardPack : MonoBehaviour {
+	public Text countText;
+	public GameObject canAffordBadge;
+
+	public void RefreshUI(bool canAfford) {
+		int packs = MainMenuManager.instance.user.cardPacks;
+		countText.text = packs > 0 ? packs.ToString() : string.Empty;
+		canAffordBadge.SetActive(packs == 0 && canAfford);
+	}
+}

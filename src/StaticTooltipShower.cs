@@ -1,0 +1,27 @@
+// Missing from the first commit: shows a fixed tip while the pointer is over its object (ITooltipShower.cs, StaticToolTipText.cs).
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class StaticTooltipShower : MonoBehaviour, ITooltipShower {
+	public string tipsString;
+
+	public void OnPointerEnter(PointerEventData eventData) {
+		if (!string.IsNullOrEmpty(tipsString)) {
+			StaticToolTipText.shownTip = tipsString;
+		}
+	}
+
+	public void OnPointerExit(PointerEventData eventData) {
+		if (StaticToolTipText.shownTip == tipsString) {
+			StaticToolTipText.shownTip = null;
+		}
+	}
+
+	void OnDisable() {
+		OnPointerExit(null);
+	}
+
+	public GameObject GetGameObject() {
+		return gameObject;
+	}
+}

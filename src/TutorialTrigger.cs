@@ -1,0 +1,46 @@
+global using TutorialTrigger = Tutorial.TutorialTrigger;
+
+public partial class Tutorial
+{
+	/// <summary>
+	/// What shows a tutorial step. Game flow triggers are fired by GameEngine, draft and damage
+	/// triggers by Player, menu triggers by MainMenuManager; AFTER_PREVIOUS only chains steps.
+	/// </summary>
+	public enum TutorialTrigger
+	{
+		AFTER_PREVIOUS,
+		IMMEDIATE,
+		TAP,
+		PRE_FIRST_ROUND,
+		READY_TO_DRAFT,
+		ANY_DRAFT_CARD_TAPPED,
+		TOP_DRAFT_CARD_TAPPED,
+		RIGHT_DRAFT_CARD_TAPPED,
+		BOTTOM_DRAFT_CARD_TAPPED,
+		LEFT_DRAFT_CARD_TAPPED,
+		ANY_CARD_DRAFTED,
+		BEFORE_PLACE_ABILITIES,
+		PRE_AI_ABILITY,
+		AFTER_SWAP,
+		PRE_CONQUESTS,
+		PRE_CONQUEST_ANIMATION,
+		POST_CONQUESTS,
+		PRE_COMBAT,
+		PRE_SACRIFICE,
+		DAMAGE_TO_ASSIGN,
+		DAMAGE_ASSIGNED,
+		DAMAGE_SPLIT,
+		POST_SACRIFICE,
+		PRE_SCORING,
+		POST_SCORING,
+		PRE_RUINATION,
+		PRE_RESTORATION,
+		POST_RESTORATION,
+		POST_DISCARD_DISTRICT,
+		PRE_REFILL_DISTRICT,
+		POST_REFILL_DISTRICT,
+		RULES_CLOSED,
+		PLAY_TAB_CLICKED,
+		COLLECTION_TAB_CLICKED
+	}
+}
