@@ -14,34 +14,46 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
-static class Program {
+public static class Program {
 	static void Main() {
+		Console.Write(Start());
+		string line;
+		while ((line = Console.ReadLine()) != null)
+			Console.Write(Execute(line));
+	}
+
+	// Loads the scene and returns the first screen; the tests start the game this way too.
+	public static string Start() {
 		CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		PlayerLoop.Reset();
 		GameScene.Load();
 		PlayerLoop.RunUntilSettled();
-		PrintScreen();
-		string line;
-		while ((line = Console.ReadLine()) != null) {
-			line = line.Trim();
-			if (line.Length == 0 || line.StartsWith("#")) continue;
-			try {
-				if (!Interpret(line)) Console.WriteLine("Unknown command: " + line);
-			} catch (Exception e) {
-				Console.WriteLine("Error: " + e.Message);
-			}
-			if (line != "screen") {
-				PlayerLoop.Step();
-				PlayerLoop.RunUntilSettled(60);
-			}
-			PrintScreen();
+		return Screen();
+	}
+
+	// Runs one typed line, then frames until nothing is pending, and returns what it printed and the screen.
+	public static string Execute(string line) {
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return "";
+		string said = "";
+		try {
+			if (!Interpret(line)) said = "Unknown command: " + line + "\n";
+		} catch (Exception e) {
+			Console.Error.WriteLine(e);
+			said = "Error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.Message : e.Message) + "\n";
 		}
+		if (line != "screen") {
+			PlayerLoop.Step();
+			PlayerLoop.RunUntilSettled(60);
+		}
+		return said + Screen();
 	}
 
 	static bool Interpret(string line) {
@@ -120,16 +132,16 @@ static class Program {
 		return true;
 	}
 
-	static void PrintScreen() {
-		Console.WriteLine("--- screen ---");
+	static string Screen() {
+		StringBuilder screen = new StringBuilder("--- screen ---\n");
 		List<InputField> fields = Active<InputField>().Where(f => f.text != "").ToList();
 		foreach (Text t in Active<Text>()) {
 			InputField field = fields.FirstOrDefault(f => f.placeholder == t);
 			string text = field == null ? Strip(t.text) : field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
 			if (text.Length == 0) continue;
 			Button b = t.GetComponentInParent<Button>();
-			Console.WriteLine(b != null && b.isActiveAndEnabled && b.interactable ? "[" + text + "]" : text);
+			screen.Append(b != null && b.isActiveAndEnabled && b.interactable ? "[" + text + "]\n" : text + "\n");
 		}
-		Console.WriteLine("---");
+		return screen.Append("---\n").ToString();
 	}
 }

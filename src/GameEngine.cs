@@ -188,6 +188,7 @@ public class GameEngine : MonoBehaviour {
 		stats = new GameStats();
 		round = new Round();
 		round.Setup(RoundType.NONE);
+		MainMenuManager.instance.OnGameStarted();
 		DeckManager.instance.LoadDeck();
 		ConquestChest.Init();
 		phaseDisplay.Init();
@@ -200,8 +201,7 @@ public class GameEngine : MonoBehaviour {
 			p.OnGameStarted();
 		}
 		if(campaignLevel != null) campaignLevel.SetupGameStartState();
-		MainMenuManager.instance.OnGameStarted();
-		MetagameManager.instance.HandleGameStart();
+		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameStart();
 		EmoticonManager.instance.InitializeEmoticonManager();
 		MetricsManager.instance.LogUserGameMetric(MetricsManager.USER_EVENT_StartGame);
 		RefreshUI();
@@ -413,11 +413,10 @@ public class GameEngine : MonoBehaviour {
 		Then(inv => {
 			foreach(Player p in players) p.StopConquests();
 			conquestChests.Reset();
+			bool end = Flag(Tutorial.TutorialFlag.END_AFTER_CONQUESTS), hideWar = Flag(Tutorial.TutorialFlag.HIDE_WAR);
 			Trigger(TutorialTrigger.POST_CONQUESTS);
-		}, invoker);
-		Then(inv => {
-			if(Flag(Tutorial.TutorialFlag.END_AFTER_CONQUESTS)) return;
-			if(Flag(Tutorial.TutorialFlag.HIDE_WAR)) Score(inv);
+			if(end) return;
+			if(hideWar) Score(inv);
 			else StartCombat(inv);
 		}, invoker);
 	}
@@ -567,10 +566,11 @@ public class GameEngine : MonoBehaviour {
 				Award(inv, ps[k], Mathf.FloorToInt(ps[k].gold.amount * round.vpPerGold), GameStats.STAT_GOLD_VP);
 			}
 		}, invoker);
-		Then(inv => Trigger(TutorialTrigger.POST_SCORING), invoker);
 		Then(inv => {
-			if(Flag(Tutorial.TutorialFlag.END_AFTER_SCORING)) return;
-			if(currentRound >= 3) EndGame();
+			bool end = Flag(Tutorial.TutorialFlag.END_AFTER_SCORING);
+			Trigger(TutorialTrigger.POST_SCORING);
+			if(end) return;
+			if(currentRound >= 3) Then(i => EndGame(), inv);
 			else Restore(inv);
 		}, invoker);
 	}
@@ -601,10 +601,11 @@ public class GameEngine : MonoBehaviour {
 				p.UndiscardAllCards(inv);
 			}
 		}, invoker);
-		Then(inv => Trigger(TutorialTrigger.POST_RESTORATION), invoker);
 		Then(inv => {
+			bool end = Flag(Tutorial.TutorialFlag.END_AFTER_RESTORATION);
 			afterEndPhase = true;
-			if(!Flag(Tutorial.TutorialFlag.END_AFTER_RESTORATION)) StartRound(inv);
+			Trigger(TutorialTrigger.POST_RESTORATION);
+			if(!end) StartRound(inv);
 		}, invoker);
 	}
 
@@ -657,7 +658,7 @@ public class GameEngine : MonoBehaviour {
 		else _result = FinalScore(me) > FinalScore(them) ? GameResult.WON : FinalScore(me) < FinalScore(them) ? GameResult.LOST : GameResult.TIED;
 		Debug.Log("GameEngine.cs EndGame " + _result + " " + FinalScore(me) + " to " + FinalScore(them));
 		replayLog.UploadToDatastore();
-		MetagameManager.instance.HandleGameOver(_result, them.playerName);
+		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameOver(_result, them.playerName);
 	}
 
 	int FinalScore(Player player) {
@@ -687,7 +688,7 @@ public class GameEngine : MonoBehaviour {
 	/// </summary>
 	public void LeaveGame() {
 		Player me = GetLocalPlayer();
-		if(me.networkPlayer) me.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_LEFT_GAME, Direction.NONE));
+		if(me.networkPlayer) me.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_LEFT_GAME, Direction.NONE), false);
 		me.HandleLeaveGame();
 	}
 
@@ -773,11 +774,12 @@ public class GameEngine : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A move for the local player, typed on the console: UP/RIGHT/DOWN/LEFT pick a pool card, the
-	/// eight directions pick a district card in war, TAP and LONG_TAP as on a touch screen.
+	/// A move for the local player, typed on the console ("Move LEFT"): UP/RIGHT/DOWN/LEFT pick a
+	/// pool card, the eight directions pick a district card in war, TAP and LONG_TAP as on a touch
+	/// screen.
 	/// </summary>
 	[CommandHandler]
-	public void Swipe(string direction) {
+	public void Move(string direction) {
 		Direction d;
 		Player me = GetLocalPlayer();
 		if(!Enum.TryParse(direction, true, out d) || me == null) return;

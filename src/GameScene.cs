@@ -11,8 +11,10 @@ using UnityEngine.UI;
 public static class GameScene
 {
 	static List<GameObject> _roots;
-	// Inspector fields the scene leaves empty on purpose: the two-button dialog has no third button.
-	static readonly HashSet<string> _leftEmpty = new HashSet<string> { "Dialog.button3" };
+	// Inspector fields the scene leaves empty on purpose: the two-button dialog has no third button, the
+	// three-button one no input fields; the reward display makes its own rival cards.
+	static readonly HashSet<string> _leftEmpty = new HashSet<string> { "Dialog.button3", "Dialog.input1", "Dialog.input2", "Dialog.input3",
+		"ClaimableRewardUI.rivalCard1", "ClaimableRewardUI.rivalCard2" };
 
 	public static void Load()
 	{
@@ -54,6 +56,9 @@ public static class GameScene
 			return indicator.gameObject;
 		});
 		engine.phaseDisplay = Child<PhaseDisplay>(gameView.transform, "PhaseDisplay");
+		engine.phaseDisplay.texts = new List<Text>();
+		foreach (string phase in new[] { "Build", "Conquer", "War", "Score", "Restore" })
+			engine.phaseDisplay.texts.Add(Label(Child<Image>(engine.phaseDisplay.transform, phase).transform, "Text", phase));
 		engine.conquestChests = Child<ConquestChests>(gameView.transform, "ConquestChests");
 		for (int location = 0; location < 2; location++)
 			engine.orderedPlayers.Add(PlayerObject(gameView.transform, location));
@@ -67,8 +72,8 @@ public static class GameScene
 		menu.splashScreen = Child<Image>(phoneCanvas.transform, "SplashScreen");
 		Label(menu.splashScreen.transform, "Text");
 		menu.mainMenuView = Child<RectTransform>(phoneCanvas.transform, "MainMenuView").gameObject;
-		menu.userNameText = Label(menu.mainMenuView.transform, "UserName");
-		menu.coinsParent = Child<RectTransform>(menu.mainMenuView.transform, "Coins");
+		menu.userNameText = Label(remoteCanvas.transform, "UserName");
+		menu.coinsParent = Child<RectTransform>(remoteCanvas.transform, "Coins");
 		menu.cardPacksUpperRight = Child<CardPack>(menu.mainMenuView.transform, "CardPacksUpperRight");
 		menu.cardPacksLowerLeft = Child<CardPack>(menu.mainMenuView.transform, "CardPacksLowerLeft");
 		menu.shopButtonBadge = Child<GlowBadge>(menu.mainMenuView.transform, "ShopBadge");
@@ -111,7 +116,12 @@ public static class GameScene
 		dialogs.tutorialDialogPrefab = Prefab("TutorialDialog", () => Object<TutorialDialog>("TutorialDialog").gameObject);
 		dialogs.gameStatsDialogPrefab = Prefab("GameStatsDialog", () => Object<GameStatsDialog>("GameStatsDialog").gameObject);
 		dialogs.loadoutDialogPrefab = Prefab("LoadoutDialog", () => Object<LoadoutDialog>("LoadoutDialog").gameObject);
-		dialogs.questsDialogPrefab = Prefab("QuestsDialog", () => Object<QuestsDialog>("QuestsDialog").gameObject);
+		dialogs.questsDialogPrefab = Prefab("QuestsDialog", () => {
+			QuestsDialog questsDialog = Object<QuestsDialog>("QuestsDialog");
+			questsDialog.questsViewPrefab = Prefab("QuestsView", QuestsViewObject);
+			Button(questsDialog.transform, "CloseButton", "Close").onClick.AddListener(questsDialog.Close);
+			return questsDialog.gameObject;
+		});
 
 		Add<TutorialManager>("TutorialManager").tutorialScreenPrefab = Prefab("TutorialScreen", () => {
 			TutorialScreen screen = Object<TutorialScreen>("TutorialScreen");
@@ -149,6 +159,8 @@ public static class GameScene
 		player.currentDrawPool.originalPlayer = player;
 		player.district = Child<District>(player.transform, "District");
 		player.district.player = player;
+		// The district's children are its cards, in slot order.
+		player.district.combatCards = Child<RectTransform>(player.transform, "CombatCards");
 		player.resourcePool = Child<ResourcePool>(player.transform, "ResourcePool");
 		player.cursor = Child<Cursor>(player.transform, "Cursor");
 		player.rivalFaceImage = Child<Image>(player.transform, "RivalFace");
@@ -165,9 +177,11 @@ public static class GameScene
 		dialog.titleText = Label(root, "Title");
 		dialog.contentText = Label(root, "Content");
 		dialog.contentText.gameObject.AddComponent<IconInText>();
-		dialog.input1 = Input(root, "Input1");
-		dialog.input2 = Input(root, "Input2");
-		dialog.input3 = Input(root, "Input3");
+		if (!threeButtons) {
+			dialog.input1 = Input(root, "Input1");
+			dialog.input2 = Input(root, "Input2");
+			dialog.input3 = Input(root, "Input3");
+		}
 		dialog.cardParent = Child<LayoutElement>(root, "CardParent").transform;
 		Transform buttons = Child<RectTransform>(root, "Buttons");
 		dialog.button1 = Button(buttons, "Button1");
@@ -183,6 +197,22 @@ public static class GameScene
 		dialog.backgroundImage = Child<Image>(root, "Background");
 		dialog.backgroundImage.gameObject.AddComponent<VerticalLayoutGroup>();
 		return dialog.gameObject;
+	}
+
+	static GameObject QuestsViewObject()
+	{
+		QuestsView questsView = Object<QuestsView>("QuestsView");
+		questsView.questCardPrefab = Prefab("QuestCard", () => {
+			QuestCard questCard = Object<QuestCard>("QuestCard");
+			questCard.claimButton = Button(questCard.transform, "ClaimButton", "Claim");
+			questCard.claimButton.onClick.AddListener(questCard.HandleClaimButton);
+			questCard.dismissButton = Button(questCard.transform, "DismissButton", "Dismiss");
+			questCard.dismissButton.onClick.AddListener(questCard.HandleDismissButton);
+			questCard.rewardUI = Child<ClaimableRewardUI>(questCard.transform, "Reward");
+			questCard.rewardUI.rivalCardPrefab = Prefab("RivalCard", RivalCardObject);
+			return questCard.gameObject;
+		});
+		return questsView.gameObject;
 	}
 
 	static GameObject CardObject()

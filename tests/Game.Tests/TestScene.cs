@@ -1,12 +1,35 @@
-using UnityEngine.StandIn;
+using System;
+using System.IO;
+using GameSparks.Core;
 
-// Loads the game's scene afresh, as the host does.
+// Starts the game as the README's start does, on an account file of the test's own, and types lines into it.
 public static class TestScene
 {
-	public static void Load()
+	public static string accountFile;
+
+	public static string Start(string file = null)
 	{
-		PlayerLoop.Reset();
-		GameScene.Load();
-		PlayerLoop.RunUntilSettled();
+		accountFile = file ?? Path.Combine(Path.GetTempPath(), "account-" + Guid.NewGuid().ToString("N") + ".json");
+		GS.AccountFile = accountFile;
+		return Program.Start();
+	}
+
+	// Each line as the host takes it; returns the last screen, with any error the host printed.
+	public static string Type(params string[] lines)
+	{
+		string screen = "";
+		foreach (string line in lines)
+			screen = Program.Execute(line);
+		return screen;
+	}
+
+	public static string Register(string user, string password)
+	{
+		return Type("press Register", "type Email " + user + "@example.com", "type Username " + user, "type Password " + password, "press Submit");
+	}
+
+	public static string Account()
+	{
+		return File.ReadAllText(accountFile);
 	}
 }

@@ -5,7 +5,7 @@ public class WordFilterTests
 	[Fact]
 	public void FiltersATypedNameWithTheScenesWordList()
 	{
-		TestScene.Load();
+		TestScene.Start();
 		Assert.Equal("Greatmaster", WordFilter.instance.FilterText("GreatCRAPmaster!", true));
 		Assert.Equal("", WordFilter.instance.FilterText(null, true));
 	}
