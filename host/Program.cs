@@ -2,7 +2,7 @@
 // Typed commands, one a line (after each the host runs a frame, then frames until nothing is pending, at most 60 s, and prints the screen):
 //   screen                       print the screen only
 //   wait <seconds>               run frames for that much simulated time
-//   key <KeyCode>                press a key for one frame (key Return, key A, key Alpha1 ...)
+//   key <KeyCode>[+<KeyCode>] [line]   press keys for one frame (key Return, key LeftShift+Tab); a line after them runs in that frame
 //   swipe <up|down|left|right|upleft|upright|downleft|downright>, tap, longtap   a touch gesture
 //   type <field> <text>          set the text of the active input field whose name or placeholder contains <field>
 //   press <label>                click the active button with that label (exact, else contains, else object name)
@@ -18,22 +18,31 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 public static class Program {
-	static void Main() {
-		Console.Write(Start());
+	const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+	static string heldLine;
+
+	// `dotnet run --project host -- simulator` or `-- status` loads the metagame simulator's or the status monitor's scene.
+	static void Main(string[] args) {
+		Console.Write(Start(args.FirstOrDefault()));
 		string line;
 		while ((line = Console.ReadLine()) != null)
 			Console.Write(Execute(line));
 	}
 
 	// Loads the scene and returns the first screen; the tests start the game this way too.
-	public static string Start() {
+	public static string Start(string scene = null) {
 		CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		PlayerLoop.Reset();
-		GameScene.Load();
+		// A line after `key` runs in the key's frame, as a click does while a key is held.
+		PlayerLoop.RegisterSystem("Host", () => { string l = heldLine; heldLine = null; if (l != null) Interpret(l); }, () => heldLine != null, () => heldLine = null);
+		if (scene == "simulator") GameScene.LoadSimulator();
+		else if (scene == "status") GameScene.LoadStatusMonitor();
+		else GameScene.Load();
 		PlayerLoop.RunUntilSettled();
 		return Screen();
 	}
@@ -62,13 +71,19 @@ public static class Program {
 		switch (words[0].ToLowerInvariant()) {
 		case "screen": return true;
 		case "wait": PlayerLoop.RunFor(float.Parse(rest)); return true;
-		case "key": PlayerLoop.PressKey(Enum.Parse<KeyCode>(rest, true)); return true;
+		case "key":
+			foreach (string key in words[1].Split('+')) PlayerLoop.PressKey(Enum.Parse<KeyCode>(key, true));
+			if (words.Count > 2) heldLine = rest.Substring(words[1].Length).Trim();
+			return true;
 		case "tap": TouchGesture.Tap(); return true;
 		case "longtap": TouchGesture.LongTap(); return true;
 		case "swipe": TouchGesture.Swipe(Direction(rest)); return true;
 		case "type": TypeInto(words[1], words.Count > 2 ? string.Join(" ", words.Skip(2)) : ""); return true;
 		case "press": Press(rest.Trim('"')); return true;
 		}
+		// A console command's wrong or missing argument is reported with its usage.
+		MethodInfo command = typeof(GameScene).Assembly.GetTypes().SelectMany(t => t.GetMethods(all)).FirstOrDefault(m => m.IsDefined(typeof(CommandHandlerAttribute)) && string.Equals(m.Name, words[0], StringComparison.OrdinalIgnoreCase));
+		if (command != null) CommandHandlers.ParseArgs(command, words.Skip(1).ToList());
 		return CallHandler(words) || CommandHandlers.Execute(line);
 	}
 
@@ -110,22 +125,22 @@ public static class Program {
 		if (pick.button == null) pick = buttons.LastOrDefault(b => Has(b.text, label));
 		if (pick.button == null) pick = buttons.LastOrDefault(b => Has(b.button.gameObject.name, label));
 		if (pick.button == null) throw new ArgumentException("No button " + label);
+		foreach (IPointerDownHandler handler in pick.button.GetComponents<IPointerDownHandler>()) handler.OnPointerDown(new PointerEventData(EventSystem.current));
 		pick.button.onClick.Invoke();
 	}
 
-	// Type.Method args: a handler on the scene object Type.instance (or a static one).
+	// Type.Method args: a handler on the scene object Type.instance (else the last active one of that type, or a static one).
 	static bool CallHandler(List<string> words) {
 		string[] parts = words[0].Split('.');
 		if (parts.Length != 2) return false;
 		Type type = typeof(GameScene).Assembly.GetTypes().FirstOrDefault(t => t.Name == parts[0]);
 		if (type == null) return false;
-		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
 		MethodInfo method = type.GetMethods(all).Where(m => m.Name == parts[1]).OrderBy(m => Math.Abs(m.GetParameters().Length - (words.Count - 1))).FirstOrDefault();
 		if (method == null) return false;
 		object target = null;
 		if (!method.IsStatic) {
 			MemberInfo member = type.GetMember("instance", all).FirstOrDefault();
-			target = member is FieldInfo f ? f.GetValue(null) : (member as PropertyInfo)?.GetValue(null);
+			target = member is FieldInfo f ? f.GetValue(null) : member is PropertyInfo p ? p.GetValue(null) : PlayerLoop.AllGameObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent(type)).LastOrDefault(c => c != null);
 			if (target == null || target is UnityEngine.Object o && o == null) throw new InvalidOperationException(parts[0] + ".instance is not there");
 		}
 		CommandHandlers.Invoke(method, target, CommandHandlers.ParseArgs(method, words.Skip(1).ToList()));

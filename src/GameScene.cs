@@ -347,7 +347,8 @@ public static class GameScene
 	static object Blank(Type type, string name, Transform parent)
 	{
 		if (type == typeof(GameObject))
-			return name.EndsWith("Prefab") ? Prefab(name, () => new GameObject(name)) : Child<RectTransform>(parent, name).gameObject;
+			// An unwired prefab stands for missing art, most often a particle effect.
+			return name.EndsWith("Prefab") ? Prefab(name, () => Object<ParticleSystem>(name).gameObject) : Child<RectTransform>(parent, name).gameObject;
 		if (type == typeof(Sprite) || type == typeof(AudioClip))
 			return Activator.CreateInstance(type);
 		if (type == typeof(Button))

@@ -693,8 +693,8 @@ public class Player : MonoBehaviour {
 				rivalCard.transform.SetParent(rivalFaceLargeParent, false);
 				rivalCard.transform.localPosition = new Vector3(0f,0f,0f);
 			}
-			rivalFaceLargeParent.GetComponentInChildren<RivalCard>().SetRivalID(rivalID);
-			rivalFaceLargeParent.GetComponentInChildren<RivalCard>().RefreshUI(null);
+			rivalFaceLargeParent.GetComponentInChildren<RivalCard>(true).SetRivalID(rivalID);
+			rivalFaceLargeParent.GetComponentInChildren<RivalCard>(true).RefreshUI(null);
 		}
 		cursor.active = false;
 		if(!GameEngine.instance.inputBlocked) {
