@@ -6,6 +6,8 @@
 //   swipe <up|down|left|right|upleft|upright|downleft|downright>, tap, longtap   a touch gesture
 //   type <field> <text>          set the text of the active input field whose name or placeholder contains <field>
 //   press <label>                click the active button with that label (exact, else contains, else object name)
+//   click <name>                 click a card or rival card by its name or id (a face-down one first)
+//   slide <name> <value>         set the value of the active slider whose name contains <name> (slide UIScale 1.2)
 //   <Type>.<Method> [args]       call a scene handler on Type.instance (MainMenuManager.ShowSoloDialog)
 //   <Command> [args]             a debug console command ([CommandHandler]: AIOnly, LoginConsole name "pass word" ...)
 //   # ...                        a comment; blank lines are skipped
@@ -80,6 +82,8 @@ public static class Program {
 		case "swipe": TouchGesture.Swipe(Direction(rest)); return true;
 		case "type": TypeInto(words[1], words.Count > 2 ? string.Join(" ", words.Skip(2)) : ""); return true;
 		case "press": Press(rest.Trim('"')); return true;
+		case "click": Click(rest.Trim('"')); return true;
+		case "slide": Active<Slider>().Last(s => Has(s.gameObject.name, words[1])).value = float.Parse(words[2], CultureInfo.InvariantCulture); return true;
 		}
 		// A console command's wrong or missing argument is reported with its usage.
 		MethodInfo command = typeof(GameScene).Assembly.GetTypes().SelectMany(t => t.GetMethods(all)).FirstOrDefault(m => m.IsDefined(typeof(CommandHandlerAttribute)) && string.Equals(m.Name, words[0], StringComparison.OrdinalIgnoreCase));
@@ -106,7 +110,7 @@ public static class Program {
 	}
 
 	static string Strip(string text) {
-		return Regex.Replace(text ?? "", "</?[a-zA-Z]+(=[^>]*)?>", "").Trim();
+		return Regex.Replace(Regex.Replace(text ?? "", " *<color=#00000000>o</color> *", " "), "</?[a-zA-Z]+(=[^>]*)?>", "").Trim();
 	}
 
 	static void TypeInto(string field, string text) {
@@ -127,6 +131,20 @@ public static class Program {
 		if (pick.button == null) throw new ArgumentException("No button " + label);
 		foreach (IPointerDownHandler handler in pick.button.GetComponents<IPointerDownHandler>()) handler.OnPointerDown(new PointerEventData(EventSystem.current));
 		pick.button.onClick.Invoke();
+	}
+
+	// The active button on the card or rival card of that name or id (or that object name), a face-down one first.
+	static void Click(string name) {
+		Button pick = Active<Button>().Where(b => b.interactable && Names(b.gameObject).Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
+			.OrderBy(b => b.GetComponent<CardEffects>()?.IsCardBackImageActive() == true ? 0 : 1).FirstOrDefault();
+		if (pick == null) throw new ArgumentException("No card " + name);
+		pick.onClick.Invoke();
+	}
+
+	static string[] Names(GameObject go) {
+		Card card = go.GetComponent<Card>();
+		RivalCard rival = go.GetComponent<RivalCard>();
+		return new[] { go.name, card?.cardName, card?.cardID, rival?.GetRivalID(), rival == null ? null : GameData.instance.GetRivalByID(rival.GetRivalID())?.rivalName };
 	}
 
 	// Type.Method args: a handler on the scene object Type.instance (else the last active one of that type, or a static one).
@@ -155,7 +173,7 @@ public static class Program {
 			string text = field == null ? Strip(t.text) : field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
 			if (text.Length == 0) continue;
 			Button b = t.GetComponentInParent<Button>();
-			screen.Append(b != null && b.isActiveAndEnabled && b.interactable ? "[" + text + "]\n" : text + "\n");
+			screen.Append(b != null && b.isActiveAndEnabled && b.interactable && b.GetComponentInChildren<Text>() == t ? "[" + text + "]\n" : text + "\n");
 		}
 		return screen.Append("---\n").ToString();
 	}

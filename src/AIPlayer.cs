@@ -199,10 +199,12 @@ public class AIPlayer : MonoBehaviour
 			chooseRandomly = true;
 		}
 
+		GameRandom.local = true;
 		foreach (Card choice in choices)
 		{
 			CalculateCardScore(choice, stats, oppStats, choices, oppChoices, chooseRandomly);
 		}
+		GameRandom.local = false;
 
 		if (doSelect)
 		{

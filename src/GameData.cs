@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The card and rival database, read from the data files (Data/cards.tsv, Data/rivals.tsv; their
-/// header lines document the columns). CreateCard builds a pooled Card with its fields and abilities.
+/// The card and rival database, read from the data files (Data/cards.tsv, Data/rivals.tsv; tab-separated,
+/// a header row names the columns). A card has one row per ability; its further rows leave columns 1-17
+/// empty. Codes: phase A/E/M/L (- none), rarity S/C/R/E, flags d (not draftable) p (replaced if passed),
+/// rival rarity R/E, slot rule - (any card) or RULE=value (SlotRuleType); lists are comma-separated.
+/// CreateCard builds a pooled Card with its fields and abilities.
 /// </summary>
 public class GameData : MonoBehaviour {
 	public static GameData instance;
@@ -57,9 +61,9 @@ public class GameData : MonoBehaviour {
 	}
 
 	static IEnumerable<List<string>> Rows(string text) {
-		foreach (string rawLine in text.Split('\n')) {
+		foreach (string rawLine in text.Split('\n').Skip(1)) {
 			string line = rawLine.TrimEnd('\r');
-			if (line.Trim() == string.Empty || line.StartsWith("#")) continue;
+			if (line.Trim() == string.Empty) continue;
 			List<string> row = new List<string>(line.Split('\t'));
 			for (int i = 0; i < row.Count; i++) row[i] = row[i].Trim();
 			while (row.Count < COLUMNS) row.Add(string.Empty);

@@ -199,6 +199,10 @@ public class GameEngine : MonoBehaviour {
 			Transform pool = p.originalDrawPool.transform;
 			if(!_poolHomes.ContainsKey(p.originalDrawPool)) _poolHomes[p.originalDrawPool] = new KeyValuePair<Transform, Vector3>(pool.parent, pool.localPosition);
 			p.OnGameStarted();
+			// The icons of the player's numbers, in words (the stand-in draws no sprites).
+			string[] words = { " VP", " gold", " income" };
+			Stat[] numbers = { p.vp, p.gold, p.resourcePool.GetIncomeStat() };
+			for(int i = 0; i < numbers.Length; i++) { numbers[i].counter.title = words[i]; numbers[i].RefreshUI(); }
 		}
 		if(campaignLevel != null) campaignLevel.SetupGameStartState();
 		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameStart();
@@ -294,6 +298,9 @@ public class GameEngine : MonoBehaviour {
 		RefreshUI();
 		AcceptInput();
 		Trigger(TutorialTrigger.READY_TO_DRAFT);
+		// The round's random-chance rolls happen here on every side, not first in an AI's look-ahead
+		// (which only this side runs, on GameRandom.local).
+		foreach(Ability ability in GetAllDistrictCards().SelectMany(c => c.abilities)) ability.CheckSequence();
 		foreach(Player p in players) {
 			AIPlayer ai = p.GetComponent<AIPlayer>();
 			if(ai == null || MainMenuManager.instance.fromReplay) continue;
@@ -741,8 +748,9 @@ public class GameEngine : MonoBehaviour {
 	/// same point of the game.
 	/// </summary>
 	public void QueueInput(Player player, Direction direction) {
-		if(direction == Direction.TAP && player == GetLocalPlayer() && TutorialManager.instance.HandleInput()) {
-			Trigger(TutorialTrigger.TAP);
+		// While a tutorial step waits for a tap, the local player's tap dismisses it and a swipe is refused.
+		if(player == GetLocalPlayer() && TutorialManager.instance.HandleInput()) {
+			if(direction == Direction.TAP) Trigger(TutorialTrigger.TAP);
 			return;
 		}
 		_inputQueue.Add(new KeyValuePair<Player, Direction>(player, direction));
@@ -797,13 +805,11 @@ public class GameEngine : MonoBehaviour {
 		if(_replaying && state != StateEnum.STATE_PREGAME && _inputQueue.Count == 0 && !inputBlocked && !inputShouldBeQueued && players.Any(p => p.HasMovesToMake())) {
 			replayLog.CatchUp();
 		}
-		if(_timerRunning) {
-			if(OutOfTime() && Time.time - _lastTimeout > 0.5f) {
-				_lastTimeout = Time.time;
-				OnRanOutOfTime();
-			}
-			if(turnsText) turnsText.text = TurnsLabel();
+		if(_timerRunning && OutOfTime() && Time.time - _lastTimeout > 0.5f) {
+			_lastTimeout = Time.time;
+			OnRanOutOfTime();
 		}
+		if(turnsText && state != StateEnum.STATE_PREGAME) turnsText.text = TurnsLabel();
 	}
 
 	// ---------------------------------------------------------------- timer
@@ -861,7 +867,8 @@ public class GameEngine : MonoBehaviour {
 	// ---------------------------------------------------------------- UI
 
 	string TurnsLabel() {
-		string label = "Round " + Mathf.Min(Mathf.Max(currentRound + 1, 1), 4) + "/4   Turn " + (turnsTaken + 1);
+		int phase = phaseDisplay ? phaseDisplay.currentPhase : -1;
+		string label = "Round " + Mathf.Min(Mathf.Max(currentRound + 1, 1), 4) + "/4   " + (phase >= 0 && phase < phaseDisplay.texts.Count ? phaseDisplay.texts[phase].text + "   " : "") + "Turn " + (turnsTaken + 1);
 		return _timerRunning ? label + "   " + Mathf.Max(0, Mathf.CeilToInt(TimeLeft())) + "s" : label;
 	}
 

@@ -7,6 +7,8 @@ public static class GameRandom
 	static ulong _state;
 
 	public static int seed { get; private set; }
+	// Set while an AI looks ahead: only its own side runs that, so it draws from UnityEngine.Random.
+	public static bool local;
 
 	public static void SetSeed(int newSeed) {
 		seed = newSeed;
@@ -24,10 +26,12 @@ public static class GameRandom
 	// flag changes nothing.
 	public static int Range(int min, int max, bool synced = false) {
 		if (max <= min) return min;
+		if (local) return UnityEngine.Random.Range(min, max);
 		return min + (int)(Next() % (ulong)(max - min));
 	}
 
 	public static double RangeDouble(double min, double max) {
+		if (local) return UnityEngine.Random.Range((float)min, (float)max);
 		return min + (Next() >> 11) * (1.0 / (1UL << 53)) * (max - min);
 	}
 }

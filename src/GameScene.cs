@@ -60,6 +60,7 @@ public static class GameScene
 		foreach (string phase in new[] { "Build", "Conquer", "War", "Score", "Restore" })
 			engine.phaseDisplay.texts.Add(Label(Child<Image>(engine.phaseDisplay.transform, phase).transform, "Text", phase));
 		engine.conquestChests = Child<ConquestChests>(gameView.transform, "ConquestChests");
+		GameMenu(engine, gameView.transform);
 		for (int location = 0; location < 2; location++)
 			engine.orderedPlayers.Add(PlayerObject(gameView.transform, location));
 
@@ -72,6 +73,7 @@ public static class GameScene
 		menu.splashScreen = Child<Image>(phoneCanvas.transform, "SplashScreen");
 		Label(menu.splashScreen.transform, "Text");
 		menu.mainMenuView = Child<RectTransform>(phoneCanvas.transform, "MainMenuView").gameObject;
+		MainMenuButtons(menu);
 		menu.userNameText = Label(remoteCanvas.transform, "UserName");
 		menu.coinsParent = Child<RectTransform>(remoteCanvas.transform, "Coins");
 		menu.cardPacksUpperRight = Child<CardPack>(menu.mainMenuView.transform, "CardPacksUpperRight");
@@ -95,8 +97,10 @@ public static class GameScene
 		menu.empireView = empireView.gameObject;
 		CampaignsView campaignsView = Child<CampaignsView>(phoneCanvas.transform, "CampaignsView");
 		campaignsView.coinStat = SceneStat(campaignsView.transform, "Coins");
+		CampaignsObjects(campaignsView);
 		menu.campaignsView = campaignsView.gameObject;
 		menu.settingsDialog = Child<SettingsUI>(phoneCanvas.transform, "SettingsDialog").gameObject;
+		MenuViews(menu, shopView, openCardPackView, cardsView, rivalsView, empireView);
 		menu.spinnerPrefab = Prefab("Spinner", () => Object<Cursor>("Spinner").gameObject);
 		menu.emoticonManager = Add<EmoticonManager>("EmoticonManager");
 		menu.emoticonManager.emotePanel = Child<RectTransform>(remoteCanvas.transform, "EmotePanel").gameObject;
@@ -105,6 +109,13 @@ public static class GameScene
 			button.gameObject.AddComponent<Text>();
 			return button.gameObject;
 		});
+		// A said line over the sender (the campaign rivals' scripted lines too): its text and the sender's rival card.
+		menu.emoticonManager.emotePrefab = Prefab("Emote", () => {
+			EmoteUI emote = Object<EmoteUI>("Emote");
+			emote.text = Label(emote.transform, "Text");
+			emote.rivalCardPrefab = Prefab("RivalCard", RivalCardObject);
+			return emote.gameObject;
+		});
 
 		DialogManager dialogs = Add<DialogManager>("DialogManager");
 		dialogs.dialogsParent = Child<RectTransform>(phoneCanvas.transform, "Dialogs");
@@ -112,10 +123,8 @@ public static class GameScene
 		dialogs.gameDialogsParent = Child<RectTransform>(remoteCanvas.transform, "GameDialogs");
 		dialogs.dialogPrefab = Prefab("Dialog", () => DialogObject(false));
 		dialogs.dialog3Prefab = Prefab("Dialog3", () => DialogObject(true));
-		dialogs.referenceSheetPrefab = Prefab("ReferenceSheet", () => Object<ReferenceSheet2>("ReferenceSheet").gameObject);
-		dialogs.tutorialDialogPrefab = Prefab("TutorialDialog", () => Object<TutorialDialog>("TutorialDialog").gameObject);
-		dialogs.gameStatsDialogPrefab = Prefab("GameStatsDialog", () => Object<GameStatsDialog>("GameStatsDialog").gameObject);
-		dialogs.loadoutDialogPrefab = Prefab("LoadoutDialog", () => Object<LoadoutDialog>("LoadoutDialog").gameObject);
+		dialogs.gameStatsDialogPrefab = Prefab("GameStatsDialog", GameStatsDialogObject);
+		dialogs.loadoutDialogPrefab = Prefab("LoadoutDialog", LoadoutDialogObject);
 		dialogs.questsDialogPrefab = Prefab("QuestsDialog", () => {
 			QuestsDialog questsDialog = Object<QuestsDialog>("QuestsDialog");
 			questsDialog.questsViewPrefab = Prefab("QuestsView", QuestsViewObject);
@@ -123,16 +132,13 @@ public static class GameScene
 			return questsDialog.gameObject;
 		});
 
-		Add<TutorialManager>("TutorialManager").tutorialScreenPrefab = Prefab("TutorialScreen", () => {
-			TutorialScreen screen = Object<TutorialScreen>("TutorialScreen");
-			screen.gameObject.AddComponent<InputFieldKeyboardHandler>();
-			return screen.gameObject;
-		});
+		TutorialObjects(Add<TutorialManager>("TutorialManager"), dialogs, menu);
 		Add<QuestManager>("QuestManager");
 		Add<CampaignManager>("CampaignManager");
-		Add<AllianceManager>("AllianceManager");
+		AllianceObjects(Add<AllianceManager>("AllianceManager"), empireView, dialogs);
 		MetagameManager metagame = Add<MetagameManager>("MetagameManager");
 		metagame.rivalCardPrefab = Prefab("RivalCard", RivalCardObject);
+		metagame.gameRewardSelectorPrefab = Prefab("GameRewardSelector", GameRewardSelectorObject);
 		Add<DeckManager>("DeckManager");
 		Add<UserStatsManager>("UserStatsManager");
 		Add<MetricsManager>("MetricsManager");
@@ -141,6 +147,7 @@ public static class GameScene
 		Add<AudioManager>("AudioManager");
 		Add<GameSparksManager>("GameSparksManager");
 		Add<ExceptionLogger>("ExceptionLogger");
+		Add<UnityEngine.EventSystems.EventSystem>("EventSystem");
 		// The frame-rate overlay is a debug aid the scene keeps switched off.
 		_roots.Remove(Add<FPSDisplay>("FPSDisplay").gameObject);
 
@@ -150,6 +157,145 @@ public static class GameScene
 			FillBlanks(root);
 		foreach (GameObject root in _roots)
 			root.SetActive(true);
+	}
+
+	// The metagame simulator's own scene: the game data and the metagame tables it reads; it runs from its Awake.
+	public static void LoadSimulator()
+	{
+		_roots = new List<GameObject>();
+		GameData gameData = Add<GameData>("GameData");
+		gameData.cardData = Data("cards.tsv");
+		gameData.rivalData = Data("rivals.tsv");
+		Add<MetagameManager>("MetagameManager");
+		// The simulator writes under Application.dataPath/Database, a folder of the project it expects to be there.
+		Directory.CreateDirectory(Path.Combine(Application.dataPath, "Database"));
+		Add<MetagameSimulator>("MetagameSimulator");
+		Activate();
+	}
+
+	// The status monitor's own scene: the Photon counts and five columns of recent events.
+	public static void LoadStatusMonitor()
+	{
+		_roots = new List<GameObject>();
+		GameStatus status = Add<GameStatus>("GameStatus");
+		status.statusText = Label(status.transform, "Status");
+		status.eventsGrid = Child<HorizontalLayoutGroup>(status.transform, "Events");
+		for (int column = 0; column < 5; column++)
+			Label(status.eventsGrid.transform, "Column" + column);
+		Activate();
+	}
+
+	static void Activate()
+	{
+		foreach (GameObject root in _roots)
+			FillBlanks(root);
+		foreach (GameObject root in _roots)
+			root.SetActive(true);
+	}
+
+	// The main menu's buttons to the views of the menus and the settings.
+	static void MainMenuButtons(MainMenuManager menu)
+	{
+		Transform mainMenu = menu.mainMenuView.transform;
+		Wired(mainMenu, "ShopButton", "Shop", menu.ShopView);
+		Wired(mainMenu, "EmpireButton", "Empire", menu.EmpireView);
+		Wired(mainMenu, "CardsButton", "Cards", menu.CardsView);
+		Wired(mainMenu, "RivalsButton", "Rivals", menu.RivalsView);
+		Wired(mainMenu, "SettingsButton", "Settings", menu.ToggleSettingsDialog);
+	}
+
+	// The menu views' parts (shop, card packs, cards, rivals, empire, settings) and their buttons as the Inspector wired them.
+	static void MenuViews(MainMenuManager menu, ShopView shop, OpenCardPackView packs, CardsView cards, RivalsView rivals, EmpireView empire)
+	{
+		foreach (Component view in new Component[] { shop, cards, rivals, empire })
+			Wired(view.transform, "BackButton", "Back", menu.MainMenu);
+
+		shop.filterButtonPrefab = Prefab("FilterButton", FilterButtonObject);
+		shop.shopCardPrefab = Prefab("ShopCard", () => {
+			ShopCard card = Object<ShopCard>("ShopCard");
+			card.gameObject.AddComponent<Button>().onClick.AddListener(card.HandleButton);
+			card.label = card.gameObject.AddComponent<Text>();
+			return card.gameObject;
+		});
+
+		// The card pack view: Open while packs are held, else Store (the shop's pages); Done once every card is turned.
+		packs.cardPackText = Label(packs.transform, "CardPacks");
+		packs.statusTextObject = Label(packs.transform, "Status").gameObject;
+		packs.openCardPackButton = Wired(packs.transform, "OpenCardPackButton", "Open Pack", packs.OpenCardPack).gameObject;
+		packs.storeButton = Wired(packs.transform, "StoreButton", "Store", () => { menu.SwitchActiveView(shop.gameObject); shop.Load(); }).gameObject;
+		packs.doneButton = Wired(packs.transform, "DoneButton", "Done", packs.OnDoneButtonClicked).gameObject;
+		packs.backButton = Wired(packs.transform, "BackButton", "Back", packs.OnBackButtonClicked).gameObject;
+		packs.targetLocationObjects = new List<GameObject>();
+		for (int i = 0; i < MetagameManager.cardsPerCardPack; i++)
+			packs.targetLocationObjects.Add(Child<RectTransform>(packs.transform, "Target" + i).gameObject);
+
+		rivals.filterButtonPrefab = shop.filterButtonPrefab;
+		Label(rivals.transform, "PinnedTitle", "Guaranteed Cards");
+		rivals.pinnedCardsParent = Child<RectTransform>(rivals.transform, "PinnedCards");
+		rivals.lockedSlotsParent = Child<RectTransform>(rivals.transform, "LockedSlots");
+		Label(rivals.transform, "CardsTitle", "Your Cards");
+		rivals.lockedSlotPrefab = Prefab("LockedRivalSlot", () => {
+			LockedRivalSlot slot = Object<LockedRivalSlot>("LockedRivalSlot");
+			slot.description = Label(slot.transform, "Description");
+			slot.gameObject.AddComponent<CardEffects>().craftButton = Wired(slot.transform, "CraftButton", "Unlock Early", slot.HandleCraftClick).gameObject;
+			return slot.gameObject;
+		});
+		rivals.lockedRivalCardHolder = Prefab("LockedRivalCardHolder", () => {
+			GameObject holder = Child<RectTransform>(null, "LockedRivalCardHolder").gameObject;
+			holder.SetActive(false);
+			Child<RectTransform>(holder.transform, "Card");
+			Label(holder.transform, "LockedText");
+			return holder;
+		});
+
+		empire.questsViewPrefab = Prefab("QuestsView", QuestsViewObject);
+		empire.statsViewPrefab = Prefab("StatsView", () => {
+			StatsView stats = Object<StatsView>("StatsView");
+			stats.claimButton = Wired(stats.transform, "ClaimButton", "", stats.HandleClaimButton);
+			return stats.gameObject;
+		});
+
+		// Settings: music, sound effects, quit, close, and the UI scale slider, which scales the menus' canvas.
+		SettingsUI settings = menu.settingsDialog.GetComponent<SettingsUI>();
+		settings.musicButton = Wired(settings.transform, "MusicButton", "", settings.ToggleMusic);
+		settings.soundEffectsButton = Wired(settings.transform, "SoundEffectsButton", "", settings.ToggleSoundEffects);
+		settings.quitGameButton = Wired(settings.transform, "QuitButton", "Quit", settings.QuitGame);
+		Wired(settings.transform, "CloseButton", "Close", menu.ToggleSettingsDialog);
+		WiredSlider scale = Child<WiredSlider>(settings.transform, "UIScale");
+		scale.minValue = 0.5f;
+		scale.maxValue = 1.5f;
+		scale.value = 0.8f;
+		scale.onValueChanged = menu.phoneCanvas.GetComponent<RandomScale>().OnSliderChange;
+		menu.scaleSliders = new List<Slider> { scale };
+	}
+
+	// A card's back, shown over its face while it is turned down (a card pack's cards until clicked).
+	static void CardBack(CardEffects effects)
+	{
+		effects.cardBack = Label(effects.transform, "CardBack", "Face down").gameObject;
+		effects.cardBack.SetActive(false);
+	}
+
+	static GameObject FilterButtonObject()
+	{
+		FilterButton filterButton = Object<FilterButton>("FilterButton");
+		filterButton.text = filterButton.gameObject.AddComponent<Text>();
+		filterButton.gameObject.AddComponent<Button>().onClick.AddListener(filterButton.HandleClick);
+		return filterButton.gameObject;
+	}
+
+	static Button Wired(Transform parent, string name, string label, UnityEngine.Events.UnityAction onClick)
+	{
+		Button button = Button(parent, name, label);
+		button.onClick.AddListener(onClick);
+		return button;
+	}
+
+	// A slider whose onValueChanged (the Inspector's) runs when its value is set; the stand-in's Slider keeps only the value.
+	public class WiredSlider : Slider
+	{
+		public Action onValueChanged;
+		public override float value { get { return base.value; } set { base.value = value; if (onValueChanged != null) onValueChanged(); } }
 	}
 
 	static Player PlayerObject(Transform gameView, int location)
@@ -166,8 +312,174 @@ public static class GameScene
 		player.rivalFaceImage = Child<Image>(player.transform, "RivalFace");
 		player.rivalFaceImage.gameObject.AddComponent<RivalFace>();
 		player.rivalCardPrefab = Prefab("RivalCard", RivalCardObject);
-		player.gameObject.AddComponent<PlayerKeyboardMapping>();
+		player.emoteButton = Button(player.transform, "EmoteButton", "Emote").gameObject;
+		// The local player's keys (README): the four draft cards as a 2x2 block, reset, trash.
+		PlayerKeyboardMapping keys = player.gameObject.AddComponent<PlayerKeyboardMapping>();
+		if (location == 0) {
+			keys.topLeft = KeyCode.Q;
+			keys.topRight = KeyCode.W;
+			keys.botLeft = KeyCode.A;
+			keys.botRight = KeyCode.S;
+			keys.reset = KeyCode.R;
+			keys.trash = KeyCode.X;
+		}
 		return player;
+	}
+
+	// The empire view's alliance panel and the alliance dialogs; ALLIANCES_ENABLED=1 sets the Inspector switch.
+	static void AllianceObjects(AllianceManager alliances, EmpireView empireView, DialogManager dialogs)
+	{
+		alliances.alliancesEnabled = Environment.GetEnvironmentVariable("ALLIANCES_ENABLED") == "1";
+		alliances.allianceViewParent = Child<RectTransform>(empireView.transform, "AllianceViewParent");
+		alliances.dialogParent = dialogs.dialogsParent.gameObject;
+		alliances.allianceViewComingSoonPrefab = Prefab("AllianceViewComingSoon", () => {
+			AllianceView view = Object<AllianceView>("AllianceViewComingSoon");
+			Label(view.transform, "ComingSoon", "Alliances: coming soon");
+			return view.gameObject;
+		});
+		alliances.allianceViewPrefab = Prefab("AllianceView", () => {
+			AllianceView view = Object<AllianceView>("AllianceView");
+			Transform t = view.transform;
+			view.allianceName = Label(t, "Name");
+			view.allianceDescription = Label(t, "Description");
+			view.noAllianceText = Label(t, "NoAlliance", "You are not in an alliance.").gameObject;
+			view.allianceHeaders = Label(t, "Headers", "Member / Won today").gameObject;
+			view.allianceMembersHolder = Child<RectTransform>(t, "Members").gameObject;
+			view.joinAllianceButton = Wired(t, "JoinAllianceButton", "Join Alliance", view.AllianceViewJoin).gameObject;
+			view.allianceEditButton = Wired(t, "EditButton", "Edit", view.AllianceViewEdit).gameObject;
+			view.inviteAllianceButton = Wired(t, "InviteButton", "Invite", view.AllianceViewInvite).gameObject;
+			view.collectRewardAllianceButton = Wired(t, "CollectRewardButton", "Collect Reward", view.AllianceViewCollectReward).gameObject;
+			view.allianceRequestButton = Wired(t, "RequestsButton", "Requests", view.AllianceViewRequests).gameObject;
+			view.leaveAllianceButton = Wired(t, "LeaveAllianceButton", "Leave Alliance", view.AllianceViewLeave).gameObject;
+			return view.gameObject;
+		});
+		alliances.allianceMemberPrefab = Prefab("AllianceMember", () => {
+			AllianceMemberView row = Object<AllianceMemberView>("AllianceMember");
+			row.memberNameText = Label(row.transform, "Name");
+			row.collectedText = Label(row.transform, "Collected");
+			row.coinRewardStat = SceneStat(row.transform, "CoinReward");
+			row.acceptRequestButton = Wired(row.transform, "AcceptButton", "Accept", row.AcceptRequest).gameObject;
+			row.dismissRequestButton = Wired(row.transform, "DismissButton", "Dismiss", row.DismissRequest).gameObject;
+			row.removeFromAllianceButton = Wired(row.transform, "RemoveButton", "Remove", row.RemoveMember).gameObject;
+			return row.gameObject;
+		});
+		alliances.allianceDocViewPrefab = Prefab("AllianceDocViewItem", () => {
+			AllianceDocViewItem item = Object<AllianceDocViewItem>("AllianceDocViewItem");
+			item.allianceName = Label(item.transform, "Name");
+			item.allianceDescription = Label(item.transform, "Description");
+			item.allianceNumMembers = Label(item.transform, "NumMembers");
+			GameObject action = Wired(item.transform, "ActionButton", "", item.JoinOrRequestAlliance).gameObject;
+			action.AddComponent<StaticTooltipShower>();
+			item.actionButtonText = action.GetComponent<Text>();
+			item.removeInviteButton = Wired(item.transform, "RemoveInviteButton", "Remove Invite", item.RemoveInvite).gameObject;
+			return item.gameObject;
+		});
+		alliances.joinAllianceDialogPrefab = Prefab("JoinAllianceDialog", () => {
+			JoinAllianceDialog dialog = Object<JoinAllianceDialog>("JoinAllianceDialog");
+			Transform t = dialog.transform;
+			dialog.allianceInviteTitle = Label(t, "InviteTitle");
+			dialog.noInvitesText = Label(t, "NoInvites");
+			dialog.allianceInviteHeaders = Label(t, "InviteHeaders", "Alliance / Members").gameObject;
+			dialog.allianceInviteHolder = Child<RectTransform>(t, "Invites").gameObject;
+			dialog.availableAlliancesTitle = Label(t, "AvailableTitle");
+			dialog.noAlliancesText = Label(t, "NoAlliances");
+			dialog.availableAlliancesHeaders = Label(t, "AvailableHeaders", "Alliance / Members").gameObject;
+			dialog.availableAlliancesHolder = Child<RectTransform>(t, "Available").gameObject;
+			dialog.createAllianceButton = Wired(t, "CreateAllianceButton", "Create Alliance", dialog.JoinAllianceDialogCreateAlliance).gameObject;
+			Wired(t, "CloseButton", "Close", dialog.Close);
+			return dialog.gameObject;
+		});
+		alliances.allianceMembersDialogPrefab = Prefab("AllianceMembersDialog", () => {
+			AllianceMembersDialog dialog = Object<AllianceMembersDialog>("AllianceMembersDialog");
+			Transform t = dialog.transform;
+			dialog.allianceTitle = Label(t, "Title");
+			dialog.allianceHeaders = Label(t, "Headers", "Member / Won yesterday").gameObject;
+			dialog.rewardHeaderText = Label(t, "RewardHeader", "Reward");
+			dialog.allianceMembersHolder = Child<RectTransform>(t, "Members").gameObject;
+			dialog.wonYesterdayText = Label(t, "WonYesterday");
+			dialog.rewardStatusText = Label(t, "RewardStatus");
+			dialog.collectRewardButton = Wired(t, "CollectButton", "Collect", dialog.CollectReward).gameObject;
+			Wired(t, "CloseButton", "Close", dialog.Close);
+			return dialog.gameObject;
+		});
+	}
+
+	// The in-game menu: its button opens the pause dialog, whose Leave Game forfeits.
+	static void GameMenu(GameEngine engine, Transform gameView)
+	{
+		engine.menuButton = Wired(gameView, "MenuButton", "Menu", engine.TogglePauseDialog).gameObject;
+		engine.pauseDialog = Child<RectTransform>(gameView, "PauseDialog").gameObject;
+		engine.pauseDialog.SetActive(false);
+		Wired(engine.pauseDialog.transform, "LeaveButton", "Leave Game", () => { engine.TogglePauseDialog(); engine.LeaveGame(); });
+		Wired(engine.pauseDialog.transform, "ResumeButton", "Resume", engine.TogglePauseDialog);
+	}
+
+	// Before a game: a button per rival in a scrolled list, the chosen rival's pinned cards and locked slots, the cards per type.
+	static GameObject LoadoutDialogObject()
+	{
+		LoadoutDialog loadout = Object<LoadoutDialog>("LoadoutDialog");
+		Transform t = loadout.transform;
+		ScrollRect list = Child<ScrollRect>(t, "RivalList");
+		loadout.filterButtonsParent = list.content = Child<RectTransform>(list.transform, "Rivals");
+		loadout.filterButtonPrefab = Prefab("RivalButton", () => {
+			GameObject button = FilterButtonObject();
+			button.AddComponent<RivalFace>();
+			return button;
+		});
+		loadout.scrollbar = Child<GameScrollbar>(t, "Scrollbar");
+		loadout.descriptionText = Label(t, "Description");
+		Label(t, "PinnedTitle", "Guaranteed Cards");
+		loadout.pinnedCardsParent = Child<RectTransform>(t, "PinnedCards");
+		loadout.lockedSlotsParent = Child<RectTransform>(t, "LockedSlots");
+		loadout.lockedSlotPrefab = Prefab("LoadoutLockedSlot", () => {
+			LockedRivalSlot slot = Object<LockedRivalSlot>("LockedSlot");
+			Label(slot.transform, "Title", "Locked slot");
+			slot.description = Label(slot.transform, "Description");
+			return slot.gameObject;
+		});
+		loadout.statsDescriptionText = Label(t, "StatsDescription", "Your cards by type");
+		loadout.statsParent = Child<RectTransform>(t, "Stats");
+		loadout.labelsParent = Child<RectTransform>(t, "Labels");
+		loadout.textToDuplicateForLabels = Label(t, "LabelTemplate").gameObject;
+		Wired(t, "PlayButton", "Play", loadout.HandlePlayButton);
+		Wired(t, "EditButton", "Edit", loadout.HandleEditButton);
+		Wired(t, "CancelButton", "Cancel", loadout.HandleCancelButton);
+		return loadout.gameObject;
+	}
+
+	// After a game: both players' names, a row per stat, and the button that goes on to the rewards.
+	static GameObject GameStatsDialogObject()
+	{
+		GameStatsDialog dialog = Object<GameStatsDialog>("GameStatsDialog");
+		Transform t = dialog.transform;
+		dialog.titleText = Label(t, "Title");
+		dialog.contentText = Label(t, "Content");
+		dialog.contentText.gameObject.AddComponent<IconInText>();
+		dialog.player0Text = Label(t, "Player0");
+		dialog.player1Text = Label(t, "Player1");
+		dialog.rowParent = Child<RectTransform>(t, "Rows");
+		dialog.rowPrefab = Prefab("GameStatRow", () => {
+			GameStatRow row = Object<GameStatRow>("GameStatRow");
+			row.labelText = Label(row.transform, "Label");
+			row.valueTexts = new List<Text> { Label(row.transform, "Value0"), Label(row.transform, "Value1") };
+			return row.gameObject;
+		});
+		dialog.buttonText = Wired(t, "BackButton", "", dialog.HandleBackButton).GetComponent<Text>();
+		return dialog.gameObject;
+	}
+
+	// "Choose Reward!": three chests (art, coins, open button) and the coin shower, always active, that the dialog stops.
+	static GameObject GameRewardSelectorObject()
+	{
+		GameRewardSelector selector = Object<GameRewardSelector>("GameRewardSelector");
+		for (int i = 0; i < 3; i++) {
+			Chest chest = Child<Chest>(selector.transform, "Chest" + i);
+			Child<Image>(chest.transform, "Image");
+			chest.coinsText = Label(chest.transform, "Coins");
+			chest.openButton = Button(chest.transform, "OpenButton", "Open");
+		}
+		selector.coinShower = Child<ParticleSystem>(selector.transform, "CoinShower");
+		return selector.gameObject;
 	}
 
 	static GameObject DialogObject(bool threeButtons)
@@ -196,7 +508,139 @@ public static class GameScene
 		dialog.closeButton.onClick.AddListener(dialog.Close);
 		dialog.backgroundImage = Child<Image>(root, "Background");
 		dialog.backgroundImage.gameObject.AddComponent<VerticalLayoutGroup>();
+		// Tab moves between the input fields, Return submits (HandleEnter does nothing where there is a third button).
+		InputFieldKeyboardHandler keys = dialog.gameObject.AddComponent<InputFieldKeyboardHandler>();
+		keys.selectables = new List<Selectable> { dialog.input1, dialog.input2, dialog.input3 };
+		keys.enterEvent = new UnityEngine.Events.UnityEvent();
+		keys.enterEvent.AddListener(dialog.HandleEnter);
 		return dialog.gameObject;
+	}
+
+	// The campaigns view: campaign filters, a card and slot text per part, the part's level cards, the unlock buttons.
+	static void CampaignsObjects(CampaignsView view)
+	{
+		Transform t = view.transform;
+		view.description = Label(t, "Description");
+		view.filterButtonsParent = Child<HorizontalLayoutGroup>(t, "FilterButtons").transform;
+		view.filterButtonPrefab = Prefab("FilterButton", FilterButtonObject);
+		view.partCardsParent = Child<HorizontalLayoutGroup>(t, "PartCards").transform;
+		view.slotGlow = Child<Image>(t, "SlotGlow");
+		view.slotDescriptionsParent = Child<HorizontalLayoutGroup>(t, "SlotDescriptions").transform;
+		view.slotDescriptionPrefab = Prefab("SlotDescription", () => Object<Text>("SlotDescription").gameObject);
+		view.selectedPartTitle = Label(t, "SelectedPartTitle");
+		view.selectedPartDescription = Label(t, "SelectedPartDescription");
+		view.allCardsGrid = Child<GridLayoutGroup>(t, "AllCards");
+		view.campaignCardPrefab = Prefab("CampaignLevelCard", () => {
+			CampaignLevelCard card = Object<CampaignLevelCard>("CampaignLevelCard");
+			card.titleText = Label(card.transform, "Title");
+			card.specialRuleText = Label(card.transform, "SpecialRule");
+			card.specialRuleText.gameObject.AddComponent<IconInText>();
+			card.rewardUI = Child<ClaimableRewardUI>(card.transform, "Reward");
+			card.rewardUI.rivalCardPrefab = Prefab("RivalCard", RivalCardObject);
+			card.playButton = Wired(card.transform, "PlayButton", "Play", card.HandlePlayButton);
+			card.playButton.gameObject.AddComponent<StaticTooltipShower>();
+			card.claimButton = Wired(card.transform, "ClaimButton", "Claim", card.HandleClaimButton);
+			return card.gameObject;
+		});
+		view.cantPlayYetText = Label(t, "CantPlayYet");
+		view.blueBox = Child<RectTransform>(t, "BlueBox").gameObject;
+		// Each buy parent is itself the button (its label a Text on it); its child 0 holds the price.
+		view.buyBundleParent = BuyButton(view.blueBox.transform, "BuyBundle", "Unlock All Parts", view.HandleBuyBundle);
+		view.buyPartKredsParent = BuyButton(t, "BuyPartKreds", "", view.HandleBuyPartWithKreds);
+		view.orText = Label(t, "Or", "or");
+		view.buyPartCoinsParent = BuyButton(t, "BuyPartCoins", "", view.HandleBuyPartWithCoins);
+		view.infoText = Label(t, "Info");
+	}
+
+	static Transform BuyButton(Transform parent, string name, string label, UnityEngine.Events.UnityAction action)
+	{
+		Button button = Wired(parent, name, label, action);
+		Child<RectTransform>(button.transform, "Price");
+		return button.transform;
+	}
+
+	// The tutorial's popup, its anchors (one per TutorialLocationEnum, named after it), the tutorial dialog and the rulebook.
+	static void TutorialObjects(TutorialManager tutorials, DialogManager dialogs, MainMenuManager menu)
+	{
+		tutorials.tutorialScreenPrefab = Prefab("TutorialScreen", () => {
+			TutorialScreen screen = Object<TutorialScreen>("TutorialScreen");
+			screen.titleText = Label(screen.transform, "Title");
+			screen.contentText = Label(screen.transform, "Content");
+			screen.contentText.gameObject.AddComponent<IconInText>();
+			screen.doneButton = Wired(screen.transform, "DoneButton", "Next", screen.OnClick);
+			// Return dismisses a step that waits for a tap too; Show switches the handler off for the other steps.
+			InputFieldKeyboardHandler keys = screen.gameObject.AddComponent<InputFieldKeyboardHandler>();
+			keys.selectables = new List<Selectable> { screen.doneButton };
+			keys.enterEvent = new UnityEngine.Events.UnityEvent();
+			keys.enterEvent.AddListener(screen.OnClick);
+			return screen.gameObject;
+		});
+		tutorials.locations = new List<TutorialLocation>();
+		Transform anchors = Child<RectTransform>(menu.gameView.transform, "TutorialLocations");
+		foreach (TutorialLocationEnum where in Enum.GetValues(typeof(TutorialLocationEnum))) {
+			TutorialLocation location = Child<TutorialLocation>(where == TutorialLocationEnum.MENU_LOWER_LEFT ? menu.mainMenuView.transform : anchors, where.ToString());
+			location.location = where;
+			tutorials.locations.Add(location);
+		}
+		dialogs.tutorialDialogPrefab = Prefab("TutorialDialog", () => {
+			TutorialDialog dialog = Object<TutorialDialog>("TutorialDialog");
+			Label(dialog.transform, "Title", "Tutorials");
+			dialog.buttonPrefab = Prefab("TutorialButton", () => {
+				FilterButton button = Object<FilterButton>("TutorialButton");
+				button.text = button.gameObject.AddComponent<Text>();
+				button.gameObject.AddComponent<Button>();
+				return button.gameObject;
+			});
+			dialog.buttonContainer = Child<VerticalLayoutGroup>(dialog.transform, "Buttons").transform;
+			dialog.videoTutorialButton = Wired(dialog.transform, "VideoButton", "Video", dialog.HandleVideoButtonClick).gameObject;
+			dialog.rulesheetTutorialButton = Wired(dialog.transform, "RulesheetButton", "Rulebook", dialog.HandleRulesheetButtonClick).gameObject;
+			dialog.closeButton = Wired(dialog.transform, "CloseButton", "Close", dialog.HandleCloseButtonClick).gameObject;
+			return dialog.gameObject;
+		});
+		dialogs.referenceSheetPrefab = Prefab("ReferenceSheet", ReferenceSheetObject);
+		// Unity constructs a prefab's components as it loads the scene, so ReferenceSheet2.instance (TutorialWar.Setup
+		// reads its combatReference) is the prefab's own until a sheet is opened.
+		ReferenceSheetObject();
+	}
+
+	// The rulebook: one page per child of contentParent, named as its metric label; a filter button per page shows it.
+	static GameObject ReferenceSheetObject()
+	{
+		ReferenceSheet2 sheet = Object<ReferenceSheet2>("ReferenceSheet");
+		Transform t = sheet.transform;
+		Label(t, "Title", "Rulebook");
+		sheet.filterButtonPrefab = Prefab("FilterButton", FilterButtonObject);
+		sheet.filterButtonsParent = Child<HorizontalLayoutGroup>(t, "FilterButtons").transform;
+		sheet.contentParent = Child<RectTransform>(t, "Pages");
+		sheet.iconInTexts = new List<IconInText>();
+		sheet.cardParent = Child<RectTransform>(Page(sheet, "Overview", "The most points  .v .  after 4 rounds wins.",
+			"Each round: Build, Conquer, War, Score, Restore."), "Card");
+		sheet.buyingReference = Page(sheet, "Buying", "Each turn buy one of 4 cards for its gold  .g .  cost; then the choices swap.",
+			"Resources you have discount a card. A red frame: your opponent has it and you don't, and gets  .g1.  .",
+			"A card you cannot afford can be wasted for  .g3.  . Income  .i .  comes each round.").gameObject;
+		Page(sheet, "Conquer", "Each Attack  .a .  card attacks. More attackers conquer the best city; a tie goes to the highest attacker.");
+		sheet.combatReference = Page(sheet, "War", "Both sides send their Attack  .a .  over as Damage.",
+			"A card hit by Damage loses that much Armor  .d .  ; with Armor left it survives, damaged.",
+			"With no Armor left it is Knocked Out and scores nothing; excess Damage goes away.",
+			"Armor less than half the Damage: half the Damage splits off to be assigned again.").gameObject;
+		Page(sheet, "Scoring", "Culture  .c .  of surviving cards scores points. Then one Knocked Out card is Ruined, the rest restored.",
+			"At the end, every  .g2.  left scores  .v1.  .");
+		sheet.abilitiesText = Label(Page(sheet, "Abilities"), "Text");
+		Transform rivals = Page(sheet, "Rivals", "You play as a Rival; the cards pinned in its slots come up as Guaranteed Cards.");
+		sheet.rivalCardPrefab = Prefab("RivalCard", RivalCardObject);
+		sheet.rivalCardParent1 = Child<RectTransform>(rivals, "RivalCard1");
+		sheet.rivalCardParent2 = Child<RectTransform>(rivals, "RivalCard2");
+		sheet.scienceSection = Child<RectTransform>(rivals, "Science");
+		Wired(t, "BackButton", "Back", sheet.HandleBackButton);
+		return sheet.gameObject;
+	}
+
+	static Transform Page(ReferenceSheet2 sheet, string name, params string[] rows)
+	{
+		Transform page = Child<VerticalLayoutGroup>(sheet.contentParent, name).transform;
+		foreach (string row in rows)
+			sheet.iconInTexts.Add(Label(page, "Row", row).gameObject.AddComponent<IconInText>());
+		return page;
 	}
 
 	static GameObject QuestsViewObject()
@@ -218,7 +662,7 @@ public static class GameScene
 	static GameObject CardObject()
 	{
 		Card card = Object<Card>("Card");
-		card.gameObject.AddComponent<CardEffects>();
+		CardBack(card.gameObject.AddComponent<CardEffects>());
 		card.gameObject.AddComponent<Button>();
 		card.nameText = Label(card.transform, "Name");
 		card.specialText = Label(card.transform, "Special");
@@ -228,9 +672,13 @@ public static class GameScene
 		card.durStat = StatObject().GetComponent<Stat>();
 		card.costStat = StatObject().GetComponent<Stat>();
 		card.typeStat = StatObject().GetComponent<Stat>();
-		foreach (Stat stat in new[] { card.attStat, card.culStat, card.durStat, card.costStat, card.typeStat }) {
-			stat.transform.SetParent(card.transform, false);
-			stat.gameObject.SetActive(true);
+		// The face numbers carry their icons' names in words: the stand-in draws no sprites.
+		string[] icons = { " attack", " culture", " armor", " gold", "" };
+		Stat[] stats = { card.attStat, card.culStat, card.durStat, card.costStat, card.typeStat };
+		for (int i = 0; i < stats.Length; i++) {
+			stats[i].counter.title = icons[i];
+			stats[i].transform.SetParent(card.transform, false);
+			stats[i].gameObject.SetActive(true);
 		}
 		return card.gameObject;
 	}
@@ -256,7 +704,7 @@ public static class GameScene
 	static GameObject RivalCardObject()
 	{
 		RivalCard rivalCard = Object<RivalCard>("RivalCard");
-		rivalCard.gameObject.AddComponent<CardEffects>();
+		CardBack(rivalCard.gameObject.AddComponent<CardEffects>());
 		rivalCard.gameObject.AddComponent<Button>();
 		return rivalCard.gameObject;
 	}

@@ -90,6 +90,7 @@ public class Stat : MonoBehaviour, IEmbeddableInText, IPooledObject {
 	}
 
 	public void OnGetFromPool() {
+		if (counter) counter.title = null;
 		noPop = noAutoPop = noMoveLayerWhenPop = false;
 		burstPrefab = null;
 		burstAudioClip = null;

@@ -1,4 +1,4 @@
-// Missing from the first commit: the player's monthly multiplayer stats and rank in the Empire view (EmpireView.cs, UserStatsManager.cs).
+// Missing from the first commit: the player's monthly multiplayer stats and rank in the Empire view, and the claim of last month's rank reward (EmpireView.cs, UserStatsManager.cs, GameSparksManager.ClaimMonthlyStatsReward).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,6 +8,7 @@ public class StatsView : MonoBehaviour {
 	public Text scoreText;
 	public Text recordText;
 	public Text previousRankText;
+	public Button claimButton;
 
 	public void Load() {
 		RefreshUI();
@@ -22,5 +23,18 @@ public class StatsView : MonoBehaviour {
 		scoreText.text = "Score: " + stats.score;
 		recordText.text = stats.wins + " won, " + stats.losses + " lost, " + stats.ties + " tied";
 		previousRankText.text = "Last month: " + previous.userRank.rankName;
+		// Last month's rank earns its reward once a month.
+		int reward = User.UserRank.RankLevelToReward(previous.userRank.rankLevel);
+		claimButton.GetComponentInChildren<Text>().text = "Claim " + reward + " science";
+		claimButton.gameObject.SetActive(reward > 0 && UserStatsManager.instance.CanClaimPreviousReward());
+	}
+
+	public void HandleClaimButton() {
+		claimButton.gameObject.SetActive(false);
+		Dialog savingDialog = DialogManager.instance.ShowSavingDialog();
+		GameSparksManager.instance.ClaimMonthlyStatsReward(User.UserRank.RankLevelToReward(MainMenuManager.instance.user.previousMonthStats.userRank.rankLevel), (success) => {
+			savingDialog.Close();
+			RefreshUI();
+		});
 	}
 }

@@ -29,7 +29,7 @@ public class TutorialStep : TutorialData
 	public List<TutorialFocusTarget> removeFocusTargets;
 	public bool hideOtherFocusArrows;
 
-	public void AddFocusTarget(TutorialFocusTargetEnum targetEnum, int playerLocation, Direction draftDirection = Direction.NONE, int districtPos=-1, int childPos=-1)
+	public void AddFocusTarget(TutorialFocusTargetEnum targetEnum, int playerLocation, Direction draftDirection = Direction.NONE, int districtPos=-1, int childPos=0)
 	{
 		TutorialFocusTarget target = new TutorialFocusTarget
 		{
@@ -236,6 +236,12 @@ public class TutorialManager : MonoBehaviour
 				LogError.Log("Cannot show new screen with currently active screen that has a next screen attached " + _currentScreen.step.originalContent, true);
 			}
 			_currentScreen.RemoveScreen();
+		}
+		// The last step is shown: a tutorial done for the first time is stored on the account, and its coins are paid at game over.
+		if (tutorialData.Count == 0 && inTutorialForFirstTime)
+		{
+			hasPendingReward = true;
+			GameSparksManager.instance.SetTutorialCompleted(GetCurrentTutorial().id);
 		}
 		_currentScreen = Instantiate(tutorialScreenPrefab).GetComponent<TutorialScreen>();
 		_currentScreen.step = step;

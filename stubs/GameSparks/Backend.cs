@@ -15,7 +15,7 @@ namespace GameSparks.Core {
 		static readonly string[] StatKeys = { "score", "wins", "losses", "abandons", "ties" };
 		static readonly string[] Identity = { "userName", "displayName", "userId", "salt", "passwordHash", "authToken", "email", "created" };
 		static readonly Dictionary<string, object> Constants = new Dictionary<string, object> {
-			{ "MinimumAPIVersion", 1 }, { "aiTime", 20 }, { "result", "success" }, { "allianceList", new List<object>() }
+			{ "MinimumAPIVersion", 1 }, { "aiTime", 20 }, { "result", "success" }
 		};
 		const string AccountKeys = "science cardPacks packsSinceEpic unlockedCards flags unlockedRivals currentQuests completedIntroQuests tutorialsCompleted"
 			+ " created lastQuestTime lastQuestDismissTime lastMonthlyStatsRewardTime ownedCampaigns completedMPGames completedSoloGames customEmotes"
@@ -52,14 +52,14 @@ namespace GameSparks.Core {
 			{ "AllianceInvite", new[] { "!NoSuchPlayer", "!Alliance" } },
 			{ "AllianceRequestMembership", new[] { "!NoSuchAlliance", "!Alliance" } },
 			{ "AllianceJoin", new[] { "!NoSuchAlliance", "!Alliance" } },
-			{ "AllianceRemoveInvite", new[] { "!NoSuchAlliance", "!Alliance" } },
+			{ "AllianceRemoveInvite", new[] { "!NoSuchInvite", "!Alliance" } },
 			{ "AllianceQuit", new[] { "!AllianceQuit", "!Alliance" } },
 			{ "AllianceGetMyData", new[] { "", "!Alliance" } },
 			{ "AllianceUpdatePlay", new[] { "!AllianceUpdatePlay", "!Alliance" } },
-			{ "AllianceCheat", new[] { "!NotAvailable", "!Alliance" } },
+			{ "AllianceCheat", new[] { "!AllianceCheat", "!Alliance" } },
 			{ "AllianceChangeMember", new[] { "!NoSuchPlayer", "!Alliance" } },
-			{ "AllianceCollectReward", new[] { "!NoReward", "!Alliance coins" } },
-			{ "AllianceListAlliances", new[] { "", "result allianceList" } },
+			{ "AllianceCollectReward", new[] { "!AllianceCollectReward", "!Alliance coins" } },
+			{ "AllianceListAlliances", new[] { "!AllianceList", "result" } },
 			{ "TestPopulateLeaderboard", new[] { "!NotAvailable", "result" } },
 			{ "GetRecentEvents", new[] { "", "!RecentEvents" } },
 		};
@@ -187,14 +187,29 @@ namespace GameSparks.Core {
 				case "AllianceQuit":
 					if (!account.Remove("alliance")) script["result"] = "You are not in an alliance";
 					return null;
-				case "AllianceUpdatePlay": {
-					Dictionary<string, object> alliance = Dict(account, "alliance");
-					if (alliance != null) foreach (object m in List(alliance, "members")) if (m is Dictionary<string, object> member && Str(member, "playerId") == Str(account, "userId")) member["timeWonToday"] = Now();
+				case "AllianceUpdatePlay":
+					foreach (Dictionary<string, object> member in Members(account)) if (Str(member, "playerId") == Str(account, "userId")) member["timeWonToday"] = Now();
+					return null;
+				case "AllianceCheat":
+					// The debug cheat: every member counts as having won yesterday, so today's reward can be collected.
+					foreach (Dictionary<string, object> member in Members(account)) member["timeWonYesterday"] = Today() - 1;
+					return null;
+				case "AllianceCollectReward": {
+					// Once a day (allianceCollectTime): 5 coins (AllianceRewardType.COINS) for each member who won yesterday.
+					int won = 0;
+					foreach (Dictionary<string, object> member in Members(account)) if (Yesterday(Int(member, "timeWonToday")) || Yesterday(Int(member, "timeWonYesterday"))) won++;
+					if (Dict(account, "alliance") == null) script["result"] = "You are not in an alliance";
+					else if (Int(account, "allianceCollectTime") >= Today()) script["result"] = "The reward was already collected today";
+					else if (won == 0) script["result"] = "No one won yesterday";
+					else { account["coins"] = Int(account, "coins") + 5 * won; account["allianceCollectTime"] = Now(); }
 					return null;
 				}
+				case "AllianceList":
+					script["allianceList"] = Dict(account, "alliance") == null ? new List<object>() : new List<object> { GSData.Copy(account["alliance"]) };
+					return null;
 				case "NoSuchPlayer": script["result"] = "No such player"; return null;
-				case "NoSuchAlliance": script["result"] = "No such alliance"; return null;
-				case "NoReward": script["result"] = "No reward to collect"; return null;
+				case "NoSuchAlliance": script["result"] = Dict(account, "alliance") == null ? "No such alliance" : "You are already in an alliance"; return null;
+				case "NoSuchInvite": script["result"] = "No such invite"; return null;
 				case "NotAvailable": script["result"] = "Not available"; return null;
 			}
 			throw new InvalidOperationException("GameSparks stand-in: no step " + name);
@@ -377,6 +392,11 @@ namespace GameSparks.Core {
 		}
 
 		static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		static int Today() { return Now() - Now() % 86400; }
+		static bool Yesterday(int time) { return time >= Today() - 86400 && time < Today(); }
+		static IEnumerable<Dictionary<string, object>> Members(Dictionary<string, object> account) {
+			foreach (object m in List(Dict(account, "alliance"), "members")) if (m is Dictionary<string, object> member) yield return member;
+		}
 		static string Month(int offset) { return DateTime.UtcNow.AddMonths(offset).ToString("yyyy-MM", CultureInfo.InvariantCulture); }
 		static string NewId() { return Guid.NewGuid().ToString("N").Substring(0, 24); }
 

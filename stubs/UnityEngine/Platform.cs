@@ -71,7 +71,8 @@ namespace UnityEngine {
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		public static event LogCallback logMessageReceivedThreaded;
-		public static string dataPath { get { return Directory.GetCurrentDirectory(); } }
+		// The stand-in's setting: env APPLICATION_DATA_PATH, else the current directory.
+		public static string dataPath { get { return Environment.GetEnvironmentVariable("APPLICATION_DATA_PATH") is string path && path != "" ? path : Directory.GetCurrentDirectory(); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;

@@ -57,4 +57,13 @@ public class LoginTests
 		Assert.False(bought);
 		Assert.Equal(0, MainMenuManager.instance.user.coins);
 	}
+
+	[Fact]
+	public void AKongregateLoginIsRefusedOffKongregate()
+	{
+		TestScene.Start();
+		TestScene.Type("ShowKongregateLoginDialog", "type UserID 123", "type AuthToken abc");
+		Assert.Contains("Failed Kongregate Authentication", TestScene.Type("press Submit"));
+		Assert.False(GameSparks.Core.GS.Authenticated);
+	}
 }
