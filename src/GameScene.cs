@@ -202,6 +202,8 @@ public static class GameScene
 		Wired(mainMenu, "CardsButton", "Cards", menu.CardsView);
 		Wired(mainMenu, "RivalsButton", "Rivals", menu.RivalsView);
 		Wired(mainMenu, "SettingsButton", "Settings", menu.ToggleSettingsDialog);
+		menu.playButton = Wired(mainMenu, "PlayButton", "Play", menu.ShowMPDialog).gameObject;
+		menu.learnButton = Wired(mainMenu, "LearnButton", "Learn", menu.ShowLearnDialog).gameObject;
 	}
 
 	// The menu views' parts (shop, card packs, cards, rivals, empire, settings) and their buttons as the Inspector wired them.
@@ -230,10 +232,8 @@ public static class GameScene
 			packs.targetLocationObjects.Add(Child<RectTransform>(packs.transform, "Target" + i).gameObject);
 
 		rivals.filterButtonPrefab = shop.filterButtonPrefab;
-		Label(rivals.transform, "PinnedTitle", "Guaranteed Cards");
 		rivals.pinnedCardsParent = Child<RectTransform>(rivals.transform, "PinnedCards");
 		rivals.lockedSlotsParent = Child<RectTransform>(rivals.transform, "LockedSlots");
-		Label(rivals.transform, "CardsTitle", "Your Cards");
 		rivals.lockedSlotPrefab = Prefab("LockedRivalSlot", () => {
 			LockedRivalSlot slot = Object<LockedRivalSlot>("LockedRivalSlot");
 			slot.description = Label(slot.transform, "Description");
@@ -269,10 +269,10 @@ public static class GameScene
 		menu.scaleSliders = new List<Slider> { scale };
 	}
 
-	// A card's back, shown over its face while it is turned down (a card pack's cards until clicked).
+	// A card's back image (a card pack's cards until clicked; a rival's guaranteed card in a game).
 	static void CardBack(CardEffects effects)
 	{
-		effects.cardBack = Label(effects.transform, "CardBack", "Face down").gameObject;
+		effects.cardBack = Label(effects.transform, "CardBack", "Card back").gameObject;
 		effects.cardBack.SetActive(false);
 	}
 
@@ -619,8 +619,9 @@ public static class GameScene
 			"Resources you have discount a card. A red frame: your opponent has it and you don't, and gets  .g1.  .",
 			"A card you cannot afford can be wasted for  .g3.  . Income  .i .  comes each round.").gameObject;
 		Page(sheet, "Conquer", "Each Attack  .a .  card attacks. More attackers conquer the best city; a tie goes to the highest attacker.");
-		sheet.combatReference = Page(sheet, "War", "Both sides send their Attack  .a .  over as Damage.",
-			"A card hit by Damage loses that much Armor  .d .  ; with Armor left it survives, damaged.",
+		// The War tutorial shows copies of these rows, whose icons nothing places: plain words.
+		sheet.combatReference = Page(sheet, "War", "Both sides send their Attack over as Damage.",
+			"A card hit by Damage loses that much Armor; with Armor left it survives, damaged.",
 			"With no Armor left it is Knocked Out and scores nothing; excess Damage goes away.",
 			"Armor less than half the Damage: half the Damage splits off to be assigned again.").gameObject;
 		Page(sheet, "Scoring", "Culture  .c .  of surviving cards scores points. Then one Knocked Out card is Ruined, the rest restored.",

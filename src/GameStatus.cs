@@ -112,7 +112,7 @@ public class GameStatus : MonoBehaviour
 
     private void InitEventFields()
     {
-        CultureInfo ci = CultureInfo.InvariantCulture;
+        CultureInfo ci = new CultureInfo("en-US");
         eventsGrid.transform.GetChild(0).GetComponent<Text>().text = System.DateTime.UtcNow.ToString("MMMM d, yyyy h:mm:ss tt", ci) + " (Now)\n";
         eventsGrid.transform.GetChild(1).GetComponent<Text>().text = "User\n";
         eventsGrid.transform.GetChild(2).GetComponent<Text>().text = "Category\n";

@@ -32,11 +32,11 @@ public class MetagameTests
 		Assert.Equal(150, (int)Stored()["coins"]);
 		Assert.Equal(1, (int)Stored()["cardPacks"]);
 		string screen = TestScene.Type("press Open", "press Open Pack");
-		Assert.Equal(3, screen.Split("Face down").Length - 1);
+		Assert.Equal(3, screen.Split("Card back").Length - 1);
 		GameObject view = MainMenuManager.instance.openCardPackView;
 		foreach (Card card in view.GetComponentsInChildren<Card>()) screen = TestScene.Type("click " + card.cardID);
 		foreach (RivalCard rival in view.GetComponentsInChildren<RivalCard>()) screen = TestScene.Type("click " + rival.GetRivalID());
-		Assert.DoesNotContain("Face down", screen);
+		Assert.DoesNotContain("Card back", screen);
 		JObject account = Stored();
 		Assert.Equal(0, (int)account["cardPacks"]);
 		Assert.Equal(3, account["unlockedCards"].Count() + account["unlockedRivals"].Sum(r => (int)r["xp"]));

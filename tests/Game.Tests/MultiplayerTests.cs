@@ -1,0 +1,113 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class MultiplayerTests
+{
+	static MainMenuManager Menu { get { return MainMenuManager.instance; } }
+
+	// A registered account with a rival to play (the loadout asks for one), at the main menu.
+	static void Begin(bool admin = false)
+	{
+		TestScene.Start();
+		TestScene.Register("bobby", "secret1");
+		TestScene.Type("press Close", "press Okay");
+		JObject account = JObject.Parse(TestScene.Account());
+		account["unlockedRivals"] = JArray.Parse("[{rivalID:'ziana',xp:2,pinnedCards:[]}]");
+		account["admin"] = admin;
+		File.WriteAllText(TestScene.accountFile, account.ToString());
+		TestScene.Start(TestScene.accountFile);
+	}
+
+	static string Search(string vs, params string[] more)
+	{
+		TestScene.Type("press Play", "press " + vs, "press Play");
+		return TestScene.Type(more);
+	}
+
+	static bool Logged(string category, string sc)
+	{
+		return Regex.IsMatch(TestScene.Account(), "\"category\": \"" + category + "\",[^}]*\"sc\": \"" + sc + "\"");
+	}
+
+	[Fact]
+	public void VsAnyoneFindsNobodyAndAFakeOpponentPlaysTheGameToItsEnd()
+	{
+		Begin();
+		float searched = Time.time;
+		Search("vs Anyone");
+		Assert.True(Menu.isFakeMP);
+		Assert.True(Time.time - searched >= PhotonNetworkManager.secondsBeforeFake);
+		Assert.Equal(0.5f, GameEngine.instance.GetRemotePlayer().GetComponent<AIPlayer>().difficulty);
+		for (int i = 0; i < 40 && !GameEngine.instance.gameOver; i++)
+			TestScene.Type("Move UP", "Move RIGHT", "Move DOWN", "Move LEFT", "wait 50");
+		Assert.True(GameEngine.instance.gameOver);
+		TestScene.Type("press Okay");
+		Assert.True(Logged("FinishedGame", "3"));
+		Assert.Equal(1, Menu.user.completedMPGames);
+	}
+
+	[Fact]
+	public void CancellingTheSearchLeavesTheRoomAndNoFakeGameFollows()
+	{
+		Begin();
+		Menu.PlayVsAnyone();
+		PlayerLoop.RunFor(5);
+		Assert.Contains("Waiting for an opponent...\n\nAverage wait time: " + PhotonNetworkManager.secondsBeforeFake + " seconds\n[Cancel]", TestScene.Type("screen"));
+		Assert.DoesNotContain("Multiplayer", TestScene.Type("press Cancel", "wait 30"));
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.False(Menu.isFakeMP);
+		Assert.True(Logged("CancelNewGameSearch", "2"));
+	}
+
+	[Fact]
+	public void AnAdminIsNeverGivenAFakeOpponent()
+	{
+		Begin(true);
+		Assert.Contains("Waiting for an opponent", Search("vs Anyone", "wait 30"));
+		Assert.True(PhotonNetwork.inRoom);
+		Assert.False(Menu.isFakeMP);
+	}
+
+	[Fact]
+	public void APasswordMakesAHiddenRoomOfThatNameThatWaitsForTheFriend()
+	{
+		Begin();
+		Assert.Contains("Please fill in all fields", Search("vs Friend", "press Play"));
+		TestScene.Type("press OK", "type Password lucky7");
+		Assert.Contains("Waiting for friend...\n[Cancel]", TestScene.Type("press Play", "wait 30"));
+		Assert.Equal("lucky7", PhotonNetwork.room.name);
+		Assert.False(PhotonNetwork.room.visible);
+		Assert.False(Menu.isFakeMP);
+		Assert.True(Logged("StartNewGameSearch", "4"));
+	}
+
+	[Fact]
+	public void AFakeGameReconnectsWhenMetricsSaveAgainAndEndsWhenTheCountdownRunsOut()
+	{
+		Begin();
+		Search("vs Anyone");
+		// What GameSparksManager.SaveGameMetrics does when a save fails in a fake game.
+		Menu.OnNetworkPlayerDestroyed(null);
+		TestScene.Type("wait 1");
+		Assert.True(Logged("Disconnected", "3") && Logged("Reconnected", "3"));
+		Assert.False(Menu.localPlayerDisconnected || GameEngine.instance.gameOver);
+		Assert.True(Menu.gameView.activeSelf);
+		string file = TestScene.accountFile;
+		File.Move(file, file + ".off");
+		try {
+			Menu.OnNetworkPlayerDestroyed(null);
+			PlayerLoop.RunFor(5);
+			// The second drop of a game gets 10 seconds less.
+			Assert.Contains("Connection lost, reconnecting... 45", TestScene.Type("screen"));
+			TestScene.Type("wait 50");
+			Assert.False(Menu.gameView.activeSelf);
+			Assert.Equal(StateEnum.STATE_PREGAME, GameEngine.instance.state);
+		} finally {
+			File.Move(file + ".off", file);
+		}
+	}
+}

@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+// A person plays solo from the main menu: the loadout, swipes and keys, war, leaving, the end and its rewards, emotes.
+public class PlayTests
+{
+	static GameEngine Engine { get { return GameEngine.instance; } }
+	static Player Me { get { return Engine.GetLocalPlayer(); } }
+	// The swipe line of each Direction, by its value.
+	static readonly string[] Swipes = { "up", "right", "down", "left", "downright", "downleft", "", "", "upright", "upleft" };
+
+	// A registered account at the main menu; with a rival, Ziana's first slot is unlocked.
+	static void Account(bool rival = true)
+	{
+		TestScene.Start();
+		TestScene.Register("bobby", "secret1");
+		TestScene.Type("press Close", "press Okay");
+		if (!rival) return;
+		JObject account = JObject.Parse(TestScene.Account());
+		account["unlockedRivals"] = JArray.Parse("[{rivalID:'ziana',xp:2,pinnedCards:[]}]");
+		File.WriteAllText(TestScene.accountFile, account.ToString());
+		TestScene.Start(TestScene.accountFile);
+	}
+
+	// Solo from the menu's dialogs and the loadout, until the first pick is awaited.
+	static string Solo(string line = "press Normal")
+	{
+		Account();
+		TestScene.Type("MainMenuManager.ShowSoloDialog", line, "press Play");
+		return Until(MyMove);
+	}
+
+	static string Until(Func<bool> done)
+	{
+		string screen = "";
+		for (int i = 0; i < 600 && !done() && !Engine.gameOver; i++) screen = TestScene.Type("wait 1");
+		return screen;
+	}
+
+	static bool MyMove()
+	{
+		if (Engine.inputBlocked) return false;
+		if (Engine.state == StateEnum.STATE_COMBAT) return !Me.DoneWithCombat();
+		return Engine.state == StateEnum.STATE_PLACING && Me.pendingCardSelection == Direction.NONE && Me.currentDrawPool.GetDraftableDrawnCards().Any();
+	}
+
+	static string Swipe(Direction d) { return TestScene.Type("swipe " + Swipes[(int)d]); }
+
+	// The person's move: the affordable card with the most culture, or the hit on the sturdiest card.
+	static string Move()
+	{
+		if (Engine.state == StateEnum.STATE_COMBAT)
+			return Swipe(Me.district.GetDirectionForCombatCard(Me.district.GetCards().Where(c => !c.discardedPreResolution).OrderByDescending(c => c.GetCurrentDurability() - c.pendingDamage).First()));
+		Card pick = Me.currentDrawPool.GetDraftableDrawnCards().OrderByDescending(c => c.CanAfford()).ThenByDescending(c => 2 * c.GetCurrentCulture() + c.GetCurrentAttack()).First();
+		return Swipe(Me.currentDrawPool.GetDirectionOfCard(pick));
+	}
+
+	static string Play(Func<bool> until)
+	{
+		string screen = "";
+		while (!until() && !Engine.gameOver) screen = MyMove() ? Move() : Until(() => MyMove() || until());
+		return screen;
+	}
+
+	[Fact]
+	public void TheLoadoutPinsACardForAnUnlockedRivalAndRefusesPlayWithoutOne()
+	{
+		Account(false);
+		Assert.Contains("Please select an unlocked Rival", TestScene.Type("MainMenuManager.ShowSoloDialog", "press Normal", "press Play"));
+		Account();
+		string screen = TestScene.Type("MainMenuManager.ShowSoloDialog", "press Hard");
+		string pinned = (string)JObject.Parse(TestScene.Account())["unlockedRivals"][0]["pinnedCards"][0];
+		Assert.Contains("[Ziana]\n", screen);
+		Assert.Contains("[" + GameData.instance.GetCardName(pinned) + "]", screen);
+		TestScene.Type("press Play");
+		Assert.Equal(pinned, Me.pinnedRivalCards.Single());
+		Assert.Equal(1f, Engine.GetRemotePlayer().GetComponent<AIPlayer>().difficulty);
+	}
+
+	[Fact]
+	public void ATypedSwipeBuysTheCardForItsGoldAndMissingResources()
+	{
+		string screen = Solo();
+		Assert.Contains("20 gold", screen);
+		Assert.Contains("0 VP", screen);
+		Assert.Equal(4, Me.currentDrawPool.GetCards().Count);
+		Card card = Me.currentDrawPool.GetDraftableDrawnCards().First(c => c.CanAfford());
+		int cost = card.GetDiscountedCost();
+		Swipe(Me.currentDrawPool.GetDirectionOfCard(card));
+		Until(MyMove);
+		Assert.Contains(card, Me.district.GetCards());
+		Assert.Equal(20 - cost, Me.gold.amount);
+	}
+
+	[Fact]
+	public void AnUnaffordablePickBecomesWasteAndPaysGold()
+	{
+		Solo();
+		Me.gold.Set(null, 0);
+		Swipe(Me.currentDrawPool.GetDirectionOfCard(Me.currentDrawPool.GetDraftableDrawnCards().First(c => !c.CanAfford())));
+		Until(MyMove);
+		Assert.Equal("Waste", Me.district.GetCards().Single().type);
+		Assert.Equal(Engine.goldPerWaste, Me.gold.amount);
+	}
+
+	[Fact]
+	public void ASwipeOnAnEmptySlotOrIntoAFullDistrictBuysNothing()
+	{
+		Solo();
+		Move();
+		Until(MyMove);
+		Direction empty = new[] { Direction.UP, Direction.RIGHT, Direction.DOWN, Direction.LEFT }.First(d => Me.currentDrawPool.GetCardByDirection(d) == null);
+		int gold = Me.gold.amount;
+		Swipe(empty);
+		Assert.Equal(Direction.NONE, Me.pendingCardSelection);
+		Engine.cardsPerDistrict = 1;
+		Swipe(Me.currentDrawPool.GetDirectionOfCard(Me.currentDrawPool.GetCards()[0]));
+		Assert.Equal(Direction.NONE, Me.pendingCardSelection);
+		Assert.Equal(gold, Me.gold.amount);
+		Assert.Single(Me.district.GetCards());
+	}
+
+	[Fact]
+	public void InWarSwipesAssignTheHitsAndALongTapTakesThemBack()
+	{
+		Solo();
+		Play(() => Engine.state == StateEnum.STATE_COMBAT && MyMove());
+		Move();
+		Assert.Contains(Me.district.GetCards(), c => c.pendingDamage > 0);
+		TestScene.Type("longtap");
+		Assert.All(Me.district.GetCards(), c => Assert.Equal(0, c.pendingDamage));
+		Play(() => Engine.currentRound == 1);
+		Assert.False(Engine.gameOver);
+	}
+
+	[Fact]
+	public void TheKeysPickTheDraftCards()
+	{
+		Solo();
+		Card card = Me.currentDrawPool.GetCardByDirection(Direction.UP);
+		TestScene.Type("key Q");
+		Until(MyMove);
+		Assert.Contains(card, Me.district.GetCards());
+	}
+
+	[Fact]
+	public void AGameGoesFourRoundsToItsResultAndStatsThenBackToTheMenu()
+	{
+		Solo();
+		string screen = Play(() => false);
+		int me = Me.vp.amount, them = Engine.GetRemotePlayer().vp.amount;
+		Assert.Equal(3, Engine.currentRound);
+		Assert.Contains(me > them ? "You Won!" : me < them ? Engine.GetRemotePlayer().playerName + " Won" : "Tie Game!", screen);
+		Assert.Contains("Points\n" + me + "\n" + them + "\n", screen);
+		screen = TestScene.Type("press Okay");
+		if (me > them) screen = TestScene.Type("press Open", "press Okay", "press Close");
+		Assert.Contains("[Shop]", screen);
+		Assert.Contains("FullLoadout", TestScene.Account());
+	}
+
+	[Fact]
+	public void AnOpponentLeavingAfterRoundOneIsAWinWhoseOpenedChestPaysItsCoins()
+	{
+		Solo();
+		Play(() => Engine.currentRound == 1);
+		Engine.GetRemotePlayer().networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_LEFT_GAME, Direction.NONE), false);
+		Assert.Contains("You Won! (Forfeit)", TestScene.Type("wait 1"));
+		Assert.DoesNotContain("[Okay]", TestScene.Type("press Okay"));
+		string screen = TestScene.Type("press Open");
+		int coins = (int)JObject.Parse(TestScene.Account())["coins"];
+		Assert.Contains(coins, MetagameManager.gameWonRewards);
+		Assert.Contains(coins + " coins", screen);
+		Assert.Contains("[Claim]\nStraw Victory", TestScene.Type("press Okay"));
+		Assert.Contains("[Shop]", TestScene.Type("press Close"));
+	}
+
+	[Fact]
+	public void LeavingMidGameForfeits()
+	{
+		Solo();
+		Assert.Contains("You Forfeit", TestScene.Type("press Menu", "press Leave Game"));
+		Assert.True(Me.leftGame);
+		Assert.Contains("[Shop]", TestScene.Type("press Okay"));
+	}
+
+	[Fact]
+	public void AnEmoteShowsAndTheAIAnswersWithItsOwn()
+	{
+		Account();
+		TestScene.Type("MainMenuManager.ShowMPDialog", "press vs Anyone", "press Play");
+		Until(MyMove);
+		for (int i = 0; i < 8 && !Emoted("AIEmote"); i++) TestScene.Type("press Emote", "press Good Game!", "wait 16");
+		Assert.True(Emoted("PlayerEmote"));
+		Assert.True(Emoted("AIEmote"));
+	}
+
+	// A game's metrics are kept until a batch is saved to the account.
+	static bool Emoted(string category)
+	{
+		return MetricsManager.instance.gameEvents.Any(e => e.category == category) || TestScene.Account().Contains("\"" + category + "\"");
+	}
+}

@@ -1,0 +1,90 @@
+using System.Linq;
+using Xunit;
+
+public class TutorialTests
+{
+	static readonly string[] swipes = { "up", "right", "down", "left" };
+
+	// Opens a tutorial from the welcome dialog after `done` tutorials were completed (the console cheat), and follows its
+	// popups as a player does: a tap on one waiting for it, a swipe when a step asks for a card, else a wait; until
+	// the game is over and its reward is shown, which Okay closes.
+	static string Play(string tutorial, int done)
+	{
+		TestScene.Start();
+		TestScene.Register("bobby", "secret1");
+		for (int i = 0; i < done; i++)
+			TestScene.Type("CompleteNextTutorial", "wait 1");
+		string screen = TestScene.Type("press Tutorial", "press " + tutorial);
+		for (int i = 0, moves = 0; i < 400 && !screen.Contains("You earned"); i++) {
+			bool asks = new[] { "click on", "buy ", "choice", "to go" }.Any(screen.ToLower().Contains);
+			screen = TestScene.Type(screen.Contains("[Next]") ? "tap" : asks && i % 2 == 0 ? "swipe " + swipes[moves++ % 4] : "wait 2");
+		}
+		Assert.Contains("You earned 50 coins!", screen);
+		return TestScene.Type("press Okay");
+	}
+
+	static string Completed()
+	{
+		return string.Join(",", MainMenuManager.instance.user.tutorialsCompleted);
+	}
+
+	[Fact]
+	public void BasicsPlaysToItsEndPaysItsCoinsAndOffersWar()
+	{
+		string screen = Play("Basics", 0);
+		Assert.Equal("basicsMerged", Completed());
+		Assert.Equal(50, MainMenuManager.instance.user.coins);
+		Assert.Contains("\"coins\": 50", TestScene.Account());
+		Assert.Contains("[Basics]\n[War]\nEconomy\n", screen);
+	}
+
+	[Fact]
+	public void WarPlaysThroughItsDamageStepsAndOffersEconomy()
+	{
+		string screen = Play("War", 1);
+		Assert.Equal("basicsMerged,war", Completed());
+		Assert.Equal(50, MainMenuManager.instance.user.coins);
+		Assert.Contains("[War]\n[Economy]\n", screen);
+	}
+
+	[Fact]
+	public void EconomyPlaysToItsEndAndNoTutorialIsLeft()
+	{
+		string screen = Play("Economy", 2);
+		Assert.Equal("basicsMerged,war,economy", Completed());
+		Assert.Equal(50, MainMenuManager.instance.user.coins);
+		Assert.Null(MainMenuManager.instance.user.GetNextTutorialToComplete());
+		Assert.DoesNotContain("[Video]", screen);
+	}
+
+	[Fact]
+	public void ASwipeWhileAPopupWaitsForATapIsRefused()
+	{
+		TestScene.Start();
+		TestScene.Register("bobby", "secret1");
+		string screen = TestScene.Type("press Tutorial", "press Basics");
+		for (int i = 0; i < 20 && !screen.Contains("Here you have 4 possible choices"); i++)
+			screen = TestScene.Type(screen.Contains("[Next]") ? "tap" : "wait 2");
+		screen = TestScene.Type("swipe up");
+		Assert.Contains("Here you have 4 possible choices", screen);
+		Assert.Contains("generate points directly", TestScene.Type("tap", "wait 2"));
+		Assert.Equal(Direction.NONE, GameEngine.instance.GetLocalPlayer().pendingCardSelection);
+	}
+
+	[Fact]
+	public void TheRulebookOpensItsFiltersChangeThePageAndItCloses()
+	{
+		TestScene.Start();
+		TestScene.Register("bobby", "secret1");
+		string screen = TestScene.Type("press Rulebook");
+		Assert.Contains("Each round: Build, Conquer, War, Score, Restore.", screen);
+		Assert.Contains("Special ability", screen);
+		screen = TestScene.Type("press Rivals");
+		Assert.Contains("[Ziana]", screen);
+		Assert.DoesNotContain("Special ability", screen);
+		Assert.Contains("splits off", TestScene.Type("press War"));
+		screen = TestScene.Type("press Back");
+		Assert.DoesNotContain("Rulebook\n", screen);
+		Assert.Contains("Welcome to", screen);
+	}
+}
