@@ -60,6 +60,9 @@ public static class GameScene
 		foreach (string phase in new[] { "Build", "Conquer", "War", "Score", "Restore" })
 			engine.phaseDisplay.texts.Add(Label(Child<Image>(engine.phaseDisplay.transform, phase).transform, "Text", phase));
 		engine.conquestChests = Child<ConquestChests>(gameView.transform, "ConquestChests");
+		engine.turnsText = Label(gameView.transform, "Turns");
+		engine.statusText = Label(gameView.transform, "Status");
+		engine.networkStatusText = Label(gameView.transform, "NetworkStatus");
 		GameMenu(engine, gameView.transform);
 		for (int location = 0; location < 2; location++)
 			engine.orderedPlayers.Add(PlayerObject(gameView.transform, location));

@@ -62,6 +62,7 @@ public class CampaignTests
 		Assert.Contains("\"numParts\": 3", TestScene.Account());
 		Assert.Contains("\"coins\": 0", TestScene.Account());
 		Assert.Contains("Normal Level\n[Play]\nHard Level\nSpecial: Starts on turn 5\nPlay\n", TestScene.Type("press Okay"));
+		Assert.Contains("Complete Part I to play Part II of the Campaign.", TestScene.Type("click Collapsible Bridge"));
 	}
 
 	[Fact]
