@@ -155,11 +155,9 @@ public static class GameScene
 		_roots.Remove(Add<FPSDisplay>("FPSDisplay").gameObject);
 
 		Prefabs.Register("NetworkPlayer", Prefab("NetworkPlayer", () => Object<NetworkPlayer>("NetworkPlayer").gameObject));
-
-		foreach (GameObject root in _roots)
-			FillBlanks(root);
-		foreach (GameObject root in _roots)
-			root.SetActive(true);
+		// The game's animation queue is work the frames still have to do, unless a tutorial paused it.
+		PlayerLoop.RegisterSystem("AnimationQueue", null, () => AnimationManager2.instance && !AnimationManager2.instance.paused && AnimationManager2.instance.rootPendingActions.Count > 0, null);
+		Activate();
 	}
 
 	// The metagame simulator's own scene: the game data and the metagame tables it reads; it runs from its Awake.

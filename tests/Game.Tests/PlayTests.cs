@@ -35,7 +35,7 @@ public class PlayTests
 
 	static string Until(Func<bool> done)
 	{
-		string screen = "";
+		string screen = TestScene.Type("screen");
 		for (int i = 0; i < 600 && !done() && !Engine.gameOver; i++) screen = TestScene.Type("wait 1");
 		return screen;
 	}
