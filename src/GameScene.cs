@@ -262,11 +262,11 @@ public static class GameScene
 		settings.soundEffectsButton = Wired(settings.transform, "SoundEffectsButton", "", settings.ToggleSoundEffects);
 		settings.quitGameButton = Wired(settings.transform, "QuitButton", "Quit", settings.QuitGame);
 		Wired(settings.transform, "CloseButton", "Close", menu.ToggleSettingsDialog);
-		WiredSlider scale = Child<WiredSlider>(settings.transform, "UIScale");
+		Slider scale = Child<Slider>(settings.transform, "UIScale");
 		scale.minValue = 0.5f;
 		scale.maxValue = 1.5f;
 		scale.value = 0.8f;
-		scale.onValueChanged = menu.phoneCanvas.GetComponent<RandomScale>().OnSliderChange;
+		scale.onValueChanged.AddListener(v => menu.phoneCanvas.GetComponent<RandomScale>().OnSliderChange());
 		menu.scaleSliders = new List<Slider> { scale };
 	}
 
@@ -290,13 +290,6 @@ public static class GameScene
 		Button button = Button(parent, name, label);
 		button.onClick.AddListener(onClick);
 		return button;
-	}
-
-	// A slider whose onValueChanged (the Inspector's) runs when its value is set; the stand-in's Slider keeps only the value.
-	public class WiredSlider : Slider
-	{
-		public Action onValueChanged;
-		public override float value { get { return base.value; } set { base.value = value; if (onValueChanged != null) onValueChanged(); } }
 	}
 
 	static Player PlayerObject(Transform gameView, int location)

@@ -93,13 +93,20 @@ namespace UnityEngine.UI {
 	}
 
 	public class Slider : Selectable {
+		public class SliderEvent : UnityEvent<float> { }
 		float m_Value;
 
 		public float minValue { get; set; } = 0f;
 		public float maxValue { get; set; } = 1f;
-		public virtual float value {
+		public SliderEvent onValueChanged = new SliderEvent();
+		public float value {
 			get { return m_Value; }
-			set { m_Value = value < minValue ? minValue : value > maxValue ? maxValue : value; }
+			set {
+				float v = value < minValue ? minValue : value > maxValue ? maxValue : value;
+				if (v == m_Value) return;
+				m_Value = v;
+				onValueChanged.Invoke(v);
+			}
 		}
 	}
 
