@@ -7,9 +7,8 @@ public class CampaignTests
 	// A new player with a rival to bring (a pack of Lorenzo cards, through the console's cheat), on the campaigns view.
 	static string Campaigns()
 	{
-		TestScene.Start();
-		TestScene.Register("bobby", "secret1");
-		TestScene.Type("press Close", "press Okay", "press Close", "AddCoins 100 Cheat Cheat", "GameSparksManager.BuyCardPack 100 1", "CheatRivalPack", "press Back");
+		TestScene.Menu();
+		TestScene.Type("press Close", "AddCoins 100 Cheat Cheat", "GameSparksManager.BuyCardPack 100 1", "CheatRivalPack", "press Back");
 		return TestScene.Type("MainMenuManager.CampaignsView");
 	}
 

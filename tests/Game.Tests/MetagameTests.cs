@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -11,15 +10,13 @@ public class MetagameTests
 	// A registered account past the welcome tips; an edit of its file is made before the game starts again on it.
 	static string Account(Action<JObject> edit = null)
 	{
-		TestScene.Start();
-		TestScene.Register("bobby", "secret1");
-		TestScene.Type("press Close", "press Okay", "press Close");
+		TestScene.Menu();
+		TestScene.Type("press Close");
 		if (edit == null) return "";
-		JObject account = JObject.Parse(TestScene.Account());
-		((JArray)account["flags"]).Add("NoShowBuyPackTip");
-		edit(account);
-		File.WriteAllText(TestScene.accountFile, account.ToString());
-		return TestScene.Start(TestScene.accountFile);
+		return TestScene.Restart(account => {
+			((JArray)account["flags"]).Add("NoShowBuyPackTip");
+			edit(account);
+		});
 	}
 
 	static JObject Stored() { return JObject.Parse(TestScene.Account()); }

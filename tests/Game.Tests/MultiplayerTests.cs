@@ -12,14 +12,11 @@ public class MultiplayerTests
 	// A registered account with a rival to play (the loadout asks for one), at the main menu.
 	static void Begin(bool admin = false)
 	{
-		TestScene.Start();
-		TestScene.Register("bobby", "secret1");
-		TestScene.Type("press Close", "press Okay");
-		JObject account = JObject.Parse(TestScene.Account());
-		account["unlockedRivals"] = JArray.Parse("[{rivalID:'ziana',xp:2,pinnedCards:[]}]");
-		account["admin"] = admin;
-		File.WriteAllText(TestScene.accountFile, account.ToString());
-		TestScene.Start(TestScene.accountFile);
+		TestScene.Menu();
+		TestScene.Restart(account => {
+			TestScene.GiveRival(account);
+			account["admin"] = admin;
+		});
 	}
 
 	static string Search(string vs, params string[] more)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -15,14 +14,8 @@ public class PlayTests
 	// A registered account at the main menu; with a rival, Ziana's first slot is unlocked.
 	static void Account(bool rival = true)
 	{
-		TestScene.Start();
-		TestScene.Register("bobby", "secret1");
-		TestScene.Type("press Close", "press Okay");
-		if (!rival) return;
-		JObject account = JObject.Parse(TestScene.Account());
-		account["unlockedRivals"] = JArray.Parse("[{rivalID:'ziana',xp:2,pinnedCards:[]}]");
-		File.WriteAllText(TestScene.accountFile, account.ToString());
-		TestScene.Start(TestScene.accountFile);
+		TestScene.Menu();
+		if (rival) TestScene.Restart(TestScene.GiveRival);
 	}
 
 	// Solo from the menu's dialogs and the loadout, until the first pick is awaited.

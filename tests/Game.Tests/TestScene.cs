@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using GameSparks.Core;
+using Newtonsoft.Json.Linq;
 
 // Starts the game as the README's start does, on an account file of the test's own, and types lines into it.
 public static class TestScene
@@ -26,6 +27,29 @@ public static class TestScene
 	public static string Register(string user, string password)
 	{
 		return Type("press Register", "type Email " + user + "@example.com", "type Username " + user, "type Password " + password, "press Submit");
+	}
+
+	// A registered account past the welcome dialogs, at the main menu.
+	public static string Menu()
+	{
+		Start();
+		Register("bobby", "secret1");
+		return Type("press Close", "press Okay");
+	}
+
+	// Edits the account's file and starts the game again on it.
+	public static string Restart(Action<JObject> edit)
+	{
+		JObject account = JObject.Parse(Account());
+		edit(account);
+		File.WriteAllText(accountFile, account.ToString());
+		return Start(accountFile);
+	}
+
+	// A rival at 2 XP, its first slot unlocked, so the loadout lets a game start.
+	public static void GiveRival(JObject account)
+	{
+		account["unlockedRivals"] = JArray.Parse("[{rivalID:'ziana',xp:2,pinnedCards:[]}]");
 	}
 
 	public static string Account()

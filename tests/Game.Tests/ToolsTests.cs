@@ -15,17 +15,10 @@ public class ToolsTests : IDisposable
 	public void Dispose() { Application.logMessageReceived -= Hook; }
 	void Hook(string condition, string stackTrace, LogType type) { log += condition + "\n"; }
 
-	static string Menu()
-	{
-		TestScene.Start();
-		TestScene.Register("bobby", "secret1");
-		return TestScene.Type("press Close", "press Okay");
-	}
-
 	[Fact]
 	public void AFinishedGamesLogIsStoredOnTheAccount()
 	{
-		Menu();
+		TestScene.Menu();
 		TestScene.Type("AIOnly", "wait 600");
 		Assert.True(GameEngine.instance.gameOver);
 		string account = TestScene.Account();
@@ -36,7 +29,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void FromReplayPlaysTheSampleLogToItsEnd()
 	{
-		Menu();
+		TestScene.Menu();
 		TestScene.Type("FromReplay", "wait 600");
 		Assert.Equal(227833732, GameRandom.seed);
 		Assert.Equal(75, GameEngine.instance.replayLog.Count);
@@ -46,7 +39,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void MetricsReachSaveMetricsGameEventsInBatchesAndALoggedExceptionAsError()
 	{
-		Menu();
+		TestScene.Menu();
 		Assert.Contains("\"category\": \"NewUserButton\"", TestScene.Account());
 		LogError.loggedErrors = 0;
 		Debug.LogException(new InvalidOperationException("boom"));
@@ -60,7 +53,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void TheFrameRateDisplaySwitchedOnSendsFPSMetrics()
 	{
-		Menu();
+		TestScene.Menu();
 		PlayerLoop.AllGameObjects.First(go => go.name == "FPSDisplay").SetActive(true);
 		TestScene.Type("wait 11");
 		Assert.Matches("\"category\": \"FPS\"[^}]*\"sc\": \"AVG\"", TestScene.Account());
@@ -83,7 +76,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void TheStatusMonitorShowsCountsItsLoginIsRefusedAndRecentEventsFill()
 	{
-		Menu();
+		TestScene.Menu();
 		Assert.Contains("Total Online Players: 1\n", Program.Start("status"));
 		Assert.Contains("Error Authenticating Player...", log);
 		string screen = TestScene.Type("GameStatus.RefreshRecentEvents");
@@ -94,7 +87,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void ConsoleCommandsRunAsTypedLinesAndAMissingArgumentIsReported()
 	{
-		Menu();
+		TestScene.Menu();
 		Assert.Contains("Error: Usage: AddCoins(Int32 coins, String metricSC", TestScene.Type("AddCoins"));
 		TestScene.Type("CompleteNextTutorial", "AddCoins 50 Console Cheat", "AddScience 30 Console Cheat");
 		string account = TestScene.Account();
@@ -109,7 +102,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void TheMarketingDialogOpensItsPageOnPointerDown()
 	{
-		Menu();
+		TestScene.Menu();
 		Assert.Contains("Steam Greenlight?", TestScene.Type("ShowMarketingDialog"));
 		Assert.DoesNotContain("Steam Greenlight?", TestScene.Type("press Sure"));
 		Assert.Contains("Application.OpenURL: http://steamcommunity.com/sharedfiles/filedetails/?id=839641752", log);
@@ -118,7 +111,7 @@ public class ToolsTests : IDisposable
 	[Fact]
 	public void AHiddenBrowserTabCancelsASearch()
 	{
-		Menu();
+		TestScene.Menu();
 		MainMenuManager.instance.PlayVsAnyone();
 		PlayerLoop.RunFor(1);
 		Assert.Contains("Cannot connect while browser tab is inactive", TestScene.Type("MainMenuManager.HandleTabVisibility false"));
