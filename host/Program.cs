@@ -30,16 +30,17 @@ public static class Program {
 
 	// `dotnet run --project host -- simulator` or `-- status` loads the metagame simulator's or the status monitor's scene.
 	static void Main(string[] args) {
-		Console.Write(Start(args.FirstOrDefault()));
+		Console.Write(Start(args.FirstOrDefault(), Environment.TickCount));
 		string line;
 		while ((line = Console.ReadLine()) != null)
 			Console.Write(Execute(line));
 	}
 
-	// Loads the scene and returns the first screen; the tests start the game this way too.
-	public static string Start(string scene = null) {
+	// Loads the scene and returns the first screen; the tests start the game this way too, on a fixed seed.
+	public static string Start(string scene = null, int seed = 0) {
 		CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		PlayerLoop.Reset();
+		UnityEngine.Random.InitState(seed);
 		// A line after `key` runs in the key's frame, as a click does while a key is held.
 		PlayerLoop.RegisterSystem("Host", () => { string l = heldLine; heldLine = null; if (l != null) Interpret(l); }, () => heldLine != null, () => heldLine = null);
 		if (scene == "simulator") GameScene.LoadSimulator();
@@ -57,7 +58,7 @@ public static class Program {
 		try {
 			if (!Interpret(line)) said = "Unknown command: " + line + "\n";
 		} catch (Exception e) {
-			Console.Error.WriteLine(e);
+			Debug.LogException(e);
 			said = "Error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.Message : e.Message) + "\n";
 		}
 		if (line != "screen") {

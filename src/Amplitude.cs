@@ -19,7 +19,7 @@ public class Amplitude : MonoBehaviour {
         instance = this; //Since this class is attached to an object, Start(), is the only function, besides awake, that actually gets called
         // UnixTimestamp(true) is scaled by 1000 to give the session id in milliseconds, e.g.
         // 1700000000 becomes 1700000000000.
-        mSessionID = GameEngine.instance.UnixTimestamp(true) * 1000; // multiplied by 1000
+        mSessionID = (long)GameEngine.instance.UnixTimestamp(true) * 1000; // multiplied by 1000
         Debug.Log("Amplitude.cs sessionID: " + mSessionID);
     }
 

@@ -666,6 +666,7 @@ public class GameEngine : MonoBehaviour {
 		Debug.Log("GameEngine.cs EndGame " + _result + " " + FinalScore(me) + " to " + FinalScore(them));
 		replayLog.UploadToDatastore();
 		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameOver(_result, them.playerName);
+		else MainMenuManager.instance.HandleGameOver();
 	}
 
 	int FinalScore(Player player) {
@@ -678,6 +679,7 @@ public class GameEngine : MonoBehaviour {
 			int score = FinalScore(p), other = FinalScore(GetOtherPlayer(p));
 			MetricsManager.instance.LogGameMetric(p.userID, score > other ? MetricsManager.GAME_EVENT_Won : score < other ? MetricsManager.GAME_EVENT_Lost : MetricsManager.GAME_EVENT_Tied, score);
 		}
+		MetricsManager.instance.SaveMetricsToDatastore(false, true);
 		switch(_result) {
 		case GameResult.FORFEIT: MetricsManager.instance.LogUserGameMetric(MetricsManager.USER_EVENT_AbandonGame); return;
 		case GameResult.WON_BY_FORFEIT:

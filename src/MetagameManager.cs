@@ -167,7 +167,7 @@ public class MetagameManager : MonoBehaviour {
     }
 
     public bool IsMultiplayerGameForRewards() {
-        return MetricsManager.instance.GetGameType() == GameTypeEnum.Randos || MetricsManager.instance.GetGameType() == GameTypeEnum.Allies;
+        return MetricsManager.instance.GetGameType() == GameTypeEnum.Randos || MetricsManager.instance.GetGameType() == GameTypeEnum.Allies || MetricsManager.instance.GetGameType() == MetricsManager.GAME_TYPE_FAKE_MP;
 	}
 
     private bool IsCoinEarningGame(bool won) {

@@ -57,7 +57,7 @@ namespace GameSparks.Core {
 			{ "AllianceGetMyData", new[] { "", "!Alliance" } },
 			{ "AllianceUpdatePlay", new[] { "!AllianceUpdatePlay", "!Alliance" } },
 			{ "AllianceCheat", new[] { "!AllianceCheat", "!Alliance" } },
-			{ "AllianceChangeMember", new[] { "!NoSuchPlayer", "!Alliance" } },
+			{ "AllianceChangeMember", new[] { "!AllianceChangeMember", "!Alliance" } },
 			{ "AllianceCollectReward", new[] { "!AllianceCollectReward", "!Alliance coins" } },
 			{ "AllianceListAlliances", new[] { "!AllianceList", "result" } },
 			{ "TestPopulateLeaderboard", new[] { "!NotAvailable", "result" } },
@@ -204,6 +204,18 @@ namespace GameSparks.Core {
 					else { account["coins"] = Int(account, "coins") + 5 * won; account["allianceCollectTime"] = Now(); }
 					return null;
 				}
+				case "AllianceChangeMember": {
+					// memberStatus -1 removes the member or dismisses the request; any other status is set.
+					Dictionary<string, object> alliance = Dict(account, "alliance");
+					List<object> members = List(alliance, "members");
+					Dictionary<string, object> member = Entry(members, "playerId", Str(attributes, "userIdToModify"), false);
+					int status = ToInt(Get(attributes, "memberStatus"));
+					if (member == null) script["result"] = "No such player";
+					else if (status < 0) members.Remove(member);
+					else member["memberStatus"] = status;
+					if (alliance != null) alliance["numMembers"] = members.FindAll(m => Int(m as Dictionary<string, object>, "memberStatus") <= 3).Count;
+					return null;
+				}
 				case "AllianceList":
 					script["allianceList"] = Dict(account, "alliance") == null ? new List<object>() : new List<object> { GSData.Copy(account["alliance"]) };
 					return null;
@@ -265,6 +277,7 @@ namespace GameSparks.Core {
 			account["salt"] = salt;
 			account["passwordHash"] = Hash(salt, password);
 			account["authToken"] = NewId();
+			account["unlockedRivals"] = new List<object> { new Dictionary<string, object> { { "rivalID", "ziana" }, { "xp", 2 }, { "pinnedCards", new List<object>() } } };
 			Save(account);
 			return Session(account, true);
 		}

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class AllianceTests
@@ -67,6 +69,18 @@ public class AllianceTests
 		Assert.Contains("Could not invite player\nNo such player", TestScene.Type("press OK", "type Player Nobody", "press OK"));
 		TestScene.Type("press OK", "press Invite", "type Player Player1234");
 		Assert.Contains("Player1234 is already a member of an alliance.", TestScene.Type("press OK"));
+	}
+
+	[Fact]
+	public void TheOwnerAcceptsARequesterAsAMember()
+	{
+		Create();
+		Environment.SetEnvironmentVariable("ALLIANCES_ENABLED", "1");
+		TestScene.Restart(account => ((JArray)account["alliance"]["members"]).Add(new JObject { ["playerId"] = "p2", ["playerName"] = "Kim", ["memberStatus"] = 4 }));
+		Environment.SetEnvironmentVariable("ALLIANCES_ENABLED", null);
+		Assert.Contains("Kim\n[Accept]\n[Dismiss]", TestScene.Type("press Close", "press Empire", "press Requests"));
+		Assert.Contains("Successfully accepted Kim", TestScene.Type("press Accept"));
+		Assert.Equal(1, (int)JObject.Parse(TestScene.Account())["alliance"]["members"].Single(m => (string)m["playerId"] == "p2")["memberStatus"]);
 	}
 
 	[Fact]

@@ -36,7 +36,8 @@ public class MetagameTests
 		Assert.DoesNotContain("Card back", screen);
 		JObject account = Stored();
 		Assert.Equal(0, (int)account["cardPacks"]);
-		Assert.Equal(3, account["unlockedCards"].Count() + account["unlockedRivals"].Sum(r => (int)r["xp"]));
+		// A new account's Ziana at 2 XP, and the pack's three.
+		Assert.Equal(2 + 3, account["unlockedCards"].Count() + account["unlockedRivals"].Sum(r => (int)r["xp"]));
 		Assert.Contains("[Shop]", TestScene.Type("press Done"));
 	}
 
@@ -115,7 +116,7 @@ public class MetagameTests
 	[Fact]
 	public void ARivalSlotIsUnlockedEarlyWithScienceAndACardPinned()
 	{
-		Account(a => a["science"] = 300);
+		Account(a => { a["science"] = 300; a["unlockedRivals"] = new JArray(); });
 		TestScene.Type("press Rivals", "press Unlock Early");
 		Assert.Contains("Ziana is unlocked!", TestScene.Type("press Buy"));
 		JToken ziana = Stored()["unlockedRivals"].First(r => (string)r["rivalID"] == "ziana");

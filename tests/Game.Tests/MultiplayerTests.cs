@@ -9,14 +9,11 @@ public class MultiplayerTests
 {
 	static MainMenuManager Menu { get { return MainMenuManager.instance; } }
 
-	// A registered account with a rival to play (the loadout asks for one), at the main menu.
+	// A registered account at the main menu.
 	static void Begin(bool admin = false)
 	{
 		TestScene.Menu();
-		TestScene.Restart(account => {
-			TestScene.GiveRival(account);
-			account["admin"] = admin;
-		});
+		if (admin) TestScene.Restart(account => account["admin"] = true);
 	}
 
 	static string Search(string vs, params string[] more)
@@ -42,7 +39,13 @@ public class MultiplayerTests
 		for (int i = 0; i < 40 && !GameEngine.instance.gameOver; i++)
 			TestScene.Type("Move UP", "Move RIGHT", "Move DOWN", "Move LEFT", "wait 50");
 		Assert.True(GameEngine.instance.gameOver);
-		TestScene.Type("press Okay");
+		// The fallback game is rewarded as a matched one: a chest whether won or lost, and the result in the stats.
+		string screen = TestScene.Type("press Okay");
+		Assert.Contains("Choose Reward!", screen);
+		Assert.DoesNotContain("Earn higher rewards", screen);
+		TestScene.Type("press Open", "press Okay", "press Close");
+		JObject account = JObject.Parse(TestScene.Account());
+		Assert.Equal(1, (int)account["wins"] + (int)account["losses"] + (int)account["ties"]);
 		Assert.True(Logged("FinishedGame", "3"));
 		Assert.Equal(1, Menu.user.completedMPGames);
 	}

@@ -11,11 +11,11 @@ public class PlayTests
 	// The swipe line of each Direction, by its value.
 	static readonly string[] Swipes = { "up", "right", "down", "left", "downright", "downleft", "", "", "upright", "upleft" };
 
-	// A registered account at the main menu; with a rival, Ziana's first slot is unlocked.
+	// A registered account at the main menu: a new account's Ziana has her first slot unlocked; without a rival, none.
 	static void Account(bool rival = true)
 	{
 		TestScene.Menu();
-		if (rival) TestScene.Restart(TestScene.GiveRival);
+		if (!rival) TestScene.Restart(account => account["unlockedRivals"] = new JArray());
 	}
 
 	// Solo from the menu's dialogs and the loadout, until the first pick is awaited.

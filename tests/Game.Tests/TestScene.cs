@@ -46,12 +46,6 @@ public static class TestScene
 		return Start(accountFile);
 	}
 
-	// A rival at 2 XP, its first slot unlocked, so the loadout lets a game start.
-	public static void GiveRival(JObject account)
-	{
-		account["unlockedRivals"] = JArray.Parse("[{rivalID:'ziana',xp:2,pinnedCards:[]}]");
-	}
-
 	public static string Account()
 	{
 		return File.ReadAllText(accountFile);

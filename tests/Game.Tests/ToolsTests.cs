@@ -16,28 +16,20 @@ public class ToolsTests : IDisposable
 	void Hook(string condition, string stackTrace, LogType type) { log += condition + "\n"; }
 
 	[Fact]
-	public void AFinishedGamesLogIsStoredOnTheAccount()
-	{
-		TestScene.Menu();
-		TestScene.Type("AIOnly", "wait 600");
-		Assert.True(GameEngine.instance.gameOver);
-		string account = TestScene.Account();
-		Assert.Contains("\"id\": \"" + GameEngine.instance.gameID + "\"", account);
-		Assert.Contains("\"pnid\": 1", account);
-	}
-
-	[Fact]
-	public void FromReplayPlaysTheSampleLogToItsEnd()
+	public void FromReplayPlaysTheSampleLogToItsEndAndIsLeftForTheMenu()
 	{
 		TestScene.Menu();
 		TestScene.Type("FromReplay", "wait 600");
 		Assert.Equal(227833732, GameRandom.seed);
 		Assert.Equal(75, GameEngine.instance.replayLog.Count);
 		Assert.False(GameEngine.instance.replayLog.CatchUp());
+		string account = TestScene.Account();
+		Assert.Contains("[Shop]", TestScene.Type("press Menu", "press Leave Game"));
+		Assert.Equal(account, TestScene.Account());
 	}
 
 	[Fact]
-	public void MetricsReachSaveMetricsGameEventsInBatchesAndALoggedExceptionAsError()
+	public void AFinishedGameStoresItsLogAndItsMetricsToTheLastEventAndALoggedExceptionAsError()
 	{
 		TestScene.Menu();
 		Assert.Contains("\"category\": \"NewUserButton\"", TestScene.Account());
@@ -46,8 +38,17 @@ public class ToolsTests : IDisposable
 		TestScene.Type("wait 1");
 		Assert.Matches("\"category\": \"Error\"[^}]*boom", TestScene.Account());
 		TestScene.Type("AIOnly", "wait 600");
-		Assert.True(TestScene.Account().Split("\"round\"").Length > 41);
-		Assert.InRange(MetricsManager.instance.gameEvents.Count, 0, 40);
+		Assert.True(GameEngine.instance.gameOver);
+		string gameID = GameEngine.instance.gameID;
+		// Won: the result, the chest and the quests, back to the menu.
+		Assert.Contains("[Shop]", TestScene.Type("press Okay", "press Open", "press Okay", "press Close"));
+		string account = TestScene.Account();
+		Assert.Contains("\"id\": \"" + gameID + "\"", account);
+		Assert.Contains("\"pnid\": 1", account);
+		// The game's events, in batches and then the rest once the last turn's result is logged.
+		Assert.True(account.Split("\"round\"").Length > 41);
+		Assert.Matches("\"category\": \"(Won|Lost|Tied)\"[^}]*\"round\": 3,", account);
+		Assert.Empty(MetricsManager.instance.gameEvents);
 	}
 
 	[Fact]
