@@ -27,6 +27,9 @@ using UnityEngine.UI;
 public static class Program {
 	const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
 	static string heldLine;
+	// The lines said while a typed line's frames ran (emotes, a campaign rival's lines): a bubble closes within seconds.
+	static readonly List<string> spoken = new List<string>();
+	static readonly HashSet<EmoteUI> heard = new HashSet<EmoteUI>();
 
 	// `dotnet run --project host -- simulator` or `-- status` loads the metagame simulator's or the status monitor's scene.
 	static void Main(string[] args) {
@@ -43,6 +46,7 @@ public static class Program {
 		UnityEngine.Random.InitState(seed);
 		// A line after `key` runs in the key's frame, as a click does while a key is held.
 		PlayerLoop.RegisterSystem("Host", () => { string l = heldLine; heldLine = null; if (l != null) Interpret(l); }, () => heldLine != null, () => heldLine = null);
+		PlayerLoop.RegisterSystem("Said", Listen, null, () => { spoken.Clear(); heard.Clear(); });
 		if (scene == "simulator") GameScene.LoadSimulator();
 		else if (scene == "status") GameScene.LoadStatusMonitor();
 		else GameScene.Load();
@@ -65,7 +69,16 @@ public static class Program {
 			PlayerLoop.Step();
 			PlayerLoop.RunUntilSettled(60);
 		}
+		said += string.Concat(spoken.Select(s => s + "\n"));
+		spoken.Clear();
 		return said + Screen();
+	}
+
+	static void Listen() {
+		if (GameEngine.instance == null) return;
+		foreach (Player player in GameEngine.instance.orderedPlayers)
+			foreach (EmoteUI emote in player.GetComponentsInChildren<EmoteUI>())
+				if (heard.Add(emote)) spoken.Add(player.playerName + " says: " + Strip(emote.text.text));
 	}
 
 	static bool Interpret(string line) {

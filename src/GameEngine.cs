@@ -207,6 +207,7 @@ public class GameEngine : MonoBehaviour {
 		if(campaignLevel != null) campaignLevel.SetupGameStartState();
 		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameStart();
 		EmoticonManager.instance.InitializeEmoticonManager();
+		EmitAIEmote(AIEmoteProfile.EMOTE_EVENT_TYPE.START_GAME);
 		MetricsManager.instance.LogUserGameMetric(MetricsManager.USER_EVENT_StartGame);
 		RefreshUI();
 		Trigger(TutorialTrigger.PRE_FIRST_ROUND);
@@ -572,6 +573,9 @@ public class GameEngine : MonoBehaviour {
 				Award(inv, ps[k], Mathf.FloorToInt(attack[k] * round.vpPerMil) + (attack[k] > attack[other] ? round.milVPPerWin : 0), GameStats.STAT_OTHER_VP);
 				Award(inv, ps[k], Mathf.FloorToInt(ps[k].gold.amount * round.vpPerGold), GameStats.STAT_GOLD_VP);
 			}
+			// The AI's side on how the round's scoring went for it.
+			int ai = ps.IndexOf(GetRemotePlayer()), them = culture[1 - ai] + attack[1 - ai];
+			if(culture[ai] + attack[ai] != them) EmitAIEmote(culture[ai] + attack[ai] > them ? AIEmoteProfile.EMOTE_EVENT_TYPE.POSITIVE : AIEmoteProfile.EMOTE_EVENT_TYPE.NEGATIVE);
 		}, invoker);
 		Then(inv => {
 			bool end = Flag(Tutorial.TutorialFlag.END_AFTER_SCORING);
@@ -664,9 +668,15 @@ public class GameEngine : MonoBehaviour {
 		else if(them.leftGame) _result = currentRound < 1 ? GameResult.WON_BY_FORFEIT_EARLY : GameResult.WON_BY_FORFEIT;
 		else _result = FinalScore(me) > FinalScore(them) ? GameResult.WON : FinalScore(me) < FinalScore(them) ? GameResult.LOST : GameResult.TIED;
 		Debug.Log("GameEngine.cs EndGame " + _result + " " + FinalScore(me) + " to " + FinalScore(them));
+		EmitAIEmote(AIEmoteProfile.EMOTE_EVENT_TYPE.END_GAME);
 		replayLog.UploadToDatastore();
 		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameOver(_result, them.playerName);
 		else MainMenuManager.instance.HandleGameOver();
+	}
+
+	// The AI presented as a matched player emotes on the game's events, as it answers the player's emotes.
+	void EmitAIEmote(AIEmoteProfile.EMOTE_EVENT_TYPE eventType) {
+		if(MainMenuManager.instance.isFakeMP) EmoticonManager.instance.EmitAIEmoteIfNecessary(eventType);
 	}
 
 	int FinalScore(Player player) {

@@ -12,9 +12,9 @@ public static class GameScene
 {
 	static List<GameObject> _roots;
 	// Inspector fields the scene leaves empty on purpose: the two-button dialog has no third button, the
-	// three-button one no input fields; the reward display makes its own rival cards.
+	// three-button one no input fields; the reward display makes its own rival cards; a tutorial popup has no extra art.
 	static readonly HashSet<string> _leftEmpty = new HashSet<string> { "Dialog.button3", "Dialog.input1", "Dialog.input2", "Dialog.input3",
-		"ClaimableRewardUI.rivalCard1", "ClaimableRewardUI.rivalCard2" };
+		"ClaimableRewardUI.rivalCard1", "ClaimableRewardUI.rivalCard2", "TutorialScreen.extraPrefab" };
 
 	public static void Load()
 	{
@@ -74,7 +74,7 @@ public static class GameScene
 		menu.remoteCamera = remoteCamera.gameObject;
 		menu.gameView = gameView;
 		menu.splashScreen = Child<Image>(phoneCanvas.transform, "SplashScreen");
-		Label(menu.splashScreen.transform, "Text");
+		Label(menu.splashScreen.transform, "Text", "Connecting");
 		menu.mainMenuView = Child<RectTransform>(phoneCanvas.transform, "MainMenuView").gameObject;
 		MainMenuButtons(menu);
 		menu.userNameText = Label(remoteCanvas.transform, "UserName");
@@ -147,7 +147,8 @@ public static class GameScene
 		Add<MetricsManager>("MetricsManager");
 		Add<Amplitude>("Amplitude");
 		Add<Kongregate>("Kongregate");
-		Add<AudioManager>("AudioManager");
+		// Missing music is one silent clip, as missing art is a blank sprite.
+		Add<AudioManager>("AudioManager").directlyIncludedMusic.Add(new AudioClip { length = 3600 });
 		Add<GameSparksManager>("GameSparksManager");
 		Add<ExceptionLogger>("ExceptionLogger");
 		Add<UnityEngine.EventSystems.EventSystem>("EventSystem");
@@ -202,6 +203,7 @@ public static class GameScene
 		Wired(mainMenu, "EmpireButton", "Empire", menu.EmpireView);
 		Wired(mainMenu, "CardsButton", "Cards", menu.CardsView);
 		Wired(mainMenu, "RivalsButton", "Rivals", menu.RivalsView);
+		Wired(mainMenu, "CampaignsButton", "Campaigns", menu.CampaignsView);
 		Wired(mainMenu, "SettingsButton", "Settings", menu.ToggleSettingsDialog);
 		menu.playButton = Wired(mainMenu, "PlayButton", "Play", menu.ShowMPDialog).gameObject;
 		menu.learnButton = Wired(mainMenu, "LearnButton", "Learn", menu.ShowLearnDialog).gameObject;
@@ -210,7 +212,7 @@ public static class GameScene
 	// The menu views' parts (shop, card packs, cards, rivals, empire, settings) and their buttons as the Inspector wired them.
 	static void MenuViews(MainMenuManager menu, ShopView shop, OpenCardPackView packs, CardsView cards, RivalsView rivals, EmpireView empire)
 	{
-		foreach (Component view in new Component[] { shop, cards, rivals, empire })
+		foreach (Component view in new Component[] { shop, cards, rivals, empire, menu.campaignsView.transform })
 			Wired(view.transform, "BackButton", "Back", menu.MainMenu);
 
 		shop.filterButtonPrefab = Prefab("FilterButton", FilterButtonObject);

@@ -10,10 +10,10 @@ namespace UnityEngine.StandIn {
 		public const float FixedStep = 0.05f;
 		public static int frameCount { get { return Engine.frameCount; } }
 		public static void Step() { Engine.Step(); }
-		public static bool Pending { get { return Engine.Pending; } }
+		// A coroutine waiting past the cap (the music's next track) does not hold the run.
 		public static float RunUntilSettled(float maxSeconds = 60f) {
 			double start = Engine.time;
-			while (Engine.Pending && Engine.time - start < maxSeconds - 1e-6) Engine.Step();
+			while (Engine.PendingBefore(start + maxSeconds) && Engine.time - start < maxSeconds - 1e-6) Engine.Step();
 			return (float)(Engine.time - start);
 		}
 		public static void RunFor(float seconds) {
@@ -99,16 +99,14 @@ namespace UnityEngine.StandIn {
 			phase = Phase.Idle;
 		}
 
-		internal static bool Pending {
-			get {
-				if (destroys.Count > 0) return true;
-				foreach (Coroutine co in coroutines) if (!co.done && !OwnerDead(co)) return true;
-				foreach (MonoBehaviour mb in behaviours) if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledFlag && mb.go.activeInHierarchy) return true;
-				foreach (SystemEntry s in systems) {
-					try { if (s.pending()) return true; } catch (Exception e) { Debug.LogException(e); }
-				}
-				return false;
+		internal static bool PendingBefore(double end) {
+			if (destroys.Count > 0) return true;
+			foreach (Coroutine co in coroutines) if (!co.done && !OwnerDead(co) && !(co.wait == Coroutine.Wait.Time && co.waitUntil > end)) return true;
+			foreach (MonoBehaviour mb in behaviours) if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledFlag && mb.go.activeInHierarchy) return true;
+			foreach (SystemEntry s in systems) {
+				try { if (s.pending()) return true; } catch (Exception e) { Debug.LogException(e); }
 			}
+			return false;
 		}
 
 		internal static void RegisterSystem(string name, Action tick, Func<bool> pending, Action reset) {

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// The campaigns view (J10): browse the parts, unlock them, play a level to its end, claim its reward.
+// The campaigns view: browse the parts, unlock them, play a level to its end, claim its reward.
 public class CampaignTests
 {
 	// A new player with a rival to bring (a pack of Lorenzo cards, through the console's cheat), on the campaigns view.
@@ -9,7 +9,7 @@ public class CampaignTests
 	{
 		TestScene.Menu();
 		TestScene.Type("press Close", "AddCoins 100 Cheat Cheat", "GameSparksManager.BuyCardPack 100 1", "CheatRivalPack", "press Back");
-		return TestScene.Type("MainMenuManager.CampaignsView");
+		return TestScene.Type("press Campaigns");
 	}
 
 	static string Unlocked()
@@ -50,6 +50,9 @@ public class CampaignTests
 		Assert.Contains("Normal Level\nPlay\nHard Level\nSpecial: Starts on turn 5\nPlay\n", screen);
 		Assert.DoesNotContain("Unlock Part", screen);
 		Assert.Contains("Part III. Dark Arts\nSoraya experiments", TestScene.Type("click Danse Macabre"));
+		TestScene.Type("press Okay", "press Back");
+		Assert.True(MainMenuManager.instance.mainMenuView.activeSelf);
+		Assert.False(MainMenuManager.instance.campaignsView.activeSelf);
 	}
 
 	[Fact]

@@ -48,6 +48,8 @@ public class MultiplayerTests
 		Assert.Equal(1, (int)account["wins"] + (int)account["losses"] + (int)account["ties"]);
 		Assert.True(Logged("FinishedGame", "3"));
 		Assert.Equal(1, Menu.user.completedMPGames);
+		// The AI emoted on the game's events, the player never having emoted.
+		Assert.Contains("\"AIEmote\"", TestScene.Account());
 	}
 
 	[Fact]

@@ -185,14 +185,12 @@ public class PlayTests
 		Account();
 		TestScene.Type("MainMenuManager.ShowMPDialog", "press vs Anyone", "press Play");
 		Until(MyMove);
-		for (int i = 0; i < 8 && !Emoted("AIEmote"); i++) TestScene.Type("press Emote", "press Good Game!", "wait 16");
-		Assert.True(Emoted("PlayerEmote"));
-		Assert.True(Emoted("AIEmote"));
-	}
-
-	// A game's metrics are kept until a batch is saved to the account.
-	static bool Emoted(string category)
-	{
-		return MetricsManager.instance.gameEvents.Any(e => e.category == category) || TestScene.Account().Contains("\"" + category + "\"");
+		string them = Engine.GetRemotePlayer().playerName + " says: Good Game!", screen = "";
+		for (int i = 0; i < 8 && !screen.Contains(them); i++) {
+			screen = TestScene.Type("press Emote", "press Good Game!");
+			Assert.Contains(Me.playerName + " says: Good Game!", screen);
+			TestScene.Type("wait 16");
+		}
+		Assert.Contains(them, screen);
 	}
 }
