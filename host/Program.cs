@@ -3,7 +3,6 @@
 //   screen                       print the screen only
 //   wait <seconds>               run frames for that much simulated time
 //   key <KeyCode>[+<KeyCode>] [line]   press keys for one frame (key Return, key LeftShift+Tab); a line after them runs in that frame
-//   swipe <up|down|left|right|upleft|upright|downleft|downright>, tap, longtap   a touch gesture
 //   type <field> <text>          set the text of the active input field whose name or placeholder contains <field>
 //   press <label>                click the active button with that label (exact, else contains, else object name)
 //   click <name>                 click a card or rival card by its name or id (a face-down one first)
@@ -62,7 +61,9 @@ public static class Program {
 		try {
 			if (!Interpret(line)) said = "Unknown command: " + line + "\n";
 		} catch (Exception e) {
-			Debug.LogException(e);
+			// The host's own refusals (no such button, a command's usage) print; an exception from the game is logged as the engine logs one.
+			if (e.TargetSite?.DeclaringType == typeof(Program) || e.TargetSite?.DeclaringType == typeof(CommandHandlers)) Console.Error.WriteLine(e.Message);
+			else Debug.LogException(e);
 			said = "Error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.Message : e.Message) + "\n";
 		}
 		if (line != "screen") {
@@ -91,9 +92,6 @@ public static class Program {
 			foreach (string key in words[1].Split('+')) PlayerLoop.PressKey(Enum.Parse<KeyCode>(key, true));
 			if (words.Count > 2) heldLine = rest.Substring(words[1].Length).Trim();
 			return true;
-		case "tap": TouchGesture.Tap(); return true;
-		case "longtap": TouchGesture.LongTap(); return true;
-		case "swipe": TouchGesture.Swipe(Direction(rest)); return true;
 		case "type": TypeInto(words[1], words.Count > 2 ? string.Join(" ", words.Skip(2)) : ""); return true;
 		case "press": Press(rest.Trim('"')); return true;
 		case "click": Click(rest.Trim('"')); return true;
@@ -103,20 +101,6 @@ public static class Program {
 		MethodInfo command = typeof(GameScene).Assembly.GetTypes().SelectMany(t => t.GetMethods(all)).FirstOrDefault(m => m.IsDefined(typeof(CommandHandlerAttribute)) && string.Equals(m.Name, words[0], StringComparison.OrdinalIgnoreCase));
 		if (command != null) CommandHandlers.ParseArgs(command, words.Skip(1).ToList());
 		return CallHandler(words) || CommandHandlers.Execute(line);
-	}
-
-	static Vector2 Direction(string name) {
-		switch (name.ToLowerInvariant()) {
-		case "up": return new Vector2(0, 1);
-		case "down": return new Vector2(0, -1);
-		case "left": return new Vector2(-1, 0);
-		case "right": return new Vector2(1, 0);
-		case "upleft": return new Vector2(-1, 1);
-		case "upright": return new Vector2(1, 1);
-		case "downleft": return new Vector2(-1, -1);
-		case "downright": return new Vector2(1, -1);
-		}
-		throw new ArgumentException("swipe up|down|left|right|upleft|upright|downleft|downright");
 	}
 
 	static IEnumerable<T> Active<T>() where T : Behaviour {

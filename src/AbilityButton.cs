@@ -1,7 +1,9 @@
-// Missing from the first commit: a button whose label a ToolTipText under it sets (ToolTipText.cs).
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// A button whose label a ToolTipText under it sets.
+/// </summary>
 public class AbilityButton : MonoBehaviour {
 	public string buttonText;
 	public Text label;

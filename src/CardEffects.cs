@@ -12,30 +12,21 @@ public class CardEffects : MonoBehaviour {
 	public Stat scienceCostStat;
 	public GameObject cardBack;
 	public GameObject craftButton;
-	public bool glowing;
-	public bool selectedGlow;
-	public bool floating;
-	public string cardBackSpriteKey;
-	public string cardBackBorderKey;
 	bool cardBackActive;
 
 	public void GlowBurst(bool big = false) {
 	}
 
 	public void StartGlow(bool pulse) {
-		glowing = true;
 	}
 
 	public void StopGlow(bool immediate = false) {
-		glowing = false;
 	}
 
 	public void StartSelectedGlow() {
-		selectedGlow = true;
 	}
 
 	public void StopSelectedGlow() {
-		selectedGlow = false;
 	}
 
 	public void Explode() {
@@ -43,8 +34,6 @@ public class CardEffects : MonoBehaviour {
 
 	public void SetCardBackImageActive(bool active, string spriteKey = null, string borderSpriteKey = null) {
 		cardBackActive = active;
-		cardBackSpriteKey = spriteKey;
-		cardBackBorderKey = borderSpriteKey;
 		if (cardBack) cardBack.SetActive(active);
 	}
 
@@ -58,11 +47,9 @@ public class CardEffects : MonoBehaviour {
 	}
 
 	public void StartFloating(float y) {
-		floating = true;
 	}
 
 	public void StopFloating() {
-		floating = false;
 	}
 
 	public void AddScienceStat(int amount, bool showButton, bool larger, bool small, Vector3 localPosition) {
@@ -96,6 +83,5 @@ public class CardEffects : MonoBehaviour {
 	public void ResetEffects() {
 		RemoveScienceStat();
 		SetCardBackImageActive(false);
-		glowing = selectedGlow = floating = false;
 	}
 }

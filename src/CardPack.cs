@@ -1,7 +1,9 @@
-// Missing from the first commit: the card pack button of the main menu, showing the unopened packs (MainMenuManager.cs).
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The card pack button of the main menu, showing the unopened packs.
+/// </summary>
 public class CardPack : MonoBehaviour {
 	public Text countText;
 	public GameObject canAffordBadge;

@@ -1,7 +1,10 @@
-// Missing from the first commit: the collection view of the main menu: the cards the player owns, then the locked ones, which can be crafted for science (MainMenuManager.CardsView, GameSparksManager.CraftCard, MetagameManager.scienceCostPerRarity).
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The collection view of the main menu: the cards the player owns, then the locked ones, which can
+/// be crafted for science.
+/// </summary>
 public class CardsView : MonoBehaviour {
 	public Transform cardsParent;
 	public Stat scienceStat;

@@ -1,8 +1,10 @@
-// Missing from the first commit: a reward chest shown in a dialog, opened by its button (Dialog.cs, TutorialScreen.cs, GameRewardSelector.cs).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// A reward chest shown in a dialog, opened by its button.
+/// </summary>
 public class Chest : MonoBehaviour {
 	public Button openButton;
 	public Text coinsText;

@@ -4,11 +4,8 @@ using UnityEngine;
 /// Tutorial arrow pointing at a GameObject; it lives as a child of its target.
 /// </summary>
 public class FocusArrow : MonoBehaviour {
-	public float delay;
-
 	public static FocusArrow ShowArrowAt(GameObject target, float delay, float offsetX, float offsetY) {
 		FocusArrow arrow = new GameObject("FocusArrow").AddComponent<FocusArrow>();
-		arrow.delay = delay;
 		arrow.transform.SetParent(target.transform, false);
 		arrow.transform.localPosition = new Vector3(offsetX, offsetY, 0f);
 		return arrow;

@@ -71,19 +71,6 @@ public class GameData : MonoBehaviour {
 		}
 	}
 
-	static List<string> List(string cell) {
-		List<string> result = new List<string>();
-		foreach (string item in cell.Split(',')) {
-			if (item.Trim() != string.Empty) result.Add(item.Trim());
-		}
-		return result;
-	}
-
-	static int Int(string cell) {
-		int value;
-		return int.TryParse(cell, out value) ? value : 0;
-	}
-
 	List<string> Row(string cardID) {
 		List<string> row;
 		if (cardID != null && cardDataByCardID.TryGetValue(cardID, out row)) return row;
@@ -103,16 +90,16 @@ public class GameData : MonoBehaviour {
 		card.type = card.preRuinedType = row[2];
 		card.phase = DeckManager.StringCodeToPhaseEnum(row[3]);
 		card.rarity = RarityFromCode(row[4]);
-		card.goldCost = Int(row[5]);
-		card.resourceCosts = List(row[6]);
-		card.attack = Int(row[7]);
-		card.culture = Int(row[8]);
-		card.durability = Int(row[9]);
+		card.goldCost = GameEngine.Parse(row[5]);
+		card.resourceCosts = GameEngine.ParseLine(row[6], false);
+		card.attack = GameEngine.Parse(row[7]);
+		card.culture = GameEngine.Parse(row[8]);
+		card.durability = GameEngine.Parse(row[9]);
 		card.replaceIfPassed = row[10].Contains("p");
-		card.combosWith = List(row[11]);
-		card.worksAgainst = List(row[12]);
-		card.abilityValue = Int(row[14]);
-		card.totalValue = row[13] != string.Empty ? Int(row[13]) : card.goldCost + card.resourceCosts.Count + card.abilityValue;
+		card.combosWith = GameEngine.ParseLine(row[11], false);
+		card.worksAgainst = GameEngine.ParseLine(row[12], false);
+		card.abilityValue = GameEngine.Parse(row[14]);
+		card.totalValue = row[13] != string.Empty ? GameEngine.Parse(row[13]) : card.goldCost + card.resourceCosts.Count + card.abilityValue;
 		card.special = row[15];
 		card.shortSpecial = row[16];
 		card.longSpecial = row[17] != string.Empty ? row[17] : row[15];
@@ -159,17 +146,17 @@ public class GameData : MonoBehaviour {
 		List<string> row = Row(cardID);
 		if (row == null) return 0;
 		switch (stat) {
-			case SlotRuleType.ATTACK: return Int(row[7]);
-			case SlotRuleType.CULTURE: return Int(row[8]);
-			case SlotRuleType.DURABILITY: return Int(row[9]);
-			case SlotRuleType.GOLD: return Int(row[5]) + List(row[6]).Count;
+			case SlotRuleType.ATTACK: return GameEngine.Parse(row[7]);
+			case SlotRuleType.CULTURE: return GameEngine.Parse(row[8]);
+			case SlotRuleType.DURABILITY: return GameEngine.Parse(row[9]);
+			case SlotRuleType.GOLD: return GameEngine.Parse(row[5]) + GameEngine.ParseLine(row[6], false).Count;
 		}
 		return 0;
 	}
 
 	public List<string> GetCardResourceCosts(string cardID) {
 		List<string> row = Row(cardID);
-		return row != null ? List(row[6]) : new List<string>();
+		return row != null ? GameEngine.ParseLine(row[6], false) : new List<string>();
 	}
 
 	public List<string> GetStarterCards() {

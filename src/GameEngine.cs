@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Opencoding.CommandHandlerSystem;
 
 /// <summary>
 /// Runs a game: start, four rounds of BUILD (draft), CONQUER, WAR, SCORE and RESTORE, and the end.
@@ -73,20 +72,14 @@ public class GameEngine : MonoBehaviour {
 		instance = this;
 	}
 
-	void Awake() {
-		CommandHandlers.RegisterCommandHandlers(this);
-	}
-
 	// ---------------------------------------------------------------- players
 
 	public Player netPlayer0 {
 		get { return _netPlayer0 != null ? _netPlayer0 : GetPlayerByLocation(0); }
-		set { _netPlayer0 = value; }
 	}
 
 	public Player netPlayer1 {
 		get { return _netPlayer1 != null ? _netPlayer1 : GetPlayerByLocation(1); }
-		set { _netPlayer1 = value; }
 	}
 
 	// Net order, the same on both sides: everything that draws from GameRandom walks this list.
@@ -199,10 +192,6 @@ public class GameEngine : MonoBehaviour {
 			Transform pool = p.originalDrawPool.transform;
 			if(!_poolHomes.ContainsKey(p.originalDrawPool)) _poolHomes[p.originalDrawPool] = new KeyValuePair<Transform, Vector3>(pool.parent, pool.localPosition);
 			p.OnGameStarted();
-			// The icons of the player's numbers, in words (the stand-in draws no sprites).
-			string[] words = { " VP", " gold", " income" };
-			Stat[] numbers = { p.vp, p.gold, p.resourcePool.GetIncomeStat() };
-			for(int i = 0; i < numbers.Length; i++) { numbers[i].counter.title = words[i]; numbers[i].RefreshUI(); }
 		}
 		if(campaignLevel != null) campaignLevel.SetupGameStartState();
 		if(!MainMenuManager.instance.fromReplay) MetagameManager.instance.HandleGameStart();
@@ -791,20 +780,6 @@ public class GameEngine : MonoBehaviour {
 	public void AcceptInput() {
 		inputShouldBeQueued = false;
 		ProcessInputQueue();
-	}
-
-	/// <summary>
-	/// A move for the local player, typed on the console ("Move LEFT"): UP/RIGHT/DOWN/LEFT pick a
-	/// pool card, the eight directions pick a district card in war, TAP and LONG_TAP as on a touch
-	/// screen.
-	/// </summary>
-	[CommandHandler]
-	public void Move(string direction) {
-		Direction d;
-		Player me = GetLocalPlayer();
-		if(!Enum.TryParse(direction, true, out d) || me == null) return;
-		if(me.networkPlayer) me.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_SWIPE, d));
-		else QueueInput(me, d);
 	}
 
 	void Update() {

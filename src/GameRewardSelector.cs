@@ -1,7 +1,9 @@
-// Missing from the first commit: the "Choose Reward!" chests after a game; the chest opened pays its coins (MetagameManager.HandleGameOverDialogClose).
 using System.Collections;
 using UnityEngine;
 
+/// <summary>
+/// The "Choose Reward!" chests after a game; the chest opened pays its coins.
+/// </summary>
 public class GameRewardSelector : MonoBehaviour {
 	public ParticleSystem coinShower;
 

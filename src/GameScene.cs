@@ -158,6 +158,13 @@ public static class GameScene
 		Prefabs.Register("NetworkPlayer", Prefab("NetworkPlayer", () => Object<NetworkPlayer>("NetworkPlayer").gameObject));
 		// The game's animation queue is work the frames still have to do, unless a tutorial paused it.
 		PlayerLoop.RegisterSystem("AnimationQueue", null, () => AnimationManager2.instance && !AnimationManager2.instance.paused && AnimationManager2.instance.rootPendingActions.Count > 0, null);
+		// In a game the players' numbers carry their icons' names in words, as the cards' faces do: the stand-in draws no sprites.
+		PlayerLoop.RegisterSystem("PlayerNumbers", () => {
+			if (!engine || engine.state == StateEnum.STATE_PREGAME) return;
+			foreach (Player p in engine.orderedPlayers)
+				foreach ((Stat stat, string word) in new[] { (p.vp, " VP"), (p.gold, " gold"), (p.resourcePool.GetIncomeStat(), " income") })
+					if (stat && stat.counter.title != word) { stat.counter.title = word; stat.RefreshUI(); }
+		}, null, null);
 		Activate();
 	}
 

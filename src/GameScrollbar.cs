@@ -1,5 +1,7 @@
-// Missing from the first commit: the scrollbar beside the rival list of the loadout dialog (LoadoutDialog.cs).
 using UnityEngine;
 
+/// <summary>
+/// The scrollbar beside the rival list of the loadout dialog.
+/// </summary>
 public class GameScrollbar : MonoBehaviour {
 }

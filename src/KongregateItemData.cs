@@ -1,4 +1,6 @@
-// Missing from the first commit: one item bought on Kongregate and not yet used (Kongregate.cs).
+/// <summary>
+/// One item bought on Kongregate and not yet used.
+/// </summary>
 public class KongregateItemData {
 	public string kongregateItemId;
 	public string itemIdentifier;

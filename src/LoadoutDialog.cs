@@ -250,9 +250,10 @@ public class LoadoutDialog : MonoBehaviour
 
     public void HandleEditButton()
     {
-        DialogManager.instance.Show("Guaranteed Cards", "You can change which cards you bring into the game with you in the Rivals view.", button2Label: "Choose Cards", showCloseButton: true, onSubmit: delegate(Dialog dlg)
+        // The button labelled via button3Label is reported as button3Pressed.
+        DialogManager.instance.Show("Guaranteed Cards", "You can change which cards you bring into the game with you in the Rivals view.", button3Label: "Choose Cards", onSubmit: delegate(Dialog dlg)
         {
-            if (dlg.button2Pressed)
+            if (dlg.button3Pressed)
             {
                 HandleCancelButton();
                 MainMenuManager.instance.RivalsView();

@@ -74,9 +74,9 @@ public class LockedRivalSlot : MonoBehaviour
                 lockedText.text = "x " + xpUntilNextLevel;
             }
 
-            DialogManager.instance.Show("Unlock New Card Slot", "You need " + xpUntilNextLevel + " cards to unlock the next slot", null, "Buy", null, null, lockedRivalCardHolder, true, delegate (Dialog dialog)
+            Dialog unlockDialog = DialogManager.instance.Show("Unlock New Card Slot", "You need " + xpUntilNextLevel + " cards to unlock the next slot", button3Label: "Buy", onSubmit: delegate (Dialog dialog)
             {
-                if (dialog.button2Pressed)
+                if (dialog.button3Pressed)
                 {
                     waitingForServer = true;
 
@@ -114,6 +114,7 @@ public class LockedRivalSlot : MonoBehaviour
                     }, false);
                 }
             });
+            lockedRivalCardHolder.transform.SetParent(unlockDialog.cardParent, false);
         }
     }
 

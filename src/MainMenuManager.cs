@@ -810,7 +810,7 @@ public class MainMenuManager : MonoBehaviour {
         ToggleCast(false);
         // default to phone UI
         TogglePhoneScreenAsMainCanvas(true);
-        EnableTouchHandler(false, true);
+        EnableTouchHandler(false, false);
 
         remotePlayerDisconnected = false;
         localPlayerDisconnected = false;

@@ -1,6 +1,8 @@
-// Missing from the first commit: eases the matchmaking of players new to multiplayer (PhotonNetworkManager.cs, MainMenuManager.FakeMP).
 using UnityEngine;
 
+/// <summary>
+/// Eases the matchmaking of players new to multiplayer.
+/// </summary>
 public class NewUserAdjustor {
 	const int newUserMPGames = 5;
 	const float newUserFakeMPDifficulty = 0.5f;

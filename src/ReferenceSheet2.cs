@@ -117,7 +117,7 @@ public class ReferenceSheet2 : MonoBehaviour
         {
             // Icons are re-initialised on every page change, against the Canvas this sheet sits
             // under.
-            iconInText.Init(GetComponentInParent<Canvas>(), null, false);
+            iconInText.Init(GetComponentInParent<Canvas>());
         }
 
         RefreshButtons();

@@ -1,7 +1,10 @@
-// Missing from the first commit: the rivals view of the main menu: the rivals to choose from, the chosen rival's card, its guaranteed (pinned) cards, its locked slots, and the cards that can be pinned instead (MainMenuManager.RivalsView, LockedRivalSlot.cs, LoadoutDialog.cs "Choose Cards").
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The rivals view of the main menu: the rivals to choose from, the chosen rival's card, its
+/// guaranteed (pinned) cards, its locked slots, and the cards that can be pinned instead.
+/// </summary>
 public class RivalsView : MonoBehaviour {
 	public GameObject filterButtonPrefab;
 	public Transform filterButtonsParent;

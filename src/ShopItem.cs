@@ -1,4 +1,6 @@
-// Missing from the first commit: one offer of the shop, its price and what it grants (ShopItemPayload.cs).
+/// <summary>
+/// One offer of the shop, its price and what it grants.
+/// </summary>
 public class ShopItem {
 	public ShopItemCost cost;
 	public ShopItemPayload payload;

@@ -19,8 +19,6 @@ public class Stat : MonoBehaviour, IEmbeddableInText, IPooledObject {
 	public Counter counter;
 	public Image bgImage;
 	public string spriteKey;
-	public string frameSpriteKey;
-	public StatSize size;
 	public string overrideText;
 	public string tooltipOverride;
 	public bool noPop;
@@ -44,8 +42,6 @@ public class Stat : MonoBehaviour, IEmbeddableInText, IPooledObject {
 		stat.transform.SetParent(parent, false);
 		stat.transform.localPosition = Vector3.zero;
 		stat.spriteKey = spriteKey;
-		stat.frameSpriteKey = frameSpriteKey;
-		stat.size = size;
 		stat.overrideText = overrideText;
 		stat.hasAmount = amount.HasValue;
 		if (stat.counter) {

@@ -1,7 +1,10 @@
-// Missing from the first commit: the text that shows the tip of the StaticTooltipShower under the pointer; base class of ToolTipText.
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The text that shows the tip of the StaticTooltipShower under the pointer; base class of
+/// ToolTipText.
+/// </summary>
 public class StaticToolTipText : MonoBehaviour {
 	public static string shownTip;
 

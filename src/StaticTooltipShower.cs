@@ -1,7 +1,9 @@
-// Missing from the first commit: shows a fixed tip while the pointer is over its object (ITooltipShower.cs, StaticToolTipText.cs).
 using UnityEngine;
 using UnityEngine.EventSystems;
 
+/// <summary>
+/// Shows a fixed tip while the pointer is over its object.
+/// </summary>
 public class StaticTooltipShower : MonoBehaviour, ITooltipShower {
 	public string tipsString;
 

@@ -1,7 +1,10 @@
-// Missing from the first commit: the player's monthly multiplayer stats and rank in the Empire view, and the claim of last month's rank reward (EmpireView.cs, UserStatsManager.cs, GameSparksManager.ClaimMonthlyStatsReward).
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The player's monthly multiplayer stats and rank in the Empire view, and the claim of last
+/// month's rank reward.
+/// </summary>
 public class StatsView : MonoBehaviour {
 	public Text rankText;
 	public Text rankDetailsText;

@@ -29,7 +29,7 @@ public class TutorialStep : TutorialData
 	public List<TutorialFocusTarget> removeFocusTargets;
 	public bool hideOtherFocusArrows;
 
-	public void AddFocusTarget(TutorialFocusTargetEnum targetEnum, int playerLocation, Direction draftDirection = Direction.NONE, int districtPos=-1, int childPos=0)
+	public void AddFocusTarget(TutorialFocusTargetEnum targetEnum, int playerLocation, Direction draftDirection = Direction.NONE, int districtPos=-1, int childPos=-1)
 	{
 		TutorialFocusTarget target = new TutorialFocusTarget
 		{

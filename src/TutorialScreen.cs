@@ -113,8 +113,8 @@ public class TutorialScreen : MonoBehaviour
 					go = GameEngine.instance.GetPlayerByLocation(focusTarget.playerLocation).resourcePool.GetIncomeStat().gameObject;
 					break;
 				case TutorialFocusTargetEnum.CARD_DISCOUNTS:
-					// childPos must be a valid index into the card's stats, or this throws.
-					go = card ? card.currentCostStats[focusTarget.childPos].gameObject : null;
+					// No childPos (-1) is the first of the card's stats; another must be a valid index into them, or this throws.
+					go = card ? card.currentCostStats[Mathf.Max(0, focusTarget.childPos)].gameObject : null;
 					break;
 				case TutorialFocusTargetEnum.CARD_GOLD_COST:
 					go = card ? card.GetGoldCostStat().gameObject : null;

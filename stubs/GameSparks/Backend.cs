@@ -284,8 +284,7 @@ namespace GameSparks.Core {
 
 		static Dictionary<string, object> Authenticate(Dictionary<string, object> account, Dictionary<string, object> request) {
 			string password = Str(request, "password");
-			if (account == null || Str(account, "userName") != Str(request, "userName")
-				|| (account.ContainsKey("passwordHash") ? Hash(Str(account, "salt"), password) != Str(account, "passwordHash") : Str(account, "password") != password))
+			if (account == null || Str(account, "userName") != Str(request, "userName") || Hash(Str(account, "salt"), password) != Str(account, "passwordHash"))
 				return Error("DETAILS", "UNRECOGNISED", null);
 			account["authToken"] = NewId();
 			Save(account);

@@ -15,8 +15,6 @@ namespace Opencoding.CommandHandlerSystem {
 	public static class CommandHandlers {
 		static readonly Dictionary<string, (object target, MethodInfo method)> handlers = new Dictionary<string, (object, MethodInfo)>(StringComparer.OrdinalIgnoreCase);
 
-		public static IEnumerable<string> Names => handlers.Keys;
-
 		public static void RegisterCommandHandlers(object obj) {
 			foreach (MethodInfo m in obj.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (m.IsDefined(typeof(CommandHandlerAttribute), true)) handlers[m.Name] = (m.IsStatic ? null : obj, m);

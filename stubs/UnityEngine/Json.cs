@@ -25,10 +25,6 @@ namespace UnityEngine {
 			JsonConvert.PopulateObject(json, target, settings);
 			return (T)target;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
-			if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-			JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-		}
 
 		class UnityContractResolver : DefaultContractResolver {
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType) {
@@ -73,7 +69,7 @@ namespace UnityEngine {
 	internal static class Serialization {
 		static readonly Dictionary<(Type, bool), List<FieldInfo>> cache = new Dictionary<(Type, bool), List<FieldInfo>>();
 
-		// Unity's rule: public or [SerializeField] instance fields, not readonly or [NonSerialized], of a serializable type; base class fields first.
+		// Unity's rule: public instance fields, not readonly or [NonSerialized], of a serializable type; base class fields first.
 		internal static List<FieldInfo> Fields(Type type, bool objectRefs) {
 			List<FieldInfo> list;
 			if (cache.TryGetValue((type, objectRefs), out list)) return list;
@@ -83,8 +79,7 @@ namespace UnityEngine {
 			foreach (Type t in chain) {
 				if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					if (!f.IsPublic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!SerializableType(f.FieldType, objectRefs, true)) continue;
 					list.Add(f);
 				}

@@ -39,10 +39,6 @@ namespace UnityEngine {
 			return copy;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object {
-			foreach (T o in FindObjectsOfType<T>()) return o;
-			return null;
-		}
 		public static T[] FindObjectsOfType<T>() where T : Object {
 			List<T> found = new List<T>();
 			foreach (GameObject go in PlayerLoop.AllGameObjects) {

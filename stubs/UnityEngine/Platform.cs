@@ -9,7 +9,6 @@ namespace UnityEngine {
 		public static float time { get { return (float)Engine.time; } }
 		public static float deltaTime { get { return PlayerLoop.FixedStep; } }
 		public static float timeSinceLevelLoad { get { return (float)Engine.time; } }
-		public static float realtimeSinceStartup { get { return (float)Engine.time; } }
 		public static int frameCount { get { return Engine.frameCount; } }
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 	}
@@ -76,7 +75,6 @@ namespace UnityEngine {
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isEditor { get { return false; } }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 		public static void ExternalEval(string script) { Debug.Log("Application.ExternalEval: " + script); }

@@ -184,9 +184,7 @@ namespace UnityEngine.StandIn {
 			if (Object.IsNull(go)) throw new MissingReferenceException("AddComponent on a destroyed GameObject");
 			if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true)) {
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 }) {
-					if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
-				}
+				if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
 			}
 			Component c = Construct(go, type);
 			if (c is MonoBehaviour mb && go.activeInHierarchy) Wake(mb);

@@ -15,7 +15,6 @@ namespace UnityEngine {
 		readonly Task task;
 		string _error;
 		string _text = "";
-		byte[] _bytes = new byte[0];
 		bool isBundle;
 		AssetBundle _bundle;
 
@@ -34,8 +33,7 @@ namespace UnityEngine {
 			try {
 				HttpResponseMessage resp = form == null ? await client.GetAsync(url).ConfigureAwait(false)
 					: await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
-				_bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-				_text = System.Text.Encoding.UTF8.GetString(_bytes);
+				_text = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
 				if (!resp.IsSuccessStatusCode) _error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 			} catch (Exception e) {
 				_error = e is TaskCanceledException ? "Request timeout" : (e.InnerException ?? e).Message;
@@ -46,7 +44,6 @@ namespace UnityEngine {
 		public bool isDone { get { return task.IsCompleted; } }
 		public string error { get { return isDone ? _error : null; } }
 		public string text { get { return isDone ? _text : ""; } }
-		public byte[] bytes { get { return isDone ? _bytes : new byte[0]; } }
 		public AssetBundle assetBundle {
 			get {
 				if (!isDone || _error != null || !isBundle) return null;

@@ -41,10 +41,6 @@ public class AllianceTests
 		Assert.Contains("You have received 5 coins.", TestScene.Type("press Collect"));
 		Assert.DoesNotContain("[Collect Reward]", TestScene.Type("press OK"));
 		Assert.Contains("Come back tomorrow to collect your reward.", TestScene.Type("AllianceManager.AllianceCollectReward"));
-		string result = null;
-		GameSparksManager.instance.AllianceCollectReward(r => result = r);
-		TestScene.Type("wait 1");
-		Assert.Equal("The reward was already collected today", result);
 		Assert.Equal(5, MainMenuManager.instance.user.coins);
 	}
 

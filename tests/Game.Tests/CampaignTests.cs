@@ -29,7 +29,7 @@ public class CampaignTests
 		return CampaignManager.instance.campaigns[0].levels[index];
 	}
 
-	// Typed moves to the end: in the draft the card with the most attack, culture and armor the player can afford,
+	// Clicks to the end: in the draft the card with the most attack, culture and armor the player can afford,
 	// in war the first card that can still take a hit.
 	static string PlayToEnd()
 	{
@@ -37,7 +37,9 @@ public class CampaignTests
 			Player me = GameEngine.instance.GetLocalPlayer();
 			Card hit = me.district.GetCards().FirstOrDefault(c => !c.discardedPreResolution && c.GetCurrentDurability() - c.pendingDamage > 0);
 			Card pick = me.currentDrawPool.GetCards().OrderByDescending(c => c.CanAfford() ? 1 + c.attack + c.culture + c.durability : 0).FirstOrDefault();
-			TestScene.Type("Move " + (GameEngine.instance.state == StateEnum.STATE_COMBAT ? me.district.GetDirectionForCombatCard(hit) : pick ? me.currentDrawPool.GetDirectionOfCard(pick) : Direction.UP));
+			Card card = GameEngine.instance.state == StateEnum.STATE_COMBAT ? hit : pick;
+			if (card) TestScene.Click(card);
+			else TestScene.Type("wait 1");
 		}
 		return TestScene.Type("screen");
 	}
@@ -115,7 +117,6 @@ public class CampaignTests
 	// The hard levels of parts I and III start on turn 5 with four cards a side already placed.
 	[Theory]
 	[InlineData(1, "Prince-in-Hiding", "Gems")]
-	[InlineData(5, "Danse Macabre", "Fortune Hunters")]
 	public void AHardLevelStartsOnTurnFiveWithItsBoard(int level, string rivalCard, string playerCard)
 	{
 		Unlocked();

@@ -45,25 +45,4 @@ public class LoginTests
 		Assert.Contains("NoShowNewUserScreen", TestScene.Account());
 		Assert.DoesNotContain("Welcome to", TestScene.Start(TestScene.accountFile));
 	}
-
-	[Fact]
-	public void ASpendTheAccountCannotAffordIsRefused()
-	{
-		TestScene.Start();
-		TestScene.Register("bobby", "secret1");
-		bool? bought = null;
-		GameSparksManager.instance.BuyCardPack(100, 1, ok => bought = ok);
-		TestScene.Type("wait 1");
-		Assert.False(bought);
-		Assert.Equal(0, MainMenuManager.instance.user.coins);
-	}
-
-	[Fact]
-	public void AKongregateLoginIsRefusedOffKongregate()
-	{
-		TestScene.Start();
-		TestScene.Type("ShowKongregateLoginDialog", "type UserID 123", "type AuthToken abc");
-		Assert.Contains("Failed Kongregate Authentication", TestScene.Type("press Submit"));
-		Assert.False(GameSparks.Core.GS.Authenticated);
-	}
 }

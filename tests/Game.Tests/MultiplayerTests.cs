@@ -37,7 +37,7 @@ public class MultiplayerTests
 		Assert.True(Time.time - searched >= PhotonNetworkManager.secondsBeforeFake);
 		Assert.Equal(0.5f, GameEngine.instance.GetRemotePlayer().GetComponent<AIPlayer>().difficulty);
 		for (int i = 0; i < 40 && !GameEngine.instance.gameOver; i++)
-			TestScene.Type("Move UP", "Move RIGHT", "Move DOWN", "Move LEFT", "wait 50");
+			TestScene.Type("key Q", "key W", "key S", "key A", "wait 50");
 		Assert.True(GameEngine.instance.gameOver);
 		// The fallback game is rewarded as a matched one: a chest whether won or lost, and the result in the stats.
 		string screen = TestScene.Type("press Okay");

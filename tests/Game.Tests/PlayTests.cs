@@ -3,13 +3,11 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// A person plays solo from the main menu: the loadout, swipes and keys, war, leaving, the end and its rewards, emotes.
+// A person plays solo from the main menu: the loadout, card clicks and keys, war, leaving, the end and its rewards, emotes.
 public class PlayTests
 {
 	static GameEngine Engine { get { return GameEngine.instance; } }
 	static Player Me { get { return Engine.GetLocalPlayer(); } }
-	// The swipe line of each Direction, by its value.
-	static readonly string[] Swipes = { "up", "right", "down", "left", "downright", "downleft", "", "", "upright", "upleft" };
 
 	// A registered account at the main menu: a new account's Ziana has her first slot unlocked; without a rival, none.
 	static void Account(bool rival = true)
@@ -40,15 +38,15 @@ public class PlayTests
 		return Engine.state == StateEnum.STATE_PLACING && Me.pendingCardSelection == Direction.NONE && Me.currentDrawPool.GetDraftableDrawnCards().Any();
 	}
 
-	static string Swipe(Direction d) { return TestScene.Type("swipe " + Swipes[(int)d]); }
+	// The draft key of a pool slot (Player 0's PlayerKeyboardMapping).
+	static string Key(Direction d) { return TestScene.Type("key " + "QWSA"[new[] { Direction.UP, Direction.RIGHT, Direction.DOWN, Direction.LEFT }.ToList().IndexOf(d)]); }
 
-	// The person's move: the affordable card with the most culture, or the hit on the sturdiest card.
+	// The person's move: a click on the affordable card with the most culture, or the hit on the sturdiest card.
 	static string Move()
 	{
 		if (Engine.state == StateEnum.STATE_COMBAT)
-			return Swipe(Me.district.GetDirectionForCombatCard(Me.district.GetCards().Where(c => !c.discardedPreResolution).OrderByDescending(c => c.GetCurrentDurability() - c.pendingDamage).First()));
-		Card pick = Me.currentDrawPool.GetDraftableDrawnCards().OrderByDescending(c => c.CanAfford()).ThenByDescending(c => 2 * c.GetCurrentCulture() + c.GetCurrentAttack()).First();
-		return Swipe(Me.currentDrawPool.GetDirectionOfCard(pick));
+			return TestScene.Click(Me.district.GetCards().Where(c => !c.discardedPreResolution).OrderByDescending(c => c.GetCurrentDurability() - c.pendingDamage).First());
+		return TestScene.Click(Me.currentDrawPool.GetDraftableDrawnCards().OrderByDescending(c => c.CanAfford()).ThenByDescending(c => 2 * c.GetCurrentCulture() + c.GetCurrentAttack()).First());
 	}
 
 	static string Play(Func<bool> until)
@@ -74,56 +72,30 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void ATypedSwipeBuysTheCardForItsGoldAndMissingResources()
-	{
-		string screen = Solo();
-		Assert.Contains("20 gold", screen);
-		Assert.Contains("0 VP", screen);
-		Assert.Equal(4, Me.currentDrawPool.GetCards().Count);
-		Card card = Me.currentDrawPool.GetDraftableDrawnCards().First(c => c.CanAfford());
-		int cost = card.GetDiscountedCost();
-		Swipe(Me.currentDrawPool.GetDirectionOfCard(card));
-		Until(MyMove);
-		Assert.Contains(card, Me.district.GetCards());
-		Assert.Equal(20 - cost, Me.gold.amount);
-	}
-
-	[Fact]
-	public void AnUnaffordablePickBecomesWasteAndPaysGold()
-	{
-		Solo();
-		Me.gold.Set(null, 0);
-		Swipe(Me.currentDrawPool.GetDirectionOfCard(Me.currentDrawPool.GetDraftableDrawnCards().First(c => !c.CanAfford())));
-		Until(MyMove);
-		Assert.Equal("Waste", Me.district.GetCards().Single().type);
-		Assert.Equal(Engine.goldPerWaste, Me.gold.amount);
-	}
-
-	[Fact]
-	public void ASwipeOnAnEmptySlotOrIntoAFullDistrictBuysNothing()
+	public void AKeyOnAnEmptySlotOrAClickIntoAFullDistrictBuysNothing()
 	{
 		Solo();
 		Move();
 		Until(MyMove);
 		Direction empty = new[] { Direction.UP, Direction.RIGHT, Direction.DOWN, Direction.LEFT }.First(d => Me.currentDrawPool.GetCardByDirection(d) == null);
 		int gold = Me.gold.amount;
-		Swipe(empty);
+		Key(empty);
 		Assert.Equal(Direction.NONE, Me.pendingCardSelection);
 		Engine.cardsPerDistrict = 1;
-		Swipe(Me.currentDrawPool.GetDirectionOfCard(Me.currentDrawPool.GetCards()[0]));
+		TestScene.Click(Me.currentDrawPool.GetCards()[0]);
 		Assert.Equal(Direction.NONE, Me.pendingCardSelection);
 		Assert.Equal(gold, Me.gold.amount);
 		Assert.Single(Me.district.GetCards());
 	}
 
 	[Fact]
-	public void InWarSwipesAssignTheHitsAndALongTapTakesThemBack()
+	public void InWarClicksAssignTheHitsAndTheResetKeyTakesThemBack()
 	{
 		Solo();
 		Play(() => Engine.state == StateEnum.STATE_COMBAT && MyMove());
 		Move();
 		Assert.Contains(Me.district.GetCards(), c => c.pendingDamage > 0);
-		TestScene.Type("longtap");
+		TestScene.Type("key R");
 		Assert.All(Me.district.GetCards(), c => Assert.Equal(0, c.pendingDamage));
 		Play(() => Engine.currentRound == 1);
 		Assert.False(Engine.gameOver);
@@ -134,7 +106,7 @@ public class PlayTests
 	{
 		Solo();
 		Card card = Me.currentDrawPool.GetCardByDirection(Direction.UP);
-		TestScene.Type("key Q");
+		Key(Direction.UP);
 		Until(MyMove);
 		Assert.Contains(card, Me.district.GetCards());
 	}

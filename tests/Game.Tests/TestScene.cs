@@ -24,6 +24,13 @@ public static class TestScene
 		return screen;
 	}
 
+	// The person's click on a card, on its button as the host's `click` makes it (a name may stand for cards on both sides).
+	public static string Click(Card card)
+	{
+		card.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		return Type("wait 0");
+	}
+
 	public static string Register(string user, string password)
 	{
 		return Type("press Register", "type Email " + user + "@example.com", "type Username " + user, "type Password " + password, "press Submit");

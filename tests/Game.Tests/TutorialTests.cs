@@ -1,12 +1,21 @@
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
 public class TutorialTests
 {
-	static readonly string[] swipes = { "up", "right", "down", "left" };
+	// A click on a card, in turn: the draft's four, or in war the district's.
+	static string Click(int move)
+	{
+		Player me = GameEngine.instance.GetLocalPlayer();
+		List<Card> district = me.district.GetCards();
+		Card card = GameEngine.instance.state == StateEnum.STATE_COMBAT ? (district.Count > 0 ? district[move % district.Count] : null)
+			: me.currentDrawPool.GetCardByDirection(new[] { Direction.UP, Direction.RIGHT, Direction.DOWN, Direction.LEFT }[move % 4]);
+		return card ? TestScene.Click(card) : TestScene.Type("wait 2");
+	}
 
 	// Opens a tutorial from the welcome dialog after `done` tutorials were completed (the console cheat), and follows its
-	// popups as a player does: a tap on one waiting for it, a swipe when a step asks for a card, else a wait; until
+	// popups as a player does: Next on one waiting for it, a click on a card when a step asks for one, else a wait; until
 	// the game is over and its reward is shown, which Okay closes.
 	static string Play(string tutorial, int done)
 	{
@@ -17,7 +26,7 @@ public class TutorialTests
 		string screen = TestScene.Type("press Tutorial", "press " + tutorial);
 		for (int i = 0, moves = 0; i < 400 && !screen.Contains("You earned"); i++) {
 			bool asks = new[] { "click on", "buy ", "choice", "to go" }.Any(screen.ToLower().Contains);
-			screen = TestScene.Type(screen.Contains("[Next]") ? "tap" : asks && i % 2 == 0 ? "swipe " + swipes[moves++ % 4] : "wait 2");
+			screen = screen.Contains("[Next]") ? TestScene.Type("press Next") : asks && i % 2 == 0 ? Click(moves++) : TestScene.Type("wait 2");
 		}
 		Assert.Contains("You earned 50 coins!", screen);
 		return TestScene.Type("press Okay");
@@ -58,16 +67,16 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void ASwipeWhileAPopupWaitsForATapIsRefused()
+	public void AClickWhileAPopupWaitsForNextIsRefused()
 	{
 		TestScene.Start();
 		TestScene.Register("bobby", "secret1");
 		string screen = TestScene.Type("press Tutorial", "press Basics");
 		for (int i = 0; i < 20 && !screen.Contains("Here you have 4 possible choices"); i++)
-			screen = TestScene.Type(screen.Contains("[Next]") ? "tap" : "wait 2");
-		screen = TestScene.Type("swipe up");
+			screen = TestScene.Type(screen.Contains("[Next]") ? "press Next" : "wait 2");
+		screen = Click(0);
 		Assert.Contains("Here you have 4 possible choices", screen);
-		Assert.Contains("generate points directly", TestScene.Type("tap", "wait 2"));
+		Assert.Contains("generate points directly", TestScene.Type("press Next", "wait 2"));
 		Assert.Equal(Direction.NONE, GameEngine.instance.GetLocalPlayer().pendingCardSelection);
 	}
 
