@@ -486,7 +486,7 @@ public class Card : MonoBehaviour, IPooledObject {
 		Direction direction = Direction.NONE;
 		if (GameEngine.instance.state == StateEnum.STATE_PLACING && Pool() == local.currentDrawPool) direction = local.currentDrawPool.GetDirectionOfCard(this);
 		else if (GameEngine.instance.state == StateEnum.STATE_COMBAT && transform.parent == local.district.transform) direction = local.district.GetDirectionForCombatCard(this);
-		if (direction != Direction.NONE) local.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_SWIPE, direction), false);
+		if (direction != Direction.NONE) local.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_SWIPE, direction));
 	}
 
 	public void Release() {

@@ -155,7 +155,8 @@ public static class GameScene
 		// The frame-rate overlay is a debug aid the scene keeps switched off.
 		_roots.Remove(Add<FPSDisplay>("FPSDisplay").gameObject);
 
-		Prefabs.Register("NetworkPlayer", Prefab("NetworkPlayer", () => Object<NetworkPlayer>("NetworkPlayer").gameObject));
+		// A networked object, as every PUN-instantiated one is.
+		Prefabs.Register("NetworkPlayer", Prefab("NetworkPlayer", () => Object<PhotonView>("NetworkPlayer").gameObject.AddComponent<NetworkPlayer>().gameObject));
 		// The game's animation queue is work the frames still have to do, unless a tutorial paused it.
 		PlayerLoop.RegisterSystem("AnimationQueue", null, () => AnimationManager2.instance && !AnimationManager2.instance.paused && AnimationManager2.instance.rootPendingActions.Count > 0, null);
 		// In a game the players' numbers carry their icons' names in words, as the cards' faces do: the stand-in draws no sprites.

@@ -3,9 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// One per player, made by PhotonNetwork.Instantiate("NetworkPlayer") when a room is joined (two in
-/// a solo game, both on this device). Every move goes through SendData to both sides, which apply
-/// it the same way (lockstep): the first network player (the room's master) sends the seed and the
-/// start, then only moves follow. Each side records the moves in GameEngine's replay log.
+/// a solo game, both on this device), a networked object whose PhotonView's isMine marks the local
+/// player. Every move goes through SendData by RPC to both sides, which apply it the same way
+/// (lockstep): the master client's network player (the server) sends the seed and the start, then
+/// only moves follow. Each side records the moves in GameEngine's replay log.
 /// </summary>
 public class NetworkPlayer : MonoBehaviour {
 	public static string remotePlayerUserID = string.Empty;
@@ -13,14 +14,18 @@ public class NetworkPlayer : MonoBehaviour {
 
 	public const string AI_USER_ID = "AI";
 
-	public bool isServer;
 	public bool isSolo;
 	public Player player;
 
 	static List<NetworkPlayer> all = new List<NetworkPlayer>();
 
 	bool _started;
-	List<KeyValuePair<int, RemoteCallData>> _relayed = new List<KeyValuePair<int, RemoteCallData>>();
+	PhotonView _view;
+
+	// The master client's network player; in a solo game the local player's.
+	public bool isServer {
+		get { return isSolo ? player == GameEngine.instance.GetLocalPlayer() : _view.owner.isMasterClient; }
+	}
 
 	public static void Init() {
 		all = new List<NetworkPlayer>();
@@ -38,16 +43,18 @@ public class NetworkPlayer : MonoBehaviour {
 
 	void Awake() {
 		all.Add(this);
-		isServer = all.Count == 1;
+		_view = GetComponent<PhotonView>();
 		isSolo = MainMenuManager.instance.isSolo;
-		player = GameEngine.instance.GetPlayerByLocation(isServer ? 0 : 1);
+		// The local player is location 0: this device's object (in a solo game the first of its two).
+		bool local = _view.isMine && (!isSolo || all.Count == 1);
+		player = GameEngine.instance.GetPlayerByLocation(local ? 0 : 1);
 		player.networkPlayer = this;
 		player.resourcePool.Restart();
-		if (isServer) {
+		if (local) {
 			SetupLocalPlayer();
 		}
 		else {
-			SetupOpponent();
+			if (isSolo) SetupOpponent();
 			MainMenuManager.instance.SetRemotePlayerInfo(isServer);
 		}
 		Debug.Log("NetworkPlayer.cs " + (isServer ? "server" : "client") + " for " + player.name + " (" + player.playerName + ")");
@@ -62,7 +69,23 @@ public class NetworkPlayer : MonoBehaviour {
 		bool canPin = !TutorialManager.instance.inTutorial && (level == null || level.humanCanPinCards);
 		player.pinnedRivalCards = canPin && !string.IsNullOrEmpty(player.rivalID) ? new List<string>(user.GetPinnedCardsForRival(player.rivalID, false)) : new List<string>();
 		if (string.IsNullOrEmpty(remotePlayerUserID)) remotePlayerUserID = AI_USER_ID;
-		userIDOfNetPlayer0 = string.IsNullOrEmpty(user.userID) ? remotePlayerUserID : user.userID;
+		if (isServer) userIDOfNetPlayer0 = string.IsNullOrEmpty(user.userID) ? remotePlayerUserID : user.userID;
+		// Who this player is reaches the other side with this object, buffered for a side that joins or rejoins later.
+		_view.RPC("SetPlayerInfo", PhotonTargets.OthersBuffered, player.playerName, user.userID, player.rivalID, player.pinnedRivalCards.ToArray(), player.unlockedCards.ToArray(), GameEngine.instance.replayLog.Count);
+	}
+
+	// The other person, from their own device. A side that rejoins a game under way gets from the server the moves
+	// it missed since logCount, and catches up on them.
+	[PunRPC]
+	void SetPlayerInfo(string playerName, string userID, string rivalID, string[] pinnedCards, string[] unlockedCards, int logCount) {
+		player.playerName = playerName;
+		player.rivalID = rivalID;
+		player.pinnedRivalCards = new List<string>(pinnedCards);
+		player.unlockedCards = new List<string>(unlockedCards);
+		remotePlayerUserID = userID;
+		if (isServer) userIDOfNetPlayer0 = userID;
+		if (GameEngine.instance.state != StateEnum.STATE_PREGAME && GameEngine.instance.GetLocalPlayer().networkPlayer.isServer)
+			for (int i = logCount; i < GameEngine.instance.replayLog.Count; i++) GameEngine.instance.replayLog.ReplayFromServerToClient(i);
 	}
 
 	// The other side of a solo game: the campaign's rival, or a random rival with random cards.
@@ -91,7 +114,7 @@ public class NetworkPlayer : MonoBehaviour {
 	}
 
 	void Update() {
-		if (isServer && !_started && all.Count >= 2) {
+		if (isServer && _view.isMine && !_started && all.Count >= 2) {
 			_started = true;
 			// A replay brings its own seed and start (GameEngine feeds the log through ReceiveData).
 			if (!MainMenuManager.instance.fromReplay) {
@@ -99,38 +122,34 @@ public class NetworkPlayer : MonoBehaviour {
 				SendData(CreateRemoteCallData(RemoteCallType.TYPE_START_GAME, Direction.NONE));
 			}
 		}
-		// Moves relayed through the server come back on a later frame, in the order they were sent.
-		while (_relayed.Count > 0 && _relayed[0].Key < Time.frameCount) {
-			RemoteCallData data = _relayed[0].Value;
-			_relayed.RemoveAt(0);
-			DoSendData(data, GameEngine.instance.replayLog.Count, GameEngine.instance.replayLog.Count, false);
-		}
 	}
 
 	/// <summary>
-	/// Sends this player's move to both sides. viaServer: it comes back from the server on a later
-	/// frame; false: this side applies it at once (the AI's and a click's moves, which it reads back
-	/// straight away).
+	/// Sends this player's move to both sides by RPC. viaServer: both sides get it from the server,
+	/// in one order, on a later frame (a person's moves); false: this side applies it at once (the
+	/// AI's moves, which only this side makes).
 	/// </summary>
 	public void SendData(RemoteCallData data, bool viaServer = true) {
-		if (viaServer) {
-			_relayed.Add(new KeyValuePair<int, RemoteCallData>(Time.frameCount, data));
-		}
-		else {
-			DoSendData(data, GameEngine.instance.replayLog.Count, GameEngine.instance.replayLog.Count, false);
-		}
+		_view.RPC("ReceiveRPC", viaServer ? PhotonTargets.AllViaServer : PhotonTargets.All, (int)data.t, (int)data.d, data.iv, GameEngine.instance.replayLog.Count, false);
 	}
 
 	/// <summary>
-	/// Delivers a move to every side. Both sides of a solo game are this device, so it is applied
-	/// once; a pending move (a catch-up after reconnecting) waits in the replay log for CatchUp.
+	/// Delivers a move to every side; a pending move (the server resending what a rejoining side
+	/// missed) goes to the other side only, where it waits in the replay log for CatchUp.
 	/// </summary>
 	public void DoSendData(RemoteCallData data, int replayID, int logCount, bool pending) {
-		if (pending) {
-			GameEngine.instance.replayLog.RecordData(data, player.netID, replayID, true);
+		_view.RPC("ReceiveRPC", pending ? PhotonTargets.Others : PhotonTargets.All, (int)data.t, (int)data.d, data.iv, replayID, pending);
+	}
+
+	[PunRPC]
+	void ReceiveRPC(int type, int direction, int intValue, int replayID, bool pending) {
+		RemoteCallData data = CreateRemoteCallData((RemoteCallType)type, (Direction)direction, intValue);
+		if (!pending) {
+			ReceiveData(data, replayID, GameEngine.instance.replayLog.Count);
 			return;
 		}
-		ReceiveData(data, replayID, logCount);
+		GameEngine.instance.replayLog.RecordData(data, player.netID, replayID, true);
+		GameEngine.instance.replayLog.CatchUp();
 	}
 
 	public void ReceiveData(RemoteCallData data, int replayID, int logCount) {
@@ -152,6 +171,11 @@ public class NetworkPlayer : MonoBehaviour {
 	}
 
 	public void EmitEmote(string emote) {
+		_view.RPC("EmoteRPC", PhotonTargets.All, emote);
+	}
+
+	[PunRPC]
+	void EmoteRPC(string emote) {
 		EmoticonManager.instance.HandleEmoteRPC(emote, player);
 	}
 

@@ -20,6 +20,6 @@ public class PlayerKeyboardMapping : MonoBehaviour
 		KeyCode[] keys = { topLeft, topRight, botRight, botLeft, reset };
 		Direction[] moves = { Direction.UP, Direction.RIGHT, Direction.DOWN, Direction.LEFT, Direction.LONG_TAP };
 		for (int i = 0; i < keys.Length; i++)
-			if (keys[i] != KeyCode.None && Input.GetKeyDown(keys[i])) player.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_SWIPE, moves[i]), false);
+			if (keys[i] != KeyCode.None && Input.GetKeyDown(keys[i])) player.networkPlayer.SendData(NetworkPlayer.CreateRemoteCallData(RemoteCallType.TYPE_SWIPE, moves[i]));
 	}
 }

@@ -1,4 +1,5 @@
 // Stand-in for PUN classic's PhotonNetwork and room types: offline mode as PUN's; online, a server where nobody else is. Callbacks come on later frames.
+// InstantiateAsOtherClient is the stand-in's own API, for the tests alone.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -14,6 +15,7 @@ public enum MatchmakingMode { FillRoom }
 
 public class PhotonPlayer {
 	public int ID { get; internal set; }
+	public bool isMasterClient { get { return PhotonNetwork.masterClient == this; } }
 	internal PhotonPlayer() { ID = -1; }
 }
 
@@ -59,6 +61,7 @@ public static class PhotonNetwork {
 	static bool initialConnect;
 	static Room onlineRoom, offlineRoom;
 	static readonly PhotonPlayer localPlayer = new PhotonPlayer();
+	internal static PhotonPlayer masterClient, instantiatingOwner;
 	static readonly List<GameObject> instantiated = new List<GameObject>();
 	static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
 
@@ -73,6 +76,7 @@ public static class PhotonNetwork {
 		initialConnect = false;
 		onlineRoom = offlineRoom = null;
 		localPlayer.ID = -1;
+		masterClient = null;
 		instantiated.Clear();
 		queue.Clear();
 	}
@@ -257,6 +261,19 @@ public static class PhotonNetwork {
 		return go;
 	}
 
+	// An object another client instantiated in this room, as PUN brings it in here; masterClient: that client is the
+	// room's master from now on (as when this client rejoins a room the other kept).
+	public static GameObject InstantiateAsOtherClient(string prefabName, bool masterClient) {
+		PhotonPlayer other = new PhotonPlayer { ID = localPlayer.ID + 1 };
+		if (masterClient) PhotonNetwork.masterClient = other;
+		instantiatingOwner = other;
+		try {
+			return UnityEngine.Object.Instantiate(Prefabs.Find(prefabName));
+		} finally {
+			instantiatingOwner = null;
+		}
+	}
+
 	public static void DestroyPlayerObjects(PhotonPlayer targetPlayer) {
 		if (targetPlayer == null) {
 			Debug.LogError("DestroyPlayerObjects() failed, cause parameter 'targetPlayer' was null.");
@@ -279,6 +296,7 @@ public static class PhotonNetwork {
 			if (offline || state != ClientState.Joining) return;
 			onlineRoom = new Room(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions);
 			localPlayer.ID = 1;
+			masterClient = localPlayer;
 			state = ClientState.Joined;
 			Send("OnCreatedRoom");
 			Send("OnJoinedRoom");
@@ -300,6 +318,7 @@ public static class PhotonNetwork {
 		}
 		offlineRoom = new Room(roomName, roomOptions);
 		localPlayer.ID = 1;
+		masterClient = localPlayer;
 		Room entered = offlineRoom;
 		Later(() => {
 			if (!offline || offlineRoom != entered) return;
@@ -309,7 +328,7 @@ public static class PhotonNetwork {
 		return true;
 	}
 
-	static void Later(Action action) {
+	internal static void Later(Action action) {
 		queue.Add(new KeyValuePair<int, Action>(PlayerLoop.frameCount, action));
 	}
 

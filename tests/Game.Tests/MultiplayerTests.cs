@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -111,5 +112,59 @@ public class MultiplayerTests
 		} finally {
 			File.Move(file + ".off", file);
 		}
+	}
+
+	// vs Friend: this client made the room; the friend's network player arrives as another client's object, with who they are.
+	static PhotonView Friend(bool master)
+	{
+		Begin();
+		Search("vs Friend", "type Password lucky7", "press Play");
+		PhotonView friend = PhotonNetwork.InstantiateAsOtherClient("NetworkPlayer", master).GetComponent<PhotonView>();
+		friend.RPCFromOtherClient("SetPlayerInfo", "Kim", "kim-id", "lorenzo", new string[0], GameData.instance.GetStarterCards().ToArray(), 0);
+		return friend;
+	}
+
+	static void Move(PhotonView view, Direction d, bool pending = false)
+	{
+		view.RPCFromOtherClient("ReceiveRPC", (int)RemoteCallType.TYPE_SWIPE, (int)d, 0, GameEngine.instance.replayLog.Count, pending);
+	}
+
+	[Fact]
+	public void AFriendsNetworkPlayerBringsTheirNameRivalMovesAndEmotes()
+	{
+		PhotonView friend = Friend(false);
+		string screen = TestScene.Type("wait 1");
+		Player them = GameEngine.instance.GetRemotePlayer();
+		Assert.Contains("Round 1/4   Build   Turn 1", screen);
+		Assert.Contains("Kim\n", screen);
+		Assert.Contains("[Lorenzo]", screen);
+		Assert.Equal("kim-id", them.userID);
+		Card card = them.currentDrawPool.GetCardByDirection(Direction.UP);
+		Move(friend, Direction.UP);
+		TestScene.Click(GameEngine.instance.GetLocalPlayer().currentDrawPool.GetCardByDirection(Direction.UP));
+		Assert.Contains(card, them.district.GetCards());
+		friend.RPCFromOtherClient("EmoteRPC", "Good Game!");
+		Assert.Contains("Kim says: Good Game!", TestScene.Type("wait 1"));
+	}
+
+	[Fact]
+	public void ARejoiningSideCatchesUpOnTheMovesTheServerResends()
+	{
+		PhotonView server = Friend(true), mine = GameEngine.instance.GetLocalPlayer().networkPlayer.GetComponent<PhotonView>();
+		// What ReplayFromServerToClient resends from the server's log: the seed and the start, then two turns of moves.
+		server.RPCFromOtherClient("ReceiveRPC", (int)RemoteCallType.TYPE_SEED, (int)Direction.NONE, 12345, 0, true);
+		server.RPCFromOtherClient("ReceiveRPC", (int)RemoteCallType.TYPE_START_GAME, (int)Direction.NONE, 0, 1, true);
+		TestScene.Type("wait 1");
+		Player me = GameEngine.instance.GetLocalPlayer(), them = GameEngine.instance.GetRemotePlayer();
+		int[] before = { me.district.GetCards().Count, them.district.GetCards().Count };
+		Direction Pick(Player p) => p.currentDrawPool.GetDirectionOfCard(p.currentDrawPool.GetDraftableDrawnCards().First());
+		for (int turn = 0; turn < 2; turn++) {
+			Move(server, Pick(them), true);
+			Move(mine, Pick(me), true);
+			TestScene.Type("wait 2");
+		}
+		Assert.Equal(12345, GameRandom.seed);
+		Assert.Contains("Round 1/4   Build   Turn 3", TestScene.Type("screen"));
+		Assert.Equal(new[] { before[0] + 2, before[1] + 2 }, new[] { me.district.GetCards().Count, them.district.GetCards().Count });
 	}
 }
