@@ -130,7 +130,7 @@ public class NetworkPlayer : MonoBehaviour {
 	/// AI's moves, which only this side makes).
 	/// </summary>
 	public void SendData(RemoteCallData data, bool viaServer = true) {
-		_view.RPC("ReceiveRPC", viaServer ? PhotonTargets.AllViaServer : PhotonTargets.All, (int)data.t, (int)data.d, data.iv, GameEngine.instance.replayLog.Count, false);
+		Send(viaServer ? PhotonTargets.AllViaServer : PhotonTargets.All, data, GameEngine.instance.replayLog.Count, false);
 	}
 
 	/// <summary>
@@ -138,7 +138,12 @@ public class NetworkPlayer : MonoBehaviour {
 	/// missed) goes to the other side only, where it waits in the replay log for CatchUp.
 	/// </summary>
 	public void DoSendData(RemoteCallData data, int replayID, int logCount, bool pending) {
-		_view.RPC("ReceiveRPC", pending ? PhotonTargets.Others : PhotonTargets.All, (int)data.t, (int)data.d, data.iv, replayID, pending);
+		Send(pending ? PhotonTargets.Others : PhotonTargets.All, data, replayID, pending);
+	}
+
+	// A move as RPC arguments (enums as ints), unpacked by ReceiveRPC.
+	void Send(PhotonTargets targets, RemoteCallData data, int replayID, bool pending) {
+		_view.RPC("ReceiveRPC", targets, (int)data.t, (int)data.d, data.iv, replayID, pending);
 	}
 
 	[PunRPC]
