@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -37,6 +38,8 @@ public class MultiplayerTests
 		Assert.True(Menu.isFakeMP);
 		Assert.True(Time.time - searched >= PhotonNetworkManager.secondsBeforeFake);
 		Assert.Equal(0.5f, GameEngine.instance.GetRemotePlayer().GetComponent<AIPlayer>().difficulty);
+		// The AI's debugging profile emotes on every round's scoring and at the end, so the game's events are seen to reach it.
+		((AIEmoteProfile)typeof(EmoticonManager).GetField("aiEmoteProfile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EmoticonManager.instance)).SetDebugProfile();
 		for (int i = 0; i < 40 && !GameEngine.instance.gameOver; i++)
 			TestScene.Type("key Q", "key W", "key S", "key A", "wait 50");
 		Assert.True(GameEngine.instance.gameOver);
