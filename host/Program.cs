@@ -43,6 +43,7 @@ public static class Program {
 		CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		PlayerLoop.Reset();
 		UnityEngine.Random.InitState(seed);
+		GameRandom.SetSeed(seed);
 		// A line after `key` runs in the key's frame, as a click does while a key is held.
 		PlayerLoop.RegisterSystem("Host", () => { string l = heldLine; heldLine = null; if (l != null) Interpret(l); }, () => heldLine != null, () => heldLine = null);
 		PlayerLoop.RegisterSystem("Said", Listen, null, () => { spoken.Clear(); heard.Clear(); });
@@ -133,10 +134,18 @@ public static class Program {
 
 	// The active button on the card or rival card of that name or id (or that object name), a face-down one first.
 	static void Click(string name) {
-		Button pick = Active<Button>().Where(b => b.interactable && Names(b.gameObject).Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
+		Button pick = Active<Button>().Where(b => b.interactable && !OffTable(b) && Names(b.gameObject).Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
 			.OrderBy(b => b.GetComponent<CardEffects>()?.IsCardBackImageActive() == true ? 0 : 1).FirstOrDefault();
 		if (pick == null) throw new ArgumentException("No card " + name);
 		pick.onClick.Invoke();
+	}
+
+	// What lies under a player's offscreenCards, where the game parks the cards it deals and takes away, is off the table.
+	static bool OffTable(Component c) {
+		if (GameEngine.instance == null) return false;
+		for (Transform t = c.transform; t != null; t = t.parent)
+			if (GameEngine.instance.orderedPlayers.Any(p => p.offscreenCards == t)) return true;
+		return false;
 	}
 
 	static string[] Names(GameObject go) {
@@ -166,7 +175,7 @@ public static class Program {
 	static string Screen() {
 		StringBuilder screen = new StringBuilder("--- screen ---\n");
 		List<InputField> fields = Active<InputField>().Where(f => f.text != "").ToList();
-		foreach (Text t in Active<Text>()) {
+		foreach (Text t in Active<Text>().Where(t => !OffTable(t))) {
 			InputField field = fields.FirstOrDefault(f => f.placeholder == t);
 			string text = field == null ? Strip(t.text) : field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
 			if (text.Length == 0) continue;

@@ -116,8 +116,9 @@ public class AnimationManager2 : MonoBehaviour {
         // while iterating.
         List<PendingAction2> removeActions = new List<PendingAction2>();
         for(int i=0; i<rootPendingActions.Count; i++) {
-            if (rootPendingActions[i].TryComplete()) {
-                removeActions.Add(rootPendingActions[i]);
+            PendingAction2 root = rootPendingActions[i];
+            if (root.TryComplete()) {
+                removeActions.Add(root);
             }
             // An action can set paused during TryComplete, which stops later roots from advancing
             // this frame.

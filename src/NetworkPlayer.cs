@@ -49,7 +49,8 @@ public class NetworkPlayer : MonoBehaviour {
 		bool local = _view.isMine && (!isSolo || all.Count == 1);
 		player = GameEngine.instance.GetPlayerByLocation(local ? 0 : 1);
 		player.networkPlayer = this;
-		player.resourcePool.Restart();
+		// A side that rejoins mid-game keeps that player's income and resources.
+		if (GameEngine.instance.state == StateEnum.STATE_PREGAME) player.resourcePool.Restart();
 		if (local) {
 			SetupLocalPlayer();
 		}
@@ -74,8 +75,8 @@ public class NetworkPlayer : MonoBehaviour {
 		_view.RPC("SetPlayerInfo", PhotonTargets.OthersBuffered, player.playerName, user.userID, player.rivalID, player.pinnedRivalCards.ToArray(), player.unlockedCards.ToArray(), GameEngine.instance.replayLog.Count);
 	}
 
-	// The other person, from their own device. A side that rejoins a game under way gets from the server the moves
-	// it missed since logCount, and catches up on them.
+	// The other person, from their own device. Mid-game it is that side's return: the wait for it ends, and a side
+	// that rejoins gets from the server the moves it missed since logCount, and catches up on them.
 	[PunRPC]
 	void SetPlayerInfo(string playerName, string userID, string rivalID, string[] pinnedCards, string[] unlockedCards, int logCount) {
 		player.playerName = playerName;
@@ -84,7 +85,9 @@ public class NetworkPlayer : MonoBehaviour {
 		player.unlockedCards = new List<string>(unlockedCards);
 		remotePlayerUserID = userID;
 		if (isServer) userIDOfNetPlayer0 = userID;
-		if (GameEngine.instance.state != StateEnum.STATE_PREGAME && GameEngine.instance.GetLocalPlayer().networkPlayer.isServer)
+		if (GameEngine.instance.state == StateEnum.STATE_PREGAME) return;
+		MainMenuManager.instance.OnPlayersReconnected();
+		if (GameEngine.instance.GetLocalPlayer().networkPlayer.isServer)
 			for (int i = logCount; i < GameEngine.instance.replayLog.Count; i++) GameEngine.instance.replayLog.ReplayFromServerToClient(i);
 	}
 
@@ -116,8 +119,9 @@ public class NetworkPlayer : MonoBehaviour {
 	void Update() {
 		if (isServer && _view.isMine && !_started && all.Count >= 2) {
 			_started = true;
-			// A replay brings its own seed and start (GameEngine feeds the log through ReceiveData).
-			if (!MainMenuManager.instance.fromReplay) {
+			// A replay brings its own seed and start (GameEngine feeds the log through ReceiveData); a side that became
+			// the server mid-game (the master client left) sends neither.
+			if (!MainMenuManager.instance.fromReplay && GameEngine.instance.state == StateEnum.STATE_PREGAME) {
 				SendData(CreateRemoteCallData(RemoteCallType.TYPE_SEED, Direction.NONE, UnityEngine.Random.Range(1, int.MaxValue)));
 				SendData(CreateRemoteCallData(RemoteCallType.TYPE_START_GAME, Direction.NONE));
 			}

@@ -141,7 +141,7 @@ public class TutorialScreen : MonoBehaviour
 					go = card ? card.specialText.gameObject : null;
 					break;
 				case TutorialFocusTargetEnum.GENERATOR_STATS:
-					go = card ? card.specialStats[focusTarget.childPos].gameObject : null;
+					go = card ? card.specialStats[Mathf.Max(0, focusTarget.childPos)].gameObject : null;
 					break;
 				case TutorialFocusTargetEnum.DRAWPOOL:
 					go = GameEngine.instance.GetPlayerByLocation(focusTarget.playerLocation).currentDrawPool.gameObject;

@@ -169,6 +169,13 @@ namespace GameSparks.Core {
 					return null;
 				case "SaveMetrics":
 					if (data != null) foreach (string kind in new[] { "userEvents", "gameEvents" }) foreach (object e in List(data, kind)) Keep(List(account, kind), e, KeptEvents);
+					// A finished game counts as the client counts it: game types 2 and 3 are multiplayer, 1 and 5 solo.
+					foreach (object e in List(data, "userEvents")) {
+						Dictionary<string, object> u = e as Dictionary<string, object>;
+						if (Str(u, "category") != "FinishedGame") continue;
+						string counter = Str(u, "sc") == "2" || Str(u, "sc") == "3" ? "completedMPGames" : Str(u, "sc") == "1" || Str(u, "sc") == "5" ? "completedSoloGames" : null;
+						if (counter != null) account[counter] = Int(account, counter) + 1;
+					}
 					return null;
 				case "AllianceCreate": {
 					Dictionary<string, object> alliance = Dict(account, "alliance");
@@ -277,7 +284,6 @@ namespace GameSparks.Core {
 			account["salt"] = salt;
 			account["passwordHash"] = Hash(salt, password);
 			account["authToken"] = NewId();
-			account["unlockedRivals"] = new List<object> { new Dictionary<string, object> { { "rivalID", "ziana" }, { "xp", 2 }, { "pinnedCards", new List<object>() } } };
 			Save(account);
 			return Session(account, true);
 		}
@@ -323,6 +329,7 @@ namespace GameSparks.Core {
 				account[key] = 0;
 			foreach (string key in Words("unlockedCards flags unlockedRivals currentQuests completedIntroQuests tutorialsCompleted customEmotes ownedCampaigns vendors"))
 				account[key] = new List<object>();
+			account["unlockedRivals"] = new List<object> { new Dictionary<string, object> { { "rivalID", "ziana" }, { "xp", 2 }, { "pinnedCards", new List<object>() } } };
 			return account;
 		}
 

@@ -1,5 +1,5 @@
 // Stand-in for PUN classic's PhotonNetwork and room types: offline mode as PUN's; online, a server where nobody else is. Callbacks come on later frames.
-// InstantiateAsOtherClient is the stand-in's own API, for the tests alone.
+// InstantiateAsOtherClient and OtherClientLeaves are the stand-in's own API, for the tests alone.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -272,6 +272,13 @@ public static class PhotonNetwork {
 		} finally {
 			instantiatingOwner = null;
 		}
+	}
+
+	// Another client leaving the room: its object goes, and this client is the room's master from now on, as PUN passes
+	// the role on to a client that stays.
+	public static void OtherClientLeaves(GameObject go) {
+		masterClient = localPlayer;
+		UnityEngine.Object.Destroy(go);
 	}
 
 	public static void DestroyPlayerObjects(PhotonPlayer targetPlayer) {

@@ -13,7 +13,7 @@ public sealed class PunRPC : Attribute {
 
 public class PhotonView : MonoBehaviour {
 	// The client that instantiated the object: this one, unless a test brought it in as another client's.
-	public PhotonPlayer owner { get; internal set; } = PhotonNetwork.instantiatingOwner ?? PhotonNetwork.player;
+	public PhotonPlayer owner { get; } = PhotonNetwork.instantiatingOwner ?? PhotonNetwork.player;
 	public bool isMine { get { return owner == PhotonNetwork.player; } }
 
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters) {

@@ -170,4 +170,26 @@ public class MultiplayerTests
 		Assert.Contains("Round 1/4   Build   Turn 3", TestScene.Type("screen"));
 		Assert.Equal(new[] { before[0] + 2, before[1] + 2 }, new[] { me.district.GetCards().Count, them.district.GetCards().Count });
 	}
+
+	[Fact]
+	public void TheMasterClientLeavingAndComingBackEndsTheWaitAndTheGameGoesOn()
+	{
+		PhotonView friend = Friend(true);
+		friend.RPCFromOtherClient("ReceiveRPC", (int)RemoteCallType.TYPE_SEED, (int)Direction.NONE, 12345, 0, false);
+		friend.RPCFromOtherClient("ReceiveRPC", (int)RemoteCallType.TYPE_START_GAME, (int)Direction.NONE, 0, 1, false);
+		TestScene.Type("wait 1");
+		Player them = GameEngine.instance.GetRemotePlayer();
+		int income = them.resourcePool.GetIncomeStat().amount, logged = GameEngine.instance.replayLog.Count;
+		// This side stays, and is the master client from now on.
+		PhotonNetwork.OtherClientLeaves(friend.gameObject);
+		PlayerLoop.RunFor(5);
+		Assert.Contains("Opponent disconnected, waiting...", TestScene.Type("screen"));
+		friend = PhotonNetwork.InstantiateAsOtherClient("NetworkPlayer", false).GetComponent<PhotonView>();
+		friend.RPCFromOtherClient("SetPlayerInfo", "Kim", "kim-id", "lorenzo", new string[0], GameData.instance.GetStarterCards().ToArray(), logged);
+		TestScene.Type("wait 1");
+		Assert.False(GameEngine.instance.gameOver);
+		Assert.True(Logged("OpponentReconnected", "4"));
+		Assert.Equal(income, them.resourcePool.GetIncomeStat().amount);
+		Assert.Equal(new[] { logged, 12345 }, new[] { GameEngine.instance.replayLog.Count, GameRandom.seed });
+	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class TutorialTests
@@ -59,7 +60,16 @@ public class TutorialTests
 	[Fact]
 	public void EconomyPlaysToItsEndAndNoTutorialIsLeft()
 	{
-		string screen = Play("Economy", 2);
+		List<string> exceptions = new List<string>();
+		Application.LogCallback log = (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+		Application.logMessageReceived += log;
+		string screen;
+		try {
+			screen = Play("Economy", 2);
+		} finally {
+			Application.logMessageReceived -= log;
+		}
+		Assert.Empty(exceptions);
 		Assert.Equal("basicsMerged,war,economy", Completed());
 		Assert.Equal(50, MainMenuManager.instance.user.coins);
 		Assert.Null(MainMenuManager.instance.user.GetNextTutorialToComplete());
