@@ -173,7 +173,8 @@ namespace GameSparks.Core {
 					foreach (object e in List(data, "userEvents")) {
 						Dictionary<string, object> u = e as Dictionary<string, object>;
 						if (Str(u, "category") != "FinishedGame") continue;
-						string counter = Str(u, "sc") == "2" || Str(u, "sc") == "3" ? "completedMPGames" : Str(u, "sc") == "1" || Str(u, "sc") == "5" ? "completedSoloGames" : null;
+						string sc = Str(u, "sc");
+						string counter = sc == "2" || sc == "3" ? "completedMPGames" : sc == "1" || sc == "5" ? "completedSoloGames" : null;
 						if (counter != null) account[counter] = Int(account, counter) + 1;
 					}
 					return null;
