@@ -131,7 +131,7 @@ public class AICombosLogic
             {
                 result += 1;
             }
-            else if (card.combosWith.Contains("Attacker") && card.GetCurrentAttack(false) > 0)
+            else if (card.combosWith.Contains("Attacker") && choice.GetCurrentAttack(false) > 0)
             {
                 result += 1;
             }

@@ -9,7 +9,7 @@ using UnityEngine;
 public class AIPlayer2 : AIPlayer
 {
 	/// <summary>
-	/// Struct, so any field set on a copy is lost when the caller's copy is read.
+	/// Struct, so UpdateCardData takes it by ref to fill in the generator value.
 	/// </summary>
 	public struct AICardData
 	{
@@ -91,9 +91,9 @@ public class AIPlayer2 : AIPlayer
 		{
 			AICardData cardData = GetAICardData(card);
 
-			UpdateCardData(card, cardData, districtCards, oppDistrictCards);
+			UpdateCardData(card, ref cardData, districtCards, oppDistrictCards);
 
-			totalScore += card.totalValue - card.abilityValue;
+			totalScore += GetCardValue(card, cardData);
 		}
 
 		return totalScore;
@@ -132,12 +132,12 @@ public class AIPlayer2 : AIPlayer
     }
 
 
-	public void UpdateCardData(Card card, AICardData data, List<Card> districtCards, List<Card> oppDistrictCards)
+	public void UpdateCardData(Card card, ref AICardData data, List<Card> districtCards, List<Card> oppDistrictCards)
 	{
-		GeneratesIncomeAndResources(card, data, districtCards, oppDistrictCards);
+		GeneratesIncomeAndResources(card, ref data, districtCards, oppDistrictCards);
 	}
 
-	public void GeneratesIncomeAndResources(Card card, AICardData data, List<Card> districtCards, List<Card> oppDistrictCards)
+	public void GeneratesIncomeAndResources(Card card, ref AICardData data, List<Card> districtCards, List<Card> oppDistrictCards)
 	{
 		// Turns remaining, plus a fixed allowance of 8 extra turns.
 		int turnsLeft = GameEngine.instance.totalTurns + 8 - GameEngine.instance.turnsTaken;

@@ -517,7 +517,9 @@ public class Ability : MonoBehaviour
         if(target.fromTriggeringCard)
         {
             cardsToCheck = new List<Card>();
-            if(target.side == AbilityTargetSide.FRIENDLY && triggerer.triggeringCard.GetCurrentPlayer() == ability.GetComponent<Card>().GetCurrentPlayer())
+            // A trigger without a triggering card, such as the undo recheck, has no candidate.
+            if(triggerer.triggeringCard == null) {}
+            else if(target.side == AbilityTargetSide.FRIENDLY && triggerer.triggeringCard.GetCurrentPlayer() == ability.GetComponent<Card>().GetCurrentPlayer())
             {
                 cardsToCheck.Add(triggerer.triggeringCard);
             }
@@ -1021,7 +1023,7 @@ public class Ability : MonoBehaviour
                             AnimateStatAndCallback(tempInvoker2, this, animationAmount, spriteKey, originalTarget, damageTarget.durStat.transform.position, delegate(PendingAction2 tempInvoker3, int delta) {
                                 if(this.value.changeType == StatChangeType.INIT && appliedDamage == 0)
                                 {
-                                    damageTarget.InitStatByType(tempInvoker, StatType.DAMAGE, appliedDamage);
+                                    damageTarget.InitStatByType(tempInvoker3, StatType.DAMAGE, appliedDamage);
                                     MetricsManager.instance.LogGameMetric(this.GetComponent<Card>().GetCurrentPlayer().userID, damageTarget.GetCurrentPlayer() != this.GetComponent<Card>().GetCurrentPlayer() ? "EnemyDamageFromAbility" : "DamageFromAbility", -damageTarget.damage, this.GetComponent<Card>(), this);
                                 }
                                 else

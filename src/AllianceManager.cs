@@ -236,7 +236,7 @@ public class AllianceManager : MonoBehaviour {
 					}
 				}
 			});
-		dialog.input2.contentType = InputField.ContentType.Alphanumeric;
+		dialog.input1.contentType = InputField.ContentType.Alphanumeric;
 	}
 
 	IEnumerator NotifyFakeUserNameErrorAfterDelay(string playerName) {
@@ -630,9 +630,9 @@ public class AllianceManager : MonoBehaviour {
 
 				// Sort
 				allianceMembers.Sort((x, y) => {
-					if (x.memberStatus == 3) {
+					if (x.memberStatus == 3 && y.memberStatus != 3) {
 						return -1;
-					} else if (y.memberStatus == 3) {
+					} else if (y.memberStatus == 3 && x.memberStatus != 3) {
 						return 1;
 					} else {
 						return y.timeWonToday.CompareTo(x.timeWonToday);
@@ -759,9 +759,13 @@ public class AllianceManager : MonoBehaviour {
 				allianceView.leaveAllianceButton.SetActive(true);
 				allianceView.allianceHeaders.SetActive(true);
 				allianceView.joinAllianceButton.SetActive(false);
+			} else {
+				allianceView.leaveAllianceButton.SetActive(false);
+				allianceView.allianceHeaders.SetActive(false);
+				allianceView.joinAllianceButton.SetActive(true);
 			}
 
-			allianceView.noAllianceText.SetActive(false);
+			allianceView.noAllianceText.SetActive(allianceData.allianceId == string.Empty);
 		} else {
 			Debug.Log("AllianceManager.cs allianceData is null ");
 

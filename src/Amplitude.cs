@@ -154,7 +154,7 @@ public class Amplitude : MonoBehaviour {
         float timeSinceStart = 0.0f;
         bool requestDone = false;
         // Polls every 0.5 seconds for up to 5 seconds; an error found here is logged and the
-        // request is left undisposed.
+        // request disposed.
         while (request != null && requestDone == false && timeSinceStart < 5.0f) {
             requestDone = request.isDone;
 
@@ -165,6 +165,7 @@ public class Amplitude : MonoBehaviour {
                     Debug.Log("Amplitude.cs WWW request with URL: " + request.url + " and jsonstring: " + jsonString+
                                     " has error: " + request.error);
 
+                    request.Dispose();
                     yield break;
                 }
             }

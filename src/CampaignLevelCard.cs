@@ -83,6 +83,11 @@ public class CampaignLevelCard : MonoBehaviour
 		Dialog savingDialog = DialogManager.instance.ShowSavingDialog();
 
 		GameSparksManager.instance.ClaimCampaignReward(campaign.campaignID, campaignLevel.levelIndex, delegate(bool success) {
+			// A claim the server did not record grants nothing.
+			if (!success) {
+				savingDialog.Close();
+				return;
+			}
 
 			rewardUI.GrantCurrentReward(savingDialog, "Campaign", campaignLevel.levelID, "GetRivalCardFromCampaign", "CampaignRivalCard", "GetCardFromCampaign", "CampaignCard", delegate() {
 				PendingAction2 act = AnimationManager2.GetNewRootAction();

@@ -20,8 +20,9 @@ public class ConquestChest : MonoBehaviour
         string name = names [GameRandom.Range (0, names.Count, true)];
         // Removal prevents repeats until Init refills the pool.
         names.Remove (name);
-        GetComponentInChildren<Text> ().text = name;
-        GetComponentInChildren<Text> ().enabled = true;
+        // The chest may still be inactive from Hide or the end of the last conquest.
+        GetComponentInChildren<Text> (true).text = name;
+        GetComponentInChildren<Text> (true).enabled = true;
         GetComponent<Image> ().enabled = true;
         gameObject.SetActive (true);
     }

@@ -256,11 +256,14 @@ public class DeckManager : MonoBehaviour
     {
         List<string> all = new List<string>(fullDeck);
         GameEngine.Shuffle(all);
+        // A campaign level can forbid a player's starter cards, as in GetRandomCardFromListForPlayer.
+        CampaignLevel level = GameEngine.instance.campaignLevel;
+        bool allowDefaultCards = level == null || !((!level.aiHasStarterCards && player == GameEngine.instance.GetRemotePlayer()) || (!level.humanHasStarterCards && player == GameEngine.instance.GetLocalPlayer()));
         foreach (string cardID in all)
         {
             if (GameData.instance.GetCardType(cardID) == type)
             {
-                if (player.unlockedCards.Contains(cardID) || GameData.instance.GetCardRarity(cardID) == CardRarityEnum.RARITY_DEFAULT)
+                if (player.unlockedCards.Contains(cardID) || (allowDefaultCards && GameData.instance.GetCardRarity(cardID) == CardRarityEnum.RARITY_DEFAULT))
                 {
                     return cardID;
                 }

@@ -56,7 +56,9 @@ public class FPSDisplay : MonoBehaviour
             if (MainMenuManager.instance.browserTabActive) {
                 MetricsManager.instance.LogUserMetric("FPS", spikes15, "15", null);
                 MetricsManager.instance.LogUserMetric("FPS", spikes30, "30", null);
-                MetricsManager.instance.LogUserMetric("FPS", Mathf.FloorToInt(fpsTotal / fpsCount), "AVG", null);
+                // No average without a sample, as when the tab was inactive all interval.
+                if (fpsCount > 0)
+                    MetricsManager.instance.LogUserMetric("FPS", Mathf.FloorToInt(fpsTotal / fpsCount), "AVG", null);
                 spikes15 = 0;
                 spikes30 = 0;
                 fpsTotal = 0;

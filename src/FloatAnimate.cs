@@ -22,6 +22,8 @@ public class FloatAnimate : MonoBehaviour {
 		Image image = GetComponent<Image>();
 
 		if (amount != 0) {
+			// A move still running is completed first, so the shift starts from the resting spot.
+			transform.DOKill(true);
 			Vector3 tempPos = transform.localPosition;
 			tempPos.y -= amount;
 			transform.localPosition = tempPos;

@@ -952,7 +952,7 @@ using Opencoding.CommandHandlerSystem;
 
             request.Send((response) => {
 				
-				var result = response.ScriptData.GetString("result");
+				var result = response.ScriptData != null ? response.ScriptData.GetString("result") : null;
 				
                     if (!response.HasErrors) {
                         //If there are no errors in the request and the response is a success
@@ -995,7 +995,7 @@ using Opencoding.CommandHandlerSystem;
                 .SetEventAttribute("memberStatus", newMemberStatus)
                 .Send((response) => {
 
-                    var result = response.ScriptData.GetString("result");
+                    var result = response.ScriptData != null ? response.ScriptData.GetString("result") : null;
 
                     if (!response.HasErrors) {
                         //If there are no errors in the request and the response is a success
@@ -1034,7 +1034,7 @@ using Opencoding.CommandHandlerSystem;
             new LogEventRequest().SetEventKey("AllianceCollectReward")
                 .Send((response) => {
 
-                    var result = response.ScriptData.GetString("result");
+                    var result = response.ScriptData != null ? response.ScriptData.GetString("result") : null;
 
                     if (!response.HasErrors) {
                         //If there are no errors in the request and the response is a success
@@ -1077,7 +1077,7 @@ using Opencoding.CommandHandlerSystem;
             new LogEventRequest().SetEventKey("AllianceListAlliances")
                 .Send((response) => {
 
-                    var result = response.ScriptData.GetString("result");
+                    var result = response.ScriptData != null ? response.ScriptData.GetString("result") : null;
 
                     if (!response.HasErrors) {
                         //If there are no errors in the request and the response is a success

@@ -352,7 +352,7 @@ public class GameTutorial1 : Tutorial {
 		AddTutorialStep("Reusing Cards", "Don't worry, you still own the cards that didn't get chosen.  They may get chosen in the next round.", TutorialTrigger.POST_REFILL_DISTRICT, autoAdvance: true, preventCardsFromBeingBought: true);
 
 		// This is set again so that the finale steps use the drafting layout.
-		_settingUpLocation = TutorialLocationEnum.DRAWPOOL_2;
+		_settingUpLocation = TutorialLocationEnum.DISTRICT_1_RIGHT;
 		AddTutorialStep("Finale", "The final (4th) round is the grand finale.  You choose which 8 of your cards to re-purchase, so you can combine your 8 best cards together.\n\nAnd you get 1 point for every 2 gold leftover.", TutorialTrigger.READY_TO_DRAFT, autoAdvance: true, preventCardsFromBeingBought: true);
 
         AddTutorialStep("Rules", "Whew, that's a lot of rules.  Here's an overview.", TutorialTrigger.AFTER_PREVIOUS, autoAdvance: true, preventCardsFromBeingBought: true);
@@ -488,9 +488,10 @@ public class GameTutorial1 : Tutorial {
 			break;
 
 		case "combat1":
-			// This hides child 3 of the combat reference so that only the first points show. The
-			// split-damage step that follows sets no key and highlights preferredFocusPos 3, so
-			// the child must not be hidden there.
+			// This hides children 2 and 3 of the combat reference so that only the first point
+			// shows; combat2 shows child 2. The split-damage step that follows sets no key and
+			// highlights preferredFocusPos 3, so the child must not be hidden there.
+			extraPrefab.transform.GetChild(2).gameObject.SetActive(false);
 			extraPrefab.transform.GetChild(3).gameObject.SetActive(false);
 			break;
 

@@ -46,6 +46,7 @@ public class OpenCardPackView : MonoBehaviour
             statusTextObject.SetActive(false);
             doneButton.SetActive(false);
             cardPackText.text = MainMenuManager.instance.user.cardPacks.ToString();
+            cardPackTween.Kill(false);
             cardPackTween = openCardPackButton.transform.DOLocalMoveY(10, 2).SetLoops(-1,LoopType.Yoyo).SetEase(Ease.InOutSine);
             cardPackTween.Play();
         }
@@ -282,13 +283,14 @@ public class OpenCardPackView : MonoBehaviour
             
         } 
 
-        // The pack is shown only in the server callback, which runs whatever success says, so the
+        // The pack is shown only in the server callback, and only once the save succeeded, so the
         // view waits for the save round trip.
         Dialog savingDlg = DialogManager.instance.ShowSavingDialog();
 
         GameSparksManager.instance.OpenCardPack(addedCardPack, success =>
         {
             savingDlg.Close();
+            if (!success) return;
             //Play Card Pack burst effect  
             GameObject cardPackburst = (GameObject)Instantiate(cardPackBurstPrefab);
             cardPackburst.GetComponent<ParticleSystem>().Play();
@@ -338,9 +340,7 @@ public class OpenCardPackView : MonoBehaviour
                 {
                     //You drew a card you already had. Grant your maximum regular card's science bonus
                     totalScience += MetagameManager.instance.scienceGainPerRarity[GameData.instance.GetCardRarity(cardID)];
-                    // Adds the running total, not just this drop's science, so earlier duplicates
-                    // are counted again on each new one.
-                    MainMenuManager.instance.user.science += totalScience;
+                    MainMenuManager.instance.user.science += MetagameManager.instance.scienceGainPerRarity[GameData.instance.GetCardRarity(cardID)];
                 }
                 else
                 {
@@ -547,8 +547,9 @@ public class OpenCardPackView : MonoBehaviour
 			DoneCard(cardEffects.gameObject);
 
             // notifiedRivalXP holds how many XP points of this rival are still face down.
-            // Subtracting it from the saved XP and adding 1 gives the XP before this card. With
-            // saved XP 5 and 2 still hidden it gives 4, and the count then drops to 1.
+            // Subtracting it from the saved XP and adding 1 gives the XP once this card is added,
+            // which ShowRivalLevelUpIfNecessary takes. With saved XP 5 and 2 still hidden it gives
+            // 4, and the count then drops to 1.
             int prevRivalXP = MainMenuManager.instance.user.GetRivalXP(rivalCard.GetRivalID()) - notifiedRivalXP[rivalCard.GetRivalID()] + 1;
             MetagameManager.instance.ShowRivalLevelUpIfNecessary(rivalCard.GetRivalID(), prevRivalXP);
             AddOrUpdateDictionary(notifiedRivalXP, rivalCard.GetRivalID(), -1);

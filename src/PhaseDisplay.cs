@@ -50,9 +50,7 @@ public class PhaseDisplay : MonoBehaviour
             if(phase < currentPhase && currentPhase != RESTORE)
             {
                 texts[currentPhase].color = offColor;
-                // This uses the text off color on the image, not imageOffColor as the fade path
-                // does.
-                texts[currentPhase].GetComponentInParent<Image>().color = offColor;
+                texts[currentPhase].GetComponentInParent<Image>().color = imageOffColor;
             }
             else
             {

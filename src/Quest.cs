@@ -87,11 +87,12 @@ public class Quest
 		data.cardID = _cardID;
 		
 		// Picks a shuffled rare rival the player already has at least one slot unlocked for; if
-		// none qualifies, rivalID stays the RANDOM_RIVAL marker.
+		// none qualifies, the first shuffled rival, as the reward rival below falls back to.
 		if (_rivalID == RANDOM_RIVAL)
 		{
 			List<string> rivalIDs = GameData.instance.GetRivalsOfRarity(RarityEnum.RARITY_RARE_RIVAL);
 			GameEngine.Shuffle(rivalIDs);
+			data.rivalID = rivalIDs[0];
 			foreach (string rivalID in rivalIDs)
 			{
 				if (MainMenuManager.instance.user.GetSlotsUnlockedForRival(rivalID) > 0)

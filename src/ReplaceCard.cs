@@ -80,6 +80,10 @@ public class ReplaceCard : Ability {
 						if (city_discards.Count < 1) {
 							city_discards = localTargetCard.GetCurrentPlayer().cityDiscards;
 						}
+						// With both empty there is nothing to redraw.
+						if (city_discards.Count < 1) {
+							return;
+						}
 						
 						// The upper bound is exclusive, so index stays inside the list.
 						int index = GameRandom.Range(0, city_discards.Count);

@@ -33,6 +33,8 @@ public class Round
         vpPerCul = GameEngine.instance.vpPerCul;
         vpPerMil = GameEngine.instance.vpPerMil;
         vpPerGold = 0;
+        noCardsDestroyed = useOnlyOnce = false;
+        cardTypeExcluded = cardTypeWithDiscount = string.Empty;
         // Fresh lists on every Setup, so calling it again for a new round never stacks rewards
         // from an earlier one.
         vpPerConquest = new List<int>();

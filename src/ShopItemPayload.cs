@@ -131,11 +131,13 @@ public class ShopCardPackPayload : ShopItemPayload {
     {
         Dialog savingDlg = DialogManager.instance.ShowSavingDialog();
         // Buying exactly 25 packs first sets the BoughtStarterPack flag. The purchase runs only if
-        // saving the flag succeeds; otherwise the saving dialog stays open.
+        // saving the flag succeeds; otherwise the saving dialog is closed.
         if(numPacks == 25) {
             GameSparksManager.instance.AddFlag("BoughtStarterPack", delegate(bool success) {
                 if(success) {
                     DoBuyCardPack(savingDlg, coinsToSpend);
+                } else {
+                    savingDlg.Close();
                 }
             });
         }
@@ -145,11 +147,11 @@ public class ShopCardPackPayload : ShopItemPayload {
     }
 
     void DoBuyCardPack(Dialog savingDialog, int coinsToSpend) {
-        // The result of success is not checked. The shop reloads and shows the success dialog
-        // either way.
+        // The shop reloads either way; only a purchase the server took shows the success dialog.
         GameSparksManager.instance.BuyCardPack(coinsToSpend, numPacks, delegate(bool success) {
             savingDialog.Close();
             MainMenuManager.instance.shopView.GetComponent<ShopView>().Load();
+            if(!success) return;
             DialogManager.instance.Show("Success", "You bought " + numPacks + " card pack" + (numPacks > 1 ? "s." : "."), "Open", null, null, true, delegate(Dialog dlg) {
                 if(dlg.button1Pressed) {
                     MainMenuManager.instance.OpenCardPackView();
@@ -191,6 +193,7 @@ public class ShopCampaignPayload : ShopItemPayload
         Dialog savingDlg = DialogManager.instance.ShowSavingDialog();
         GameSparksManager.instance.BuyCampaign(coinsToSpend, campaignID, numParts, delegate(bool success) {
             savingDlg.Close();
+            if(!success) return;
             // Reloads whichever view is open. From the campaigns view the Play button is not
             // needed.
             bool viewingCampaigns = MainMenuManager.instance.campaignsView.activeInHierarchy;
@@ -253,6 +256,8 @@ public class ShopCustomEmotePayload : ShopItemPayload
             GameSparksManager.instance.AddFlag("BoughtEmoteWithCoins", delegate (bool success) {
             	if(success) {
 					DoBuyCustomEmote(savingDlg, coinsToSpend);
+				} else {
+					savingDlg.Close();
 				}
             });
         }

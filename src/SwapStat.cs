@@ -83,10 +83,9 @@ public class SwapStat : Ability
                        {
                             Ability.AnimateStatAndCallback (tempInvoker2, this, amountTwo, SpriteKeyOfStat(true), statTwo.transform.position, statOne.transform.position, (PendingAction2 arg1, int value) => 
                             {
-                                // The second card's stat type is written onto card one, so across
-                                // cards the same stat kind is exchanged, unlike the same-card
-                                // branch.
-                                cardOne.InitStatByType(arg1, StatTypeOfStat(true), value);
+                                // As on one card, the value from stat two lands in card one's
+                                // stat one.
+                                cardOne.InitStatByType(arg1, StatTypeOfStat(false), value);
                             }, false, false, false, null, StatSize.SIZE_FLYING, 1);
                         }, parallelized);
 
@@ -98,7 +97,7 @@ public class SwapStat : Ability
                             {
                                 Ability.AnimateStatAndCallback (tempInvoker2, this, amountOne, SpriteKeyOfStat(false), statOne.transform.position, statTwo.transform.position, (PendingAction2 arg1, int value) =>                     
                                 {
-                                    cardTwo.InitStatByType(arg1, StatTypeOfStat(false), value);
+                                    cardTwo.InitStatByType(arg1, StatTypeOfStat(true), value);
                                 }, false, false, false, null, StatSize.SIZE_FLYING, 1);
                             }, parallelized);
                         }

@@ -373,7 +373,8 @@ public class User
                 {
                     if (rival.slots[i].IsCardEligible(s) && !GetPinnedCardsForRival(rivalID, false).Contains(s))
                     {
-                        PinRivalCard(rivalID, s, i);
+                        // Appended: the pins are packed, so an earlier slot left empty leaves no gap.
+                        PinRivalCard(rivalID, s, -1);
                         break;
                     }
                 }
@@ -517,8 +518,8 @@ public class User
         {
             float rankPercent = 0.0f;
 
-            // Check if the data received is what we expect
-            if (userStatsData.leaderboardEntryCount > 0)
+            // Check if the data received is what we expect: a position of 0 means no ranked games
+            if (userStatsData.position != 0 && userStatsData.leaderboardEntryCount > 0)
             {
                 // Percent of players ranked below: position 30 of 200 gives 100 − 15 = 85 (REALM);
                 // position 1 of 100 gives 99 (EMPIRE, "1st Place").

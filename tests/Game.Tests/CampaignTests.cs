@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The campaigns view: browse the parts, unlock them, play a level to its end, claim its reward.
@@ -70,6 +71,16 @@ public class CampaignTests
 	}
 
 	[Fact]
+	public void AnUnlockTheServerRefusesIsNotShownAsDone()
+	{
+		Campaigns();
+		TestScene.Edit(a => a["authToken"] = "expired");
+		string screen = TestScene.Type("press Play Campaign", "press Yes!");
+		Assert.Contains("Communications Error", screen);
+		Assert.DoesNotContain("You unlocked campaign levels!", screen);
+	}
+
+	[Fact]
 	public void AWonLevelIsStoredAsCompletedAndItsRewardWaits()
 	{
 		Unlocked();
@@ -103,6 +114,18 @@ public class CampaignTests
 		Assert.Contains("\"levelClaimed\": 0", TestScene.Account());
 		// Lorenzo had 3 XP from the pack; the level gives 2 more.
 		Assert.Matches("\"rivalID\": \"lorenzo\",\\s*\"xp\": 5,", TestScene.Account());
+	}
+
+	[Fact]
+	public void AClaimTheServerDoesNotRecordGrantsNothing()
+	{
+		Unlocked();
+		TestScene.Type("GameSparksManager.SetCompletedCampaignLevel newtricks 0", "MainMenuManager.CampaignsView");
+		TestScene.Edit(a => a["ownedCampaigns"] = new JArray());
+		string screen = TestScene.Type("press Claim");
+		Assert.Contains("Communications Error", screen);
+		Assert.DoesNotContain("Saving", screen);
+		Assert.Matches("\"rivalID\": \"lorenzo\",\\s*\"xp\": 3,", TestScene.Account());
 	}
 
 	[Fact]

@@ -50,6 +50,13 @@ public class MetagameTests
 		Assert.Contains("Not enough coins", TestScene.Type("press 1 Card Pack"));
 		Assert.Equal(50, (int)Stored()["coins"]);
 		Assert.Equal(0, (int)Stored()["cardPacks"]);
+		// The coins are spent elsewhere before the purchase reaches the server, which refuses it.
+		TestScene.Type("press Okay", "AddCoins 50 test test");
+		TestScene.Edit(a => a["coins"] = 0);
+		string screen = TestScene.Type("press 1 Card Pack");
+		Assert.Contains("Communications Error", screen);
+		Assert.DoesNotContain("You bought", screen);
+		Assert.Equal(0, (int)Stored()["cardPacks"]);
 	}
 
 	[Fact]
@@ -85,6 +92,16 @@ public class MetagameTests
 		Assert.Equal(100, (int)Stored()["coins"]);
 		Assert.Contains("iWin1Normal", Stored()["completedIntroQuests"].Values<string>());
 		Assert.Equal(3, Stored()["currentQuests"].Count());
+	}
+
+	[Fact]
+	public void ARivalQuestForAPlayerWithNoRivalNamesOne()
+	{
+		Account(a => a["unlockedRivals"] = new JArray());
+		Quest quest = QuestManager.instance.GetQuestByID("win2AsRival");
+		User.QuestData data = quest.CreateQuestData();
+		Assert.Contains(data.rivalID, GameData.instance.GetRivalsOfRarity(RarityEnum.RARITY_RARE_RIVAL));
+		Assert.Equal(GameData.instance.GetRivalByID(data.rivalID).rivalName + " Victory", quest.GetTitle(data));
 	}
 
 	[Fact]

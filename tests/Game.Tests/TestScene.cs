@@ -44,12 +44,18 @@ public static class TestScene
 		return Type("press Close", "press Okay");
 	}
 
-	// Edits the account's file and starts the game again on it.
-	public static string Restart(Action<JObject> edit)
+	// Edits the account's file, as the server's store changes under the running game.
+	public static void Edit(Action<JObject> edit)
 	{
 		JObject account = JObject.Parse(Account());
 		edit(account);
 		File.WriteAllText(accountFile, account.ToString());
+	}
+
+	// Edits the account's file and starts the game again on it.
+	public static string Restart(Action<JObject> edit)
+	{
+		Edit(edit);
 		return Start(accountFile);
 	}
 
