@@ -256,9 +256,7 @@ public class DeckManager : MonoBehaviour
     {
         List<string> all = new List<string>(fullDeck);
         GameEngine.Shuffle(all);
-        // A campaign level can forbid a player's starter cards, as in GetRandomCardFromListForPlayer.
-        CampaignLevel level = GameEngine.instance.campaignLevel;
-        bool allowDefaultCards = level == null || !((!level.aiHasStarterCards && player == GameEngine.instance.GetRemotePlayer()) || (!level.humanHasStarterCards && player == GameEngine.instance.GetLocalPlayer()));
+        bool allowDefaultCards = AllowsDefaultCards(player);
         foreach (string cardID in all)
         {
             if (GameData.instance.GetCardType(cardID) == type)
@@ -299,18 +297,7 @@ public class DeckManager : MonoBehaviour
     /// </summary>
     string GetRandomCardFromListForPlayer(List<string> choices, Player player)
     {
-        bool allowDefaultCards = true;
-        if(GameEngine.instance.campaignLevel != null)
-        {
-            if(!GameEngine.instance.campaignLevel.aiHasStarterCards && player == GameEngine.instance.GetRemotePlayer())
-            {
-                allowDefaultCards = false;
-            }
-            else if (!GameEngine.instance.campaignLevel.humanHasStarterCards && player == GameEngine.instance.GetLocalPlayer())
-            {
-                allowDefaultCards = false;
-            }
-        }
+        bool allowDefaultCards = AllowsDefaultCards(player);
 
         List<string> _choices = new List<string>(choices);
         while (_choices.Count>0)
@@ -323,6 +310,26 @@ public class DeckManager : MonoBehaviour
             _choices.Remove(cardID);
         }
         return null;
+    }
+
+    /// <summary>
+    /// A campaign level can forbid the starter cards to the AI or to the person.
+    /// </summary>
+    bool AllowsDefaultCards(Player player)
+    {
+        bool allowDefaultCards = true;
+        if(GameEngine.instance.campaignLevel != null)
+        {
+            if(!GameEngine.instance.campaignLevel.aiHasStarterCards && player == GameEngine.instance.GetRemotePlayer())
+            {
+                allowDefaultCards = false;
+            }
+            else if (!GameEngine.instance.campaignLevel.humanHasStarterCards && player == GameEngine.instance.GetLocalPlayer())
+            {
+                allowDefaultCards = false;
+            }
+        }
+        return allowDefaultCards;
     }
 
     /// <summary>

@@ -339,8 +339,9 @@ public class OpenCardPackView : MonoBehaviour
                 if (MainMenuManager.instance.user.unlockedCards.Contains(cardID))
                 {
                     //You drew a card you already had. Grant your maximum regular card's science bonus
-                    totalScience += MetagameManager.instance.scienceGainPerRarity[GameData.instance.GetCardRarity(cardID)];
-                    MainMenuManager.instance.user.science += MetagameManager.instance.scienceGainPerRarity[GameData.instance.GetCardRarity(cardID)];
+                    int science = MetagameManager.instance.scienceGainPerRarity[GameData.instance.GetCardRarity(cardID)];
+                    totalScience += science;
+                    MainMenuManager.instance.user.science += science;
                 }
                 else
                 {
