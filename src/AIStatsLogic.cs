@@ -45,17 +45,17 @@ public class AIStatsLogic : MonoBehaviour
             return score;
         }
 
-        float meanHealth = (float)oppStats.currentDurability / (float)oppStats.districtCards.Count; 
+        float meanHealth = (float)oppStats.currentDurability / oppStats.districtCards.Count; 
 
 		// Attack above the opponent's mean durability per district gets the full attack/9.
 		// Otherwise it gets half. For example, attack 6 gives 0.67 or 0.33.
 		if (choice.GetCurrentAttack(false) > meanHealth)
 		{
-			score = (float)choice.GetCurrentAttack(false)/9f;
+			score = choice.GetCurrentAttack(false)/9f;
 		}
 		else
 		{
-			score = 0.5f*(float)(choice.GetCurrentAttack(false))/9f;
+			score = 0.5f*(choice.GetCurrentAttack(false))/9f;
 		}
 		
 		return Mathf.Min(1f, score);;
@@ -72,7 +72,7 @@ public class AIStatsLogic : MonoBehaviour
             return score;
         }
 
-        score = (float)choice.GetCurrentDurability(false) / 10f;
+        score = choice.GetCurrentDurability(false) / 10f;
 
         // Both means are scaled by 8, so the ratio between them depends only on per-district
         // health and attack.
@@ -108,7 +108,7 @@ public class AIStatsLogic : MonoBehaviour
         }
         if (choice.GetCurrentCulture() > 0)
         {
-            score = (float)choice.GetCurrentCulture() / max;
+            score = choice.GetCurrentCulture() / max;
         }
         return Mathf.Min(1f, score);
     }
