@@ -48,10 +48,10 @@ public class AISacrificeLogic {
 		float score = 0f;
 		if (choice.GetCurrentCulture() > 0) 
 		{
-            score = (float)choice.GetCurrentCulture();
+            score = choice.GetCurrentCulture();
 		}
 
-        score /= 15f;
+        score /= MAX_CULTURE;
         return Mathf.Min(1, score);
     }
 	
@@ -85,7 +85,7 @@ public class AISacrificeLogic {
 
         if (choice.totalValue > 0)
 		{
-            score = (float)choice.totalValue;
+            score = choice.totalValue;
 		}
 
         score /= 8f;
