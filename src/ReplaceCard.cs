@@ -25,14 +25,12 @@ public class ReplaceCard : Ability {
 			Card originalLocalTargetCard = c;
 
 			AnimationManager2.AddAction((tempInvoker) => {
-				Ability thisAbility = this;
-				
 				bool from_draw_deck = false;
 				bool from_city_deck = false;
 				bool makeUndraftable = false;
 				bool makeFree = false;
 				
-				string cardID = thisAbility.value.custom;
+				string cardID = this.value.custom;
 				if (cardID == "nameOfTarget") {
 					cardID = localTargetCard.cardID;
 					
@@ -130,7 +128,7 @@ public class ReplaceCard : Ability {
 				if (sequence.skipAnimation) {
 					DoReplace(tempInvoker, localTargetCard, makeUndraftable, makeFree, cardID, from_draw_deck, from_city_deck);
 				} else {
-					AnimateStatAndCallback(tempInvoker, this, value, sprite, GetAnimationSourcePosition (originalLocalTargetCard, string.Empty), sourcePosition, (tempInvoker2, value2) => {
+					AnimateStatAndCallback(tempInvoker, this, value, sprite, GetAnimationSourcePosition (originalLocalTargetCard, string.Empty), sourcePosition, (tempInvoker2, amount) => {
 						DoReplace(tempInvoker2, localTargetCard, makeUndraftable, makeFree, cardID, from_draw_deck, from_city_deck);
 					}, false, false, true, null, StatSize.SIZE_FLYING, targetCards.Count);
 				}
