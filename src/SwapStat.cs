@@ -60,19 +60,19 @@ public class SwapStat : Ability
                     {
                         AnimationManager2.AddAction (delegate(PendingAction2 tempInvoker2)
                         {
-                            Ability.AnimateStatAndCallback (tempInvoker2, this, amountTwo, SpriteKeyOfStat(true), statTwo.transform.position, statOne.transform.position, (PendingAction2 arg1, int value) => 
+                            Ability.AnimateStatAndCallback (tempInvoker2, this, amountTwo, SpriteKeyOfStat(true), statTwo.transform.position, statOne.transform.position, (PendingAction2 tempInvoker3, int value) => 
                             {
                                 // The value from stat two lands in stat one, and the next block
                                 // does the reverse, so both stats end up exchanged.
-                                cardOne.InitStatByType(arg1, StatTypeOfStat(false), value);
+                                cardOne.InitStatByType(tempInvoker3, StatTypeOfStat(false), value);
                             }, false, false, false, null, StatSize.SIZE_FLYING, 1);
                         }, parallelized);
 
                         AnimationManager2.AddAction (delegate(PendingAction2 tempInvoker2)
                         {
-                            Ability.AnimateStatAndCallback (tempInvoker2, this, amountOne, SpriteKeyOfStat(false), statOne.transform.position, statTwo.transform.position, (PendingAction2 arg1, int value) =>                     
+                            Ability.AnimateStatAndCallback (tempInvoker2, this, amountOne, SpriteKeyOfStat(false), statOne.transform.position, statTwo.transform.position, (PendingAction2 tempInvoker3, int value) =>                     
                             {
-                                cardTwo.InitStatByType(arg1, StatTypeOfStat(true), value);
+                                cardTwo.InitStatByType(tempInvoker3, StatTypeOfStat(true), value);
                             }, false, false, false, null, StatSize.SIZE_FLYING, 1);
                         }, parallelized);
                         
@@ -81,11 +81,11 @@ public class SwapStat : Ability
                    {
                        AnimationManager2.AddAction (delegate(PendingAction2 tempInvoker2)
                        {
-                            Ability.AnimateStatAndCallback (tempInvoker2, this, amountTwo, SpriteKeyOfStat(true), statTwo.transform.position, statOne.transform.position, (PendingAction2 arg1, int value) => 
+                            Ability.AnimateStatAndCallback (tempInvoker2, this, amountTwo, SpriteKeyOfStat(true), statTwo.transform.position, statOne.transform.position, (PendingAction2 tempInvoker3, int value) => 
                             {
                                 // As on one card, the value from stat two lands in card one's
                                 // stat one.
-                                cardOne.InitStatByType(arg1, StatTypeOfStat(false), value);
+                                cardOne.InitStatByType(tempInvoker3, StatTypeOfStat(false), value);
                             }, false, false, false, null, StatSize.SIZE_FLYING, 1);
                         }, parallelized);
 
@@ -95,9 +95,9 @@ public class SwapStat : Ability
                         {
                             AnimationManager2.AddAction (delegate(PendingAction2 tempInvoker2)
                             {
-                                Ability.AnimateStatAndCallback (tempInvoker2, this, amountOne, SpriteKeyOfStat(false), statOne.transform.position, statTwo.transform.position, (PendingAction2 arg1, int value) =>                     
+                                Ability.AnimateStatAndCallback (tempInvoker2, this, amountOne, SpriteKeyOfStat(false), statOne.transform.position, statTwo.transform.position, (PendingAction2 tempInvoker3, int value) =>                     
                                 {
-                                    cardTwo.InitStatByType(arg1, StatTypeOfStat(true), value);
+                                    cardTwo.InitStatByType(tempInvoker3, StatTypeOfStat(true), value);
                                 }, false, false, false, null, StatSize.SIZE_FLYING, 1);
                             }, parallelized);
                         }
