@@ -33,14 +33,14 @@ public class UndiscardCard : Ability {
                 null
                 ),
                 localTargetCard.durStat.transform.position,
-                (arg1, value) => {
+                (tempInvoker2, value) => {
                     // The undiscard runs in the animation callback, so the card returns only when
                     // the flying stat arrives.
-                    localTargetCard.UndiscardPreResolution(arg1, false);
-                    AnimationManager2.AddAction (delegate (PendingAction2 tempInvoker2) {
-                        // Queued under arg1 so EACH_PLACE runs after the card is back in play.
-                        GameEngine.instance.TriggerAllCardAbilities(tempInvoker2, AbilityTrigger.EACH_PLACE, localTargetCard, null);
-                    }, arg1);
+                    localTargetCard.UndiscardPreResolution(tempInvoker2, false);
+                    AnimationManager2.AddAction (delegate (PendingAction2 tempInvoker3) {
+                        // Queued under tempInvoker2 so EACH_PLACE runs after the card is back in play.
+                        GameEngine.instance.TriggerAllCardAbilities(tempInvoker3, AbilityTrigger.EACH_PLACE, localTargetCard, null);
+                    }, tempInvoker2);
                 },
                 false,
                 false,
