@@ -132,7 +132,7 @@ public class AIEconomyLogic {
 
         // Gold is spread over the district slots left out of eight. For example, 12 gold with 4
         // districts gives 12 / 4 = 3.
-        float idealCost = (float)stats.gold / (float)(8f - stats.districtCards.Count);
+        float idealCost = stats.gold / (8f - stats.districtCards.Count);
         float largestOffset = 0f;
 
         // The card furthest from the ideal cost across all choices sets the scale for the score.
@@ -257,7 +257,7 @@ public class AIEconomyLogic {
 			if (stats.income < oppStats.income || stats.income < GameEngine.instance.goldIncome + 3)//Techincally, a 3xGold, 1xIn card always beats a 3x(Res + Gold), 1x In card unless goldIncome is greater than 3
 			{
 				// Income is scaled by 8 and capped at 1 below. For example, 2 income gives 0.25.
-				score = ((float)income / 8f);
+				score = (income / 8f);
 			}
 		}
 		
