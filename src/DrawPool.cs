@@ -184,8 +184,8 @@ public class DrawPool : MonoBehaviour {
 
         GridLayoutGroup[] costGrids = new GridLayoutGroup[] { topCosts, rightCosts, bottomCosts, leftCosts };
         foreach (GridLayoutGroup costGrid in costGrids) {
-            foreach (Transform instance in costGrid.transform) {
-                currentCosts.Add(instance.GetComponent<Stat>());
+            foreach (Transform costTransform in costGrid.transform) {
+                currentCosts.Add(costTransform.GetComponent<Stat>());
             }
         }
 
