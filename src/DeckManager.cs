@@ -28,12 +28,12 @@ public class DeckManager : MonoBehaviour
 
     void AddPhaseCounts(int anyCount, int earlyCount, int mediumCount, int lateCount)
     {
-        var p = new Dictionary<PhaseEnum, int>();
-        p[PhaseEnum.PHASE_ANY] = anyCount;
-        p[PhaseEnum.PHASE_EARLY] = earlyCount;
-        p[PhaseEnum.PHASE_MEDIUM] = mediumCount;
-        p[PhaseEnum.PHASE_LATE] = lateCount;
-        phaseCountsByTurn.Add(p);
+        var phaseCounts = new Dictionary<PhaseEnum, int>();
+        phaseCounts[PhaseEnum.PHASE_ANY] = anyCount;
+        phaseCounts[PhaseEnum.PHASE_EARLY] = earlyCount;
+        phaseCounts[PhaseEnum.PHASE_MEDIUM] = mediumCount;
+        phaseCounts[PhaseEnum.PHASE_LATE] = lateCount;
+        phaseCountsByTurn.Add(phaseCounts);
     }
 
     /// <summary>
@@ -299,15 +299,15 @@ public class DeckManager : MonoBehaviour
     {
         bool allowDefaultCards = AllowsDefaultCards(player);
 
-        List<string> _choices = new List<string>(choices);
-        while (_choices.Count>0)
+        List<string> candidates = new List<string>(choices);
+        while (candidates.Count>0)
         {
-            string cardID = _choices[GameRandom.Range(0,_choices.Count)];
+            string cardID = candidates[GameRandom.Range(0,candidates.Count)];
             if (player.unlockedCards.Contains(cardID) || (allowDefaultCards && GameData.instance.GetCardRarity(cardID) == CardRarityEnum.RARITY_DEFAULT))
             {
                 return cardID;
             }
-            _choices.Remove(cardID);
+            candidates.Remove(cardID);
         }
         return null;
     }
