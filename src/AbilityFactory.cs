@@ -153,13 +153,13 @@ public class AbilityFactory : MonoBehaviour {
             // handle repeating abilities
             if (newAbility.sequence.repeat > 0 && card.abilities.Count == 1)
             {
-                string condition2 = lineData[20];
+                string savedCondition = lineData[20];
                 for (int i = 2; i < 2 + newAbility.sequence.repeat; i++) 
                 {
                     CreateAbility(card, lineData);
                 }
                 // Column 20 is put back after the recursive calls, which share the same list.
-                lineData[20] = condition2;
+                lineData[20] = savedCondition;
             }
         }
     }
@@ -236,10 +236,10 @@ public class AbilityFactory : MonoBehaviour {
                 // Any other token is a one-letter stat code followed by its value, e.g. "a3" is
                 // attack 3; an empty token would throw here.
                 string type = parseValue.Substring(0,1);
-                string value2 = parseValue.Substring(1);
+                string valueText = parseValue.Substring(1);
 
                 // numTargets
-                if (value2 == "=numTargets")
+                if (valueText == "=numTargets")
                 {
                     switch (type)
                     {
@@ -250,7 +250,7 @@ public class AbilityFactory : MonoBehaviour {
                     }
                 }
                 // copyFromCondition
-                else if (value2 == "=copyFromCondition")
+                else if (valueText == "=copyFromCondition")
                 {
                     switch (type)
                     {
@@ -272,7 +272,7 @@ public class AbilityFactory : MonoBehaviour {
                     }
                 }
                 // copyFromConditionAttack
-                else if (value2 == "=copyFromConditionAttack")
+                else if (valueText == "=copyFromConditionAttack")
                 {
                     switch (type)
                     {
@@ -284,7 +284,7 @@ public class AbilityFactory : MonoBehaviour {
                     }
                 }
                 // copyFromConditionCount
-                else if (value2 == "=copyFromConditionCount")
+                else if (valueText == "=copyFromConditionCount")
                 {
                     switch (type)
                     {
@@ -295,7 +295,7 @@ public class AbilityFactory : MonoBehaviour {
                     }
                 }
                 // copyFromTarget
-                else if (value2 == "=copyFromTarget")
+                else if (valueText == "=copyFromTarget")
                 {
                     switch (type)
                     {
@@ -317,7 +317,7 @@ public class AbilityFactory : MonoBehaviour {
                     }
                 }
                 // copyFromTargetCulture
-                else if (value2 == "=copyFromTargetCulture")
+                else if (valueText == "=copyFromTargetCulture")
                 {
                     switch (type)
                     {
@@ -329,7 +329,7 @@ public class AbilityFactory : MonoBehaviour {
                     }
                 }
                 // savedValue
-                else if (value2 == "=savedValue")
+                else if (valueText == "=savedValue")
                 {
                     switch (type)
                     {
@@ -346,30 +346,30 @@ public class AbilityFactory : MonoBehaviour {
                 {
                     // gold
                     case "g":
-                        int.TryParse(value2, out value.gold);
+                        int.TryParse(valueText, out value.gold);
                         break;
                     // income
                     case "i":
-                        int.TryParse(value2, out value.income);
+                        int.TryParse(valueText, out value.income);
                         break;
                     // attack
                     case "a":
-                        int.TryParse(value2, out value.attack);
+                        int.TryParse(valueText, out value.attack);
                         value.useAttack = true;
                         break;
                     // culture
                     case "c":
-                        int.TryParse(value2, out value.culture);
+                        int.TryParse(valueText, out value.culture);
                         value.useCulture = true;
                         break;
                     // durability
                     case "d":
-                        int.TryParse(value2, out value.durability);
+                        int.TryParse(valueText, out value.durability);
                         value.useDurability = true;
                         break;
                     // damage
                     case "x":
-                        int.TryParse(value2, out value.damage);
+                        int.TryParse(valueText, out value.damage);
                         value.useDamage = true;
                         break;
                     // resource
