@@ -94,7 +94,7 @@ public class ReplayLog
     /// </summary>
     public void DownloadFromDatastore(System.Action<string> onSuccess)
     {
-        string temp = @"{
+        string sampleLog = @"{
   ""netPlayer0Cards"": [
    ""thefourhorsemen"",
    ""wardrums"",
@@ -901,7 +901,7 @@ public class ReplayLog
   ]
  }";
         // The key passed here is only handed back to onSuccess.
-        LoadFromData("blah", temp, onSuccess);
+        LoadFromData("blah", sampleLog, onSuccess);
     }
 
     /// <summary>
@@ -910,17 +910,17 @@ public class ReplayLog
     /// </summary>
     void LoadFromData(string key, string data, System.Action<string> onSuccess)
     {
-        LogForSerializing tosend = JsonUtility.FromJson<LogForSerializing>(data);
+        LogForSerializing loaded = JsonUtility.FromJson<LogForSerializing>(data);
         // Any moves recorded before loading are dropped here.
-        log = tosend.log;
+        log = loaded.log;
         if (GameEngine.instance)
         {
-            GameEngine.instance.GetPlayerByPlayerNetID(0).unlockedCards = tosend.netPlayer0Cards;
-            GameEngine.instance.GetPlayerByPlayerNetID(1).unlockedCards = tosend.netPlayer1Cards;
-            GameEngine.instance.GetPlayerByPlayerNetID(0).pinnedRivalCards = tosend.netPlayer0RivalCards;
-            GameEngine.instance.GetPlayerByPlayerNetID(1).pinnedRivalCards = tosend.netPlayer1RivalCards;
-            GameEngine.instance.GetPlayerByPlayerNetID(0).playerName = tosend.netPlayer0Name;
-            GameEngine.instance.GetPlayerByPlayerNetID(1).playerName = tosend.netPlayer1Name;
+            GameEngine.instance.GetPlayerByPlayerNetID(0).unlockedCards = loaded.netPlayer0Cards;
+            GameEngine.instance.GetPlayerByPlayerNetID(1).unlockedCards = loaded.netPlayer1Cards;
+            GameEngine.instance.GetPlayerByPlayerNetID(0).pinnedRivalCards = loaded.netPlayer0RivalCards;
+            GameEngine.instance.GetPlayerByPlayerNetID(1).pinnedRivalCards = loaded.netPlayer1RivalCards;
+            GameEngine.instance.GetPlayerByPlayerNetID(0).playerName = loaded.netPlayer0Name;
+            GameEngine.instance.GetPlayerByPlayerNetID(1).playerName = loaded.netPlayer1Name;
         }
 
         onSuccess(key);
@@ -973,15 +973,15 @@ public class ReplayLog
     {
         if (pendingLog.Count > 0)
         {
-            LogEntry thing = pendingLog[0];
+            LogEntry entry = pendingLog[0];
             pendingLog.RemoveAt(0);
-            // thing.pnid must name an existing player, or the networkPlayer check below throws.
-            Player player = GameEngine.instance.GetPlayerByPlayerNetID(thing.pnid);
+            // entry.pnid must name an existing player, or the networkPlayer check below throws.
+            Player player = GameEngine.instance.GetPlayerByPlayerNetID(entry.pnid);
             if (player.networkPlayer)
             {
-                player.networkPlayer.ReceiveData(thing.d, thing.id, GameEngine.instance.replayLog.Count);
+                player.networkPlayer.ReceiveData(entry.d, entry.id, GameEngine.instance.replayLog.Count);
             }
-            else if (thing.d.t == RemoteCallType.TYPE_LEFT_GAME)
+            else if (entry.d.t == RemoteCallType.TYPE_LEFT_GAME)
             {
                 player.HandleLeaveGame();
             }
