@@ -743,31 +743,31 @@ public class Ability : MonoBehaviour
     /// </summary>
     protected Vector3 GetAnimationSourcePosition(Card target, string sourceSpriteKey = "", int? sourceValue = null)
     {
-        Card tempCard = this.GetComponent<Card>();
+        Card sourceCard = this.GetComponent<Card>();
         if(sequence.animateFromCondition)
         {
             // Assumes ConditionExists has filled at least one condition card.
-            tempCard = this.currentConditionCards[0];
+            sourceCard = this.currentConditionCards[0];
         }
 
         if(sequence.animateFromTarget)
         {
-            tempCard = target;
+            sourceCard = target;
         }
 
         if(sequence.animateFromStat != StatType.NONE)
         {
-            return tempCard.StatTypeToStat(sequence.animateFromStat).transform.position;
+            return sourceCard.StatTypeToStat(sequence.animateFromStat).transform.position;
         }
         else if(sequence.animateFromType)
         {
-            return tempCard.typeStat.transform.position;
+            return sourceCard.typeStat.transform.position;
         }
         else if(sourceSpriteKey != string.Empty)
         {
-            if(tempCard.specialStats.Count > 0)
+            if(sourceCard.specialStats.Count > 0)
             {
-                foreach(Stat stat in tempCard.specialStats)
+                foreach(Stat stat in sourceCard.specialStats)
                 {
                     // Small variants of a special stat use the "Sm" suffix on the sprite key.
                     if(stat.spriteKey == sourceSpriteKey || stat.spriteKey == sourceSpriteKey + "Sm")
@@ -777,14 +777,14 @@ public class Ability : MonoBehaviour
                 }
             }
 
-            Stat iconStat = tempCard.specialText.GetComponent<IconInText>().FindStat(sourceSpriteKey, sourceValue);
+            Stat iconStat = sourceCard.specialText.GetComponent<IconInText>().FindStat(sourceSpriteKey, sourceValue);
             if(iconStat != null)
             {
                 return iconStat.transform.position;
             }
         }
 
-        return tempCard.specialText.transform.position;
+        return sourceCard.specialText.transform.position;
     }
 
     protected void AnimateAndMoveGoldFromValue(PendingAction2 invoker, List<Card> targetCards)
@@ -867,15 +867,15 @@ public class Ability : MonoBehaviour
                         }
 
                         int resourceIndex = 0;
-                        foreach(string value in this.value.resources)
+                        foreach(string resource in this.value.resources)
                         {
-                            string localResource = value;
+                            string localResource = resource;
                             int localResourceIndex = resourceIndex;
                             if(undo)
                             {
                                     // Resource icons use "r" plus the first letter of the resource
                                     // name.
-                                    AnimateStatAndCallback(tempInvoker, this, null, "r" + localResource[0], resPool.GetResourceStat(value).transform.position, targetCards[localI], delegate(PendingAction2 unused, int delta) {
+                                    AnimateStatAndCallback(tempInvoker, this, null, "r" + localResource[0], resPool.GetResourceStat(resource).transform.position, targetCards[localI], delegate(PendingAction2 unused, int delta) {
                                         resPool.RemoveResource(localResource);}, true, false, false, "resourceFrame", StatSize.SIZE_FLYING, totalAnimations);
                             }
                             else
