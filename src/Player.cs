@@ -298,11 +298,11 @@ public class Player : MonoBehaviour {
 		rivalCardTurns = new List<RivalCardTurn> ();
 
 		// Increase randomness by shuffling cards
-		List<string> tempCardsList = new List<string>(pinnedRivalCards);
-		GameEngine.Shuffle(tempCardsList, true);
+		List<string> shuffledPinnedCards = new List<string>(pinnedRivalCards);
+		GameEngine.Shuffle(shuffledPinnedCards, true);
 
 		// Put them in random phases
-		foreach (string pinnedCardID in tempCardsList) 
+		foreach (string pinnedCardID in shuffledPinnedCards) 
 		{
 			RivalCardTurn pinCard = new RivalCardTurn();
 			pinCard.cardID = pinnedCardID;
@@ -476,24 +476,24 @@ public class Player : MonoBehaviour {
 
 	public int NumWasteDeckCards() {
 		List<Card> deckCards = GetDeckCards();
-		int num = 0;
+		int count = 0;
 		foreach(Card deckCard in deckCards) {
 			if(deckCard.cardID == "waste") {
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public int NumRuinedDeckCards() {
 		List<Card> deckCards = GetDeckCards();
-		int num = 0;
+		int count = 0;
 		foreach(Card deckCard in deckCards) {
 			if(deckCard.type == "Ruins") {
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public void DrawCityCards(PendingAction2 invoker) {
@@ -708,25 +708,24 @@ public class Player : MonoBehaviour {
 	}
 	
 	int GetDurabilitySacrificed() {
-		int num = 0;
+		int durabilitySacrificed = 0;
 		foreach(Card card in cardsSacrificed) {
-			num += card.GetCurrentDurability();
+			durabilitySacrificed += card.GetCurrentDurability();
 		}
-		return num;
+		return durabilitySacrificed;
 	}
 	
 	public bool AllCardsMustBeSacrificed() {
 		List<Card> cards = district.GetCards();
-		int num = 0;
+		int totalDurability = 0;
 		foreach(Card card in cards) {
 			if(card.durability > 0 && !card.discardedPreResolution) {
-				int cardDur = card.GetCurrentDurability();
-				num += Mathf.Max(0,cardDur);
+				totalDurability += Mathf.Max(0,card.GetCurrentDurability());
 			}
 		}
 		// The whole district must be sacrificed when the total positive durability of the cards
 		// that can absorb damage is no more than the damage to absorb.
-		return num <= damageToAbsorb;
+		return totalDurability <= damageToAbsorb;
 	}
 	
 	public bool DoneWithCombat() {
@@ -1109,7 +1108,7 @@ public class Player : MonoBehaviour {
 		if(card && !card.discardedPreResolution && card.GetCurrentDurability() - card.pendingDamage > 0 && GetCurrentDamageValue() != -1) {
 			// This captures the remaining durability before pendingDamage is raised, because the
 			// split test below needs the value from before this hit.
-			int removeDurability = card.GetCurrentDurability() - card.pendingDamage;
+			int remainingDurability = card.GetCurrentDurability() - card.pendingDamage;
 			Stat damageStat = null;
 			int currentDamageValue = GetCurrentDamageValue();
 			card.pendingDamage += currentDamageValue;
@@ -1129,7 +1128,7 @@ public class Player : MonoBehaviour {
 			// the hit is split. The card keeps the ceiling half and the floor half is inserted
 			// right after it as a new hit. Example: 7 damage on a card with 2 durability left
 			// becomes 4 on the card and 3 queued next, so damageValues grows by one entry.
-			if(currentDamageValue/2f > removeDurability) {
+			if(currentDamageValue/2f > remainingDurability) {
 				cardSplit = true;
 
 				int oppDamageValue = Mathf.FloorToInt(currentDamageValue/2f);
