@@ -767,7 +767,7 @@ public class Player : MonoBehaviour {
 			// This lays stats out in rows of 4, centred on column 0 with column -1 first, 40 units
 			// apart, each new row lower. Example: stat 5 sits at (0, 0) times 40.
 			float x = -1+i%4;
-			float y = 1-Mathf.FloorToInt((float)i/4f);
+			float y = 1-Mathf.FloorToInt(i/4f);
 			statTransform.localPosition = new Vector3(x*40f,y*40f,0f);
 		}
 	}
