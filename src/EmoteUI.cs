@@ -19,7 +19,7 @@ public class EmoteUI : MonoBehaviour {
     /// </summary>
     public void Show(string emote, string rivalID, float closeDelay) {
         text.text = emote;
-        _rivalCardObject = (GameObject)Instantiate(rivalCardPrefab, Vector3.zero, Quaternion.identity);
+        _rivalCardObject = Instantiate(rivalCardPrefab, Vector3.zero, Quaternion.identity);
         RivalCard rivalCard = _rivalCardObject.GetComponent<RivalCard>();
         rivalCard.SetRivalID(rivalID);
         rivalCard.RefreshUI(null);
