@@ -81,7 +81,7 @@ public class EmoticonManager : MonoBehaviour {
                 string emoteString = emote;
                 // Empty emote strings produce no button.
                 if (emoteString != string.Empty) {
-                    GameObject emoteButton = (GameObject)Instantiate(emoteButtonPrefab, Vector3.zero, Quaternion.identity);
+                    GameObject emoteButton = Instantiate(emoteButtonPrefab, Vector3.zero, Quaternion.identity);
                     emoteButton.GetComponentInChildren<Text>().text = emoteString;
                     UnityEngine.Events.UnityAction listener = new UnityEngine.Events.UnityAction(() => {
                         HandleEmoteButton(emoteString);
@@ -188,7 +188,7 @@ public class EmoticonManager : MonoBehaviour {
             }
         }
 
-        GameObject emoteObj = (GameObject)Instantiate(emotePrefab, Vector3.zero, Quaternion.identity);
+        GameObject emoteObj = Instantiate(emotePrefab, Vector3.zero, Quaternion.identity);
         Transform parentTransform = sendingPlayer.transform;
         emoteObj.transform.SetParent(parentTransform, false);
         // Placed 366 units left of the sender's origin; campaign emotes stay 5 seconds, others
