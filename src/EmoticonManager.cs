@@ -189,8 +189,7 @@ public class EmoticonManager : MonoBehaviour {
         }
 
         GameObject emoteObj = Instantiate(emotePrefab, Vector3.zero, Quaternion.identity);
-        Transform parentTransform = sendingPlayer.transform;
-        emoteObj.transform.SetParent(parentTransform, false);
+        emoteObj.transform.SetParent(sendingPlayer.transform, false);
         // Placed 366 units left of the sender's origin; campaign emotes stay 5 seconds, others
         // 1.5.
         emoteObj.transform.localPosition = new Vector3(-366, 0);
