@@ -27,8 +27,8 @@ public class RandomScale : MonoBehaviour
     /// </summary>
     float GetScaleFactor(SCALE_TYPE scaleType)
     {
-        float hScale = (float)GetComponent<Canvas>().pixelRect.height / 720f;
-        float wScale = (float)GetComponent<Canvas>().pixelRect.width / 1280f;
+        float hScale = GetComponent<Canvas>().pixelRect.height / 720f;
+        float wScale = GetComponent<Canvas>().pixelRect.width / 1280f;
 
         switch (scaleType)
         {
