@@ -19,7 +19,7 @@ class AssetLoader {
     }
     
     static IEnumerator DownloadAssetBundle<T>(string url, int version, Action<T> onLoadComplete) where T : UnityEngine.Object{
-        var Obj = default(T);
+        var asset = default(T);
 
         // The cache must be ready before LoadFromCacheOrDownload is called.
         while (!Caching.ready)
@@ -42,14 +42,14 @@ class AssetLoader {
 
             Debug.Log(request.allAssets[0]);
             // Throws if the bundle has no asset of type T; later assets of that type are ignored.
-            Obj = request.allAssets[0] as T;
+            asset = request.allAssets[0] as T;
 
             // Unload(false) frees the bundle but keeps the loaded asset alive for the callback.
             assetBundle.Unload(false);
         }
 
         if(onLoadComplete != null) {
-            onLoadComplete(Obj);
+            onLoadComplete(asset);
         }
 
     }
