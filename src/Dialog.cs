@@ -201,12 +201,12 @@ public class Dialog : MonoBehaviour
         contentText.color = newColor;
     }
 
-    public void ShowArrowAt(GameObject gameObject)
+    public void ShowArrowAt(GameObject target)
     {
-        StartCoroutine(ShowArrowAfterOneFrame(gameObject));
+        StartCoroutine(ShowArrowAfterOneFrame(target));
     }
 
-    IEnumerator ShowArrowAfterOneFrame(GameObject gameObject)
+    IEnumerator ShowArrowAfterOneFrame(GameObject target)
     {
         // Waiting until the end of the frame lets the layout settle, so the arrow is placed at the
         // target's final position.
@@ -214,7 +214,7 @@ public class Dialog : MonoBehaviour
 
         // Any earlier arrow is removed first, so calling this twice leaves only one arrow.
         RemoveArrow();
-        _focusArrow = FocusArrow.ShowArrowAt(gameObject, 0, 0, 0);
+        _focusArrow = FocusArrow.ShowArrowAt(target, 0, 0, 0);
     }
 
     public void RemoveArrow()
