@@ -279,9 +279,9 @@ public class Dialog : MonoBehaviour
         // on top of it.
         if (!Validate())
         {
-            Dialog d = DialogManager.instance.Show("Missing Information",
+            Dialog warning = DialogManager.instance.Show("Missing Information",
                 "Please fill in all fields to continue.", null, "OK", null, true, null);
-            d.MoveToTopmost();
+            warning.MoveToTopmost();
 
             return;
         }
