@@ -24,9 +24,9 @@ public class FloatAnimate : MonoBehaviour {
 		if (amount != 0) {
 			// A move still running is completed first, so the shift starts from the resting spot.
 			transform.DOKill(true);
-			Vector3 tempPos = transform.localPosition;
-			tempPos.y -= amount;
-			transform.localPosition = tempPos;
+			Vector3 position = transform.localPosition;
+			position.y -= amount;
+			transform.localPosition = position;
 			transform.DOLocalMoveY(transform.localPosition.y + amount, duration);
 		}
 
@@ -37,9 +37,9 @@ public class FloatAnimate : MonoBehaviour {
 		}
 
 		if (image != null) {
-			Color colorTemp = image.color;
-			colorTemp.a = baseAlpha;
-			image.color = colorTemp;
+			Color color = image.color;
+			color.a = baseAlpha;
+			image.color = color;
 			_tween = image.DOFade(alphaTo, duration);
 		}
 	}
@@ -79,9 +79,9 @@ public class FloatAnimate : MonoBehaviour {
 			if (fadeOut) {
 				_tween = image.DOFade(baseAlpha, duration);
 			} else {
-				Color colorTemp = image.color;
-				colorTemp.a = baseAlpha;
-				image.color = colorTemp;
+				Color color = image.color;
+				color.a = baseAlpha;
+				image.color = color;
 			}
 		}
 	}
