@@ -9,15 +9,15 @@ public class FloatingText : MonoBehaviour, IPooledObject {
 	public Text text;
 
 	public static void Show(Vector3 position, string message, ColorEnum color = ColorEnum.None) {
-		FloatingText ft = (FloatingText)ObjectPoolManager.instance.GetObject(PoolType.FLOATING_TEXT);
-		ft.transform.SetParent(null, false);
-		ft.transform.position = position;
-		if (!ft.text) ft.text = ft.GetComponentInChildren<Text>(true);
-		if (ft.text) {
-			ft.text.text = message;
-			ft.text.color = color == ColorEnum.None ? Color.white : ColorEnumHelper.ColorEnumToColor(color);
+		FloatingText floatingText = (FloatingText)ObjectPoolManager.instance.GetObject(PoolType.FLOATING_TEXT);
+		floatingText.transform.SetParent(null, false);
+		floatingText.transform.position = position;
+		if (!floatingText.text) floatingText.text = floatingText.GetComponentInChildren<Text>(true);
+		if (floatingText.text) {
+			floatingText.text.text = message;
+			floatingText.text.color = color == ColorEnum.None ? Color.white : ColorEnumHelper.ColorEnumToColor(color);
 		}
-		ft.transform.DOMove(position + new Vector3(0f, 50f, 0f), AnimationManager2.FLOATING_TEXT_DURATION).OnComplete(ft.Release);
+		floatingText.transform.DOMove(position + new Vector3(0f, 50f, 0f), AnimationManager2.FLOATING_TEXT_DURATION).OnComplete(floatingText.Release);
 	}
 
 	public void Release() {
