@@ -77,7 +77,7 @@ public class IconInText : MonoBehaviour
                             twoDigits = true;
                         }                        
                         Stat stat = null;
-                        CardPhaseIndicator phaseIndicatorStat = null;
+                        CardPhaseIndicator phaseIndicator = null;
 
                         int? value = null;
                         // A space as value means no number, so the icon is shown without an
@@ -169,13 +169,13 @@ public class IconInText : MonoBehaviour
                         }
                         else if (text.text[i] == 'p')
                         {
-                            phaseIndicatorStat = Instantiate(GameEngine.instance.phaseIndicatorPrefab).GetComponent<CardPhaseIndicator>();
-                            phaseIndicatorStat.transform.SetParent(transform, false);
+                            phaseIndicator = Instantiate(GameEngine.instance.phaseIndicatorPrefab).GetComponent<CardPhaseIndicator>();
+                            phaseIndicator.transform.SetParent(transform, false);
                             // Phase indicators are not Stat objects, so they are added to the icon
                             // list directly.
-                            phaseIndicatorStat.phase = DeckManager.StringCodeToPhaseEnum(new string(text.text[i+1], 1));
-                            phaseIndicatorStat.RefreshUI();
-                            embeddedIcons.Add(phaseIndicatorStat);
+                            phaseIndicator.phase = DeckManager.StringCodeToPhaseEnum(new string(text.text[i+1], 1));
+                            phaseIndicator.RefreshUI();
+                            embeddedIcons.Add(phaseIndicator);
                         }
 
                         if (stat != null)
