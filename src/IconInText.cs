@@ -375,10 +375,10 @@ public class IconInText : MonoBehaviour
 
                         // Divides by the canvas scale factor to turn generator positions into
                         // local units.
-                        float stupidX = 1.0f / canvas.scaleFactor * (firstCharUpperLeft.x + firstCharLowerRight.x) / 2;
-                        float stupidY = 1.0f / canvas.scaleFactor * (firstCharLowerRight.y);
-                        stupidY += yOffset -1;
-                        Vector3 mid = new Vector3(stupidX, stupidY);
+                        float localX = 1.0f / canvas.scaleFactor * (firstCharUpperLeft.x + firstCharLowerRight.x) / 2;
+                        float localY = 1.0f / canvas.scaleFactor * (firstCharLowerRight.y);
+                        localY += yOffset -1;
+                        Vector3 mid = new Vector3(localX, localY);
 
                         embeddableIcon.GetGameObject().transform.localPosition = mid;
                     }
