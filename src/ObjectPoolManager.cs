@@ -13,7 +13,7 @@ public class ObjectPoolManager : MonoBehaviour {
 	public GameObject floatingTextPrefab;
 
 	class Entry {
-		public IPooledObject obj;
+		public IPooledObject pooledObject;
 		public int frame;
 	}
 	Dictionary<PoolType, Queue<Entry>> pools = new Dictionary<PoolType, Queue<Entry>>();
@@ -30,27 +30,27 @@ public class ObjectPoolManager : MonoBehaviour {
 
 	public IPooledObject GetObject(PoolType type) {
 		Queue<Entry> pool = Pool(type);
-		IPooledObject obj = null;
-		while (obj == null && pool.Count > 0 && pool.Peek().frame + 2 <= Time.frameCount) {
-			obj = pool.Dequeue().obj;
-			released.Remove(obj);
-			if (!obj.GetGameObject()) obj = null;
+		IPooledObject pooledObject = null;
+		while (pooledObject == null && pool.Count > 0 && pool.Peek().frame + 2 <= Time.frameCount) {
+			pooledObject = pool.Dequeue().pooledObject;
+			released.Remove(pooledObject);
+			if (!pooledObject.GetGameObject()) pooledObject = null;
 		}
-		if (obj == null) {
+		if (pooledObject == null) {
 			GameObject prefab = type == PoolType.CARD ? cardPrefab : type == PoolType.STAT ? statPrefab : floatingTextPrefab;
-			obj = Instantiate(prefab).GetComponent<IPooledObject>();
+			pooledObject = Instantiate(prefab).GetComponent<IPooledObject>();
 		}
-		obj.GetGameObject().SetActive(true);
-		obj.OnGetFromPool();
-		return obj;
+		pooledObject.GetGameObject().SetActive(true);
+		pooledObject.OnGetFromPool();
+		return pooledObject;
 	}
 
-	public void ReleaseObject(PoolType type, IPooledObject obj) {
-		if (obj == null || released.Contains(obj) || !obj.GetGameObject()) return;
-		obj.OnReleaseToPool();
-		obj.GetGameObject().transform.SetParent(transform, false);
-		obj.GetGameObject().SetActive(false);
-		released.Add(obj);
-		Pool(type).Enqueue(new Entry { obj = obj, frame = Time.frameCount });
+	public void ReleaseObject(PoolType type, IPooledObject pooledObject) {
+		if (pooledObject == null || released.Contains(pooledObject) || !pooledObject.GetGameObject()) return;
+		pooledObject.OnReleaseToPool();
+		pooledObject.GetGameObject().transform.SetParent(transform, false);
+		pooledObject.GetGameObject().SetActive(false);
+		released.Add(pooledObject);
+		Pool(type).Enqueue(new Entry { pooledObject = pooledObject, frame = Time.frameCount });
 	}
 }
