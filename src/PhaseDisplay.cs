@@ -65,8 +65,8 @@ public class PhaseDisplay : MonoBehaviour
         currentPhase = phase;
 
         //flash pin
-        Sequence pinChangeSequence2 = DOTween.Sequence().AppendInterval(AnimationManager2.PHASE_TRANSITION_DURATION * 0.12f).AppendInterval(additionalOffset).Append(texts[phase].GetComponentInParent<Image>().DOColor(imageOnColor, AnimationManager2.PHASE_TRANSITION_DURATION *0.5f));
-        Sequence pinBackChangeSequence2 = DOTween.Sequence().AppendInterval(AnimationManager2.PHASE_TRANSITION_DURATION * 0.12f).AppendInterval(additionalOffset).Append(texts[phase].transform.DOScale(new Vector3(1.25f,1.25f,1.25f), AnimationManager2.PHASE_TRANSITION_DURATION * 0.25f).SetLoops(2, LoopType.Yoyo));
+        Sequence pinFlashSequence = DOTween.Sequence().AppendInterval(AnimationManager2.PHASE_TRANSITION_DURATION * 0.12f).AppendInterval(additionalOffset).Append(texts[phase].GetComponentInParent<Image>().DOColor(imageOnColor, AnimationManager2.PHASE_TRANSITION_DURATION *0.5f));
+        Sequence pinScaleSequence = DOTween.Sequence().AppendInterval(AnimationManager2.PHASE_TRANSITION_DURATION * 0.12f).AppendInterval(additionalOffset).Append(texts[phase].transform.DOScale(new Vector3(1.25f,1.25f,1.25f), AnimationManager2.PHASE_TRANSITION_DURATION * 0.25f).SetLoops(2, LoopType.Yoyo));
 
             //fade canvasGroup
         Sequence fadeSequence = DOTween.Sequence().
