@@ -67,8 +67,8 @@ public class SpriteReferences : MonoBehaviour {
 
         if (instance.spriteReferenceDictionary.ContainsKey(key))
         {
-            SpriteReference refer = instance.spriteReferenceDictionary[key];
-            foreach (SpriteReferenceSize size in refer.sizes)
+            SpriteReference spriteReference = instance.spriteReferenceDictionary[key];
+            foreach (SpriteReferenceSize size in spriteReference.sizes)
             {
                 // Needs an exact width match. A key without that size falls through to
                 // notFoundSprite.
