@@ -179,8 +179,7 @@ public partial class Tutorial
     /// </summary>
     public bool FlagSet(TutorialFlag flag)
     {
-        bool value = true;
-        return flags.ContainsKey(flag) && flags[flag] == value;
+        return flags.ContainsKey(flag) && flags[flag];
     }
 
     public virtual void Setup()
