@@ -87,7 +87,7 @@ public class TutorialDialog : MonoBehaviour
 		// badges.
 		if (coinsStat == null)
 		{
-			Stat.AddStat(filterButton.icon.transform, 50, "COINS", null, null, StatSize.SIZE_CARD_STAT);
+			Stat.AddStat(filterButton.icon.transform, MetagameManager.coinsPerTutorial, "COINS", null, null, StatSize.SIZE_CARD_STAT);
 		}
 	}
 
