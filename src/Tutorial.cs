@@ -197,8 +197,7 @@ public partial class Tutorial
     /// </summary>
     public static string GetTapOrClickText(bool capitalize, bool ing = false)
     {
-        string result = string.Empty;
-        result = capitalize ? "Click" : "click";
+        string result = capitalize ? "Click" : "click";
         if(ing)
         {
             result += "ing";
