@@ -171,9 +171,9 @@ public class TutorialScreen : MonoBehaviour
 			}
 		}
 
-		foreach (var card in step.draftCards)
+		foreach (var cardID in step.draftCards)
 		{
-			DeckManager.instance.forceDrawDeck.Add(card);
+			DeckManager.instance.forceDrawDeck.Add(cardID);
 		}
 
 		if (step.trigger == TutorialTrigger.LEFT_DRAFT_CARD_TAPPED
