@@ -77,7 +77,7 @@ public class IconInText : MonoBehaviour
                             twoDigits = true;
                         }                        
                         Stat stat = null;
-                        CardPhaseIndicator phaseIndicatorStat = null;
+                        CardPhaseIndicator phaseIndicator = null;
 
                         int? value = null;
                         // A space as value means no number, so the icon is shown without an
@@ -169,13 +169,13 @@ public class IconInText : MonoBehaviour
                         }
                         else if (text.text[i] == 'p')
                         {
-                            phaseIndicatorStat = Instantiate(GameEngine.instance.phaseIndicatorPrefab).GetComponent<CardPhaseIndicator>();
-                            phaseIndicatorStat.transform.SetParent(transform, false);
+                            phaseIndicator = Instantiate(GameEngine.instance.phaseIndicatorPrefab).GetComponent<CardPhaseIndicator>();
+                            phaseIndicator.transform.SetParent(transform, false);
                             // Phase indicators are not Stat objects, so they are added to the icon
                             // list directly.
-                            phaseIndicatorStat.phase = DeckManager.StringCodeToPhaseEnum(new string(text.text[i+1], 1));
-                            phaseIndicatorStat.RefreshUI();
-                            embeddedIcons.Add(phaseIndicatorStat);
+                            phaseIndicator.phase = DeckManager.StringCodeToPhaseEnum(new string(text.text[i+1], 1));
+                            phaseIndicator.RefreshUI();
+                            embeddedIcons.Add(phaseIndicator);
                         }
 
                         if (stat != null)
@@ -375,10 +375,10 @@ public class IconInText : MonoBehaviour
 
                         // Divides by the canvas scale factor to turn generator positions into
                         // local units.
-                        float stupidX = 1.0f / canvas.scaleFactor * (firstCharUpperLeft.x + firstCharLowerRight.x) / 2;
-                        float stupidY = 1.0f / canvas.scaleFactor * (firstCharLowerRight.y);
-                        stupidY += yOffset -1;
-                        Vector3 mid = new Vector3(stupidX, stupidY);
+                        float localX = 1.0f / canvas.scaleFactor * (firstCharUpperLeft.x + firstCharLowerRight.x) / 2;
+                        float localY = 1.0f / canvas.scaleFactor * (firstCharLowerRight.y);
+                        localY += yOffset -1;
+                        Vector3 mid = new Vector3(localX, localY);
 
                         embeddableIcon.GetGameObject().transform.localPosition = mid;
                     }

@@ -179,8 +179,7 @@ public partial class Tutorial
     /// </summary>
     public bool FlagSet(TutorialFlag flag)
     {
-        bool value = true;
-        return flags.ContainsKey(flag) && flags[flag] == value;
+        return flags.ContainsKey(flag) && flags[flag];
     }
 
     public virtual void Setup()
@@ -198,8 +197,7 @@ public partial class Tutorial
     /// </summary>
     public static string GetTapOrClickText(bool capitalize, bool ing = false)
     {
-        string result = string.Empty;
-        result = capitalize ? "Click" : "click";
+        string result = capitalize ? "Click" : "click";
         if(ing)
         {
             result += "ing";
