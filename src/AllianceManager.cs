@@ -83,7 +83,7 @@ public class AllianceManager : MonoBehaviour {
 			AllianceGetMyData();
 		} else {
 			if (allianceViewComingSoon == null) {
-				allianceViewComingSoon = ((GameObject)Instantiate(allianceViewComingSoonPrefab)).GetComponent<AllianceView>();
+				allianceViewComingSoon = Instantiate(allianceViewComingSoonPrefab).GetComponent<AllianceView>();
 				allianceViewComingSoon.transform.SetParent(allianceViewParent, false);
 			}
 			if (allianceView != null) {
@@ -99,7 +99,7 @@ public class AllianceManager : MonoBehaviour {
 
 	protected void InstantiateAllianceViewIfNecessary() {
 		if (allianceView == null) {
-			allianceView = ((GameObject)Instantiate(allianceViewPrefab)).GetComponent<AllianceView>();
+			allianceView = Instantiate(allianceViewPrefab).GetComponent<AllianceView>();
 			allianceView.transform.SetParent(allianceViewParent, false);
 		}
 	}
@@ -299,7 +299,7 @@ public class AllianceManager : MonoBehaviour {
 		
 	protected void SetupJoinAllianceDialog() {
 		if (joinAllianceDialog == null) {
-			joinAllianceDialog = ((GameObject)Instantiate(joinAllianceDialogPrefab)).GetComponent<JoinAllianceDialog>();
+			joinAllianceDialog = Instantiate(joinAllianceDialogPrefab).GetComponent<JoinAllianceDialog>();
 			joinAllianceDialog.transform.SetParent(dialogParent.transform, false);
 		}
 		
@@ -397,7 +397,7 @@ public class AllianceManager : MonoBehaviour {
 
 	public void AllianceCollectReward() {
 		if (allianceCollectRewardDialog == null) {
-			allianceCollectRewardDialog = ((GameObject)Instantiate(allianceMembersDialogPrefab)).GetComponent<AllianceMembersDialog>();
+			allianceCollectRewardDialog = Instantiate(allianceMembersDialogPrefab).GetComponent<AllianceMembersDialog>();
 			allianceCollectRewardDialog.transform.SetParent(dialogParent.transform, false);
 			}
 
@@ -452,7 +452,7 @@ public class AllianceManager : MonoBehaviour {
 
 	public void AllianceRequests() {
 		if (allianceRequestsDialog == null) {
-			allianceRequestsDialog = ((GameObject)Instantiate(allianceMembersDialogPrefab)).GetComponent<AllianceMembersDialog>();
+			allianceRequestsDialog = Instantiate(allianceMembersDialogPrefab).GetComponent<AllianceMembersDialog>();
 			allianceRequestsDialog.transform.SetParent(dialogParent.transform, false);
 		}
 		
@@ -643,7 +643,7 @@ public class AllianceManager : MonoBehaviour {
 				// Show only those with statuses 0 through 3
 				if (allianceMember.memberStatus >= 0 && allianceMember.memberStatus <= 3) {
 
-					GameObject memberView = (GameObject)Instantiate(allianceMemberPrefab);
+					GameObject memberView = Instantiate(allianceMemberPrefab);
 					memberView.transform.SetParent (allianceView.allianceMembersHolder.transform, false);
 
 					AllianceMemberView memberViewScript = memberView.GetComponent<AllianceMemberView>();
