@@ -415,7 +415,7 @@ public class AllianceManager : MonoBehaviour {
 				AllianceMember member = allianceDoc.members[i];
 				// Statuses 0 through 3 are the members shown in the list. Status 4 is a pending
 				// request (see AreRequestsPresent), so it must not unlock the reward.
-				if (member.memberStatus >= 0 && member.memberStatus <= 3) {
+				if (member.memberStatus >= (int)AllianceMemberStatus.INVITED && member.memberStatus <= (int)AllianceMemberStatus.OWNER) {
 					if (HasWonYesterday(member)) {
 						hasWonYesterday = true;
 					}
@@ -441,7 +441,7 @@ public class AllianceManager : MonoBehaviour {
 				AllianceMember member = allianceDoc.members[i];
 				// Status 4 marks a membership request. Only the owner is checked for pending
 				// requests, so non-owners never see the requests button.
-				if (member.memberStatus == 4) {
+				if (member.memberStatus == (int)AllianceMemberStatus.REQUESTED) {
 					areRequestsPresent = true;
 					break;
 				}			
@@ -463,7 +463,7 @@ public class AllianceManager : MonoBehaviour {
 	public void AcceptAllianceMembershipRequest(string playerId, string playerName) {
 		if (playerId != null && playerId != string.Empty && IsOwner()) {
 			ShowLoadingDialog();
-			GameSparksManager.instance.AllianceChangeMember(playerId, 1, delegate (string result) {
+			GameSparksManager.instance.AllianceChangeMember(playerId, (int)AllianceMemberStatus.MEMBER, delegate (string result) {
 				HideLoadingDialog();
 
 				if (result == "success") {
@@ -630,9 +630,9 @@ public class AllianceManager : MonoBehaviour {
 
 				// Sort
 				allianceMembers.Sort((x, y) => {
-					if (x.memberStatus == 3 && y.memberStatus != 3) {
+					if (x.memberStatus == (int)AllianceMemberStatus.OWNER && y.memberStatus != (int)AllianceMemberStatus.OWNER) {
 						return -1;
-					} else if (y.memberStatus == 3 && x.memberStatus != 3) {
+					} else if (y.memberStatus == (int)AllianceMemberStatus.OWNER && x.memberStatus != (int)AllianceMemberStatus.OWNER) {
 						return 1;
 					} else {
 						return y.timeWonToday.CompareTo(x.timeWonToday);
@@ -641,7 +641,7 @@ public class AllianceManager : MonoBehaviour {
 
 			foreach (AllianceMember allianceMember in allianceMembers) {
 				// Show only those with statuses 0 through 3
-				if (allianceMember.memberStatus >= 0 && allianceMember.memberStatus <= 3) {
+				if (allianceMember.memberStatus >= (int)AllianceMemberStatus.INVITED && allianceMember.memberStatus <= (int)AllianceMemberStatus.OWNER) {
 
 					GameObject memberView = Instantiate(allianceMemberPrefab);
 					memberView.transform.SetParent (allianceView.allianceMembersHolder.transform, false);
@@ -666,10 +666,10 @@ public class AllianceManager : MonoBehaviour {
 
 						memberViewScript.dismissRequestButton.SetActive(false);
 
-						if (allianceMember.memberStatus == 0) {
+						if (allianceMember.memberStatus == (int)AllianceMemberStatus.INVITED) {
 							memberViewScript.collectedText.color = new Color32(233,255,255,255);
 							memberViewScript.collectedText.text = "invited";
-						} else if (allianceMember.memberStatus > 0 && allianceMember.memberStatus <= 3) {
+						} else if (allianceMember.memberStatus > (int)AllianceMemberStatus.INVITED && allianceMember.memberStatus <= (int)AllianceMemberStatus.OWNER) {
 							if (hasWonToday) {
 								memberViewScript.collectedText.text = "yes";
 								memberViewScript.collectedText.color = new Color32(125, 212, 101, 255);	// 7DD465
