@@ -599,10 +599,9 @@ public class AllianceManager : MonoBehaviour {
 		allianceDoc = new AllianceDoc();
 
 		// Clear out the members holder
-		int childs = allianceView.allianceMembersHolder.transform.childCount;
 		// Children are destroyed from the last to the first. Destroy is deferred until the end of
 		// the frame, so the old views stay in the holder until then.
-		for (int i = childs - 1; i >= 0; i--) {
+		for (int i = allianceView.allianceMembersHolder.transform.childCount - 1; i >= 0; i--) {
 			Destroy(allianceView.allianceMembersHolder.transform.GetChild(i).gameObject);
 		}
 
