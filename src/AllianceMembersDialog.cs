@@ -17,11 +17,10 @@ public class AllianceMembersDialog : MonoBehaviour {
 
 	protected void DestroyPreviousChildren()
 	{
-		int n = allianceMembersHolder.transform.childCount;
 		// Destroy only takes effect at the end of the frame, so the old rows still count as
 		// children until then. Nothing else in this class relies on the child count right after
 		// this call.
-		for( int i = n-1; i >= 0; --i )
+		for( int i = allianceMembersHolder.transform.childCount-1; i >= 0; --i )
 		{
 			GameObject.Destroy( allianceMembersHolder.transform.GetChild(i).gameObject );
 		}
