@@ -51,9 +51,9 @@ public class AllianceMembersDialog : MonoBehaviour {
 
         for(int i = 0; i < members.Count; i++)
         {
-            var m = members[i];
+            var member = members[i];
             // Only pending join requests are listed. Other statuses get no row.
-            if(m.memberStatus == (int)AllianceMember.Status.Requesting)
+            if(member.memberStatus == (int)AllianceMember.Status.Requesting)
             {
                 var memberObject = GameObject.Instantiate(AllianceManager.instance.allianceMemberPrefab);
                 // Passing false keeps the prefab's local layout instead of its world position.
@@ -61,10 +61,10 @@ public class AllianceMembersDialog : MonoBehaviour {
                 var memberInfo = memberObject.GetComponent < AllianceMemberView >();
                 if(memberInfo != null)
                 {
-                    memberInfo.memberNameText.text = m.playerName;
+                    memberInfo.memberNameText.text = member.playerName;
                     memberInfo.memberNameText.color = Color.black;
                     memberInfo.memberNameText.SetAllDirty();
-                    memberInfo.playerId = m.playerId;
+                    memberInfo.playerId = member.playerId;
                     memberInfo.removeFromAllianceButton.SetActive(true);
                     memberInfo.acceptRequestButton.SetActive(true);
                     memberInfo.collectedText.gameObject.SetActive(false);
@@ -105,31 +105,31 @@ public class AllianceMembersDialog : MonoBehaviour {
 
         for (int i = 0; i < members.Count; i++)
         {
-            var m = members[i];
+            var member = members[i];
             // Relies on the numeric order of the status enum: every status from InviteAccepted
             // through Admin inclusive gets a row.
-            if (m.memberStatus >= (int)AllianceMember.Status.InviteAccepted &&
-                m.memberStatus <= (int)AllianceMember.Status.Admin)
+            if (member.memberStatus >= (int)AllianceMember.Status.InviteAccepted &&
+                member.memberStatus <= (int)AllianceMember.Status.Admin)
             {
                 var memberObject = GameObject.Instantiate(AllianceManager.instance.allianceMemberPrefab);
                 memberObject.transform.SetParent(allianceMembersHolder.transform, false);
                 var memberInfo = memberObject.GetComponent<AllianceMemberView>();
-                bool won = AllianceManager.instance.HasWonYesterday(m);
+                bool won = AllianceManager.instance.HasWonYesterday(member);
                 if(memberInfo != null)
                 {
-                    memberInfo.memberNameText.text = m.playerName;
+                    memberInfo.memberNameText.text = member.playerName;
                     memberInfo.memberNameText.color = new Color32(1,27,61,255);
                     memberInfo.memberNameText.SetAllDirty();
-                    memberInfo.playerId = m.playerId;
+                    memberInfo.playerId = member.playerId;
                     memberInfo.dismissRequestButton.SetActive(false);
                     memberInfo.removeFromAllianceButton.SetActive(false);
-                    if(m.memberStatus == (int)AllianceMember.Status.Invited)
+                    if(member.memberStatus == (int)AllianceMember.Status.Invited)
                     {
                         memberInfo.collectedText.color = new Color32(1,27,61,255);
                         memberInfo.collectedText.text = "invited";
                     }
-                    else if(m.memberStatus > (int)AllianceMember.Status.Invited &&
-                    m.memberStatus <= (int)AllianceMember.Status.Admin)
+                    else if(member.memberStatus > (int)AllianceMember.Status.Invited &&
+                    member.memberStatus <= (int)AllianceMember.Status.Admin)
                     {
                         if(won)
                         {
