@@ -101,7 +101,7 @@ public class AllianceMembersDialog : MonoBehaviour {
         }
 
         rewardHeaderText.gameObject.SetActive(true);
-        bool cansCollectReward = false;
+        bool canCollectReward = false;
 
         for (int i = 0; i < members.Count; i++)
         {
@@ -137,7 +137,7 @@ public class AllianceMembersDialog : MonoBehaviour {
                             memberInfo.coinRewardStat.Set(null,(int)AllianceRewardType.COINS);
                             memberInfo.collectedText.text = "Yes";
                             memberInfo.collectedText.color = new Color32(125,212,101,255);
-                            cansCollectReward = true;
+                            canCollectReward = true;
                         }
                         else
                         {
@@ -162,7 +162,7 @@ public class AllianceMembersDialog : MonoBehaviour {
                 Debug.Log("AllianceCollectReward Dialog lastCollection time: "+ lastCollectionTime + 
                     " unixtsstartofday: "+ GameEngine.instance.UnixTimestampAtStartOfDay(0));
                 // Set when at least one listed member won yesterday.
-                if (cansCollectReward)
+                if (canCollectReward)
                 {
                     collectRewardButton.SetActive(true);
                     rewardStatusText.gameObject.SetActive(false);
