@@ -34,11 +34,9 @@ public class JoinAllianceDialog : MonoBehaviour
 	{
 		titleText.gameObject.SetActive (true);
 
-		int childCnt = allianceDataParent.transform.childCount;
-
 		// Destroy is deferred to the end of the frame, so old rows stay under the parent and in
 		// childCount until then.
-		for (int i = childCnt - 1; i >=0 ; i--) 
+		for (int i = allianceDataParent.transform.childCount - 1; i >=0 ; i--) 
 		{
 			GameObject.Destroy(allianceDataParent.transform.GetChild(i).gameObject);
 		}
