@@ -30,7 +30,7 @@ public class JoinAllianceDialog : MonoBehaviour
 	}
 
 	protected void SetupAllianceDataListView(List<AllianceDoc> allianceDocList, GameObject allianceDataParent, 
-		Text titleText, GameObject headerText,Text emptyText, string titleString, string emptyAllianceString)
+		Text titleText, GameObject headers,Text emptyText, string titleString, string emptyAllianceString)
 	{
 		titleText.gameObject.SetActive (true);
 
@@ -47,7 +47,7 @@ public class JoinAllianceDialog : MonoBehaviour
 		{
 			emptyText.gameObject.SetActive(true);
 			emptyText.text = emptyAllianceString;
-			headerText.gameObject.SetActive (false);
+			headers.gameObject.SetActive (false);
 			return;
 		}
 
@@ -55,7 +55,7 @@ public class JoinAllianceDialog : MonoBehaviour
 		{
 			emptyText.gameObject.SetActive(true);
 			emptyText.text = emptyAllianceString;
-			headerText.gameObject.SetActive (false);
+			headers.gameObject.SetActive (false);
 			return;
 		}
 		else
@@ -93,7 +93,7 @@ public class JoinAllianceDialog : MonoBehaviour
 		}
 
 		titleText.text = titleString;
-		headerText.SetActive (true);
+		headers.SetActive (true);
 	}
 
 	public void Close()
