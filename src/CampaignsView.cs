@@ -145,8 +145,7 @@ public class CampaignsView : MonoBehaviour {
             c.type = GameData.instance.GetCardType(cardID);
             c.rarity = GameData.instance.GetCardRarity(cardID);
 
-            var iTreeLink1 = c.specialText.GetComponent<IconInText>();
-            iTreeLink1.Reset();
+            c.specialText.GetComponent<IconInText>().Reset();
             
             // The text reads "Completed" only when the hard level is beaten and nothing is left to
             // claim.
