@@ -42,11 +42,11 @@ public class CampaignsView : MonoBehaviour {
         // cards are created only once, and later loads reuse them.
         if (filterButtonsParent.childCount == 0)
         {
-            foreach (Campaign c in CampaignManager.instance.campaigns)
+            foreach (Campaign campaign in CampaignManager.instance.campaigns)
             {
                 var filter = Instantiate(filterButtonPrefab).GetComponent<FilterButton>();
-                filter.Init(c.campaignID, c.campaignName,null,null, HandleFilterButtonClick, false);
-                if (c.campaignID == this.currentCampaignID)
+                filter.Init(campaign.campaignID, campaign.campaignName,null,null, HandleFilterButtonClick, false);
+                if (campaign.campaignID == this.currentCampaignID)
                 {
                     FilterButton.selected = filter;
                 }
@@ -98,9 +98,9 @@ public class CampaignsView : MonoBehaviour {
     public void HandleFilterButtonClick(object selected)
     {
         LoadCampaign((string) selected);
-        foreach(Transform b in filterButtonsParent)
+        foreach(Transform filterButton in filterButtonsParent)
         {
-            b.GetComponent<FilterButton>().RefreshUI();
+            filterButton.GetComponent<FilterButton>().RefreshUI();
         }
     }
 
@@ -135,23 +135,23 @@ public class CampaignsView : MonoBehaviour {
 
         for (int i=0;i<3;i++)
         {
-            Card c = partCards[i];
+            Card partCard = partCards[i];
             // The reward shown for part i comes from its hard level at i*2+1. For example, part 2
             // reads level 5.
             CampaignLevel campaignLevel = campaign.levels[i*2+1];
             string cardID = campaignLevel.rewardID;
-            c.cardID = cardID;
-            c.cardName = GameData.instance.GetCardName(cardID);
-            c.type = GameData.instance.GetCardType(cardID);
-            c.rarity = GameData.instance.GetCardRarity(cardID);
+            partCard.cardID = cardID;
+            partCard.cardName = GameData.instance.GetCardName(cardID);
+            partCard.type = GameData.instance.GetCardType(cardID);
+            partCard.rarity = GameData.instance.GetCardRarity(cardID);
 
-            c.specialText.GetComponent<IconInText>().Reset();
+            partCard.specialText.GetComponent<IconInText>().Reset();
             
             // The text reads "Completed" only when the hard level is beaten and nothing is left to
             // claim.
-            c.shortSpecial = campaignLevel.HasAlreadyBeaten(ocData) && !campaignLevel.IsClaimable(ocData) ? "Completed" : "Beat Part " + PartIndexToNumeral(i) + " of the campaign to earn this card";
-            c.longSpecial = "Can only be obtained by beating the campaign";
-            c.RefreshUI();
+            partCard.shortSpecial = campaignLevel.HasAlreadyBeaten(ocData) && !campaignLevel.IsClaimable(ocData) ? "Completed" : "Beat Part " + PartIndexToNumeral(i) + " of the campaign to earn this card";
+            partCard.longSpecial = "Can only be obtained by beating the campaign";
+            partCard.RefreshUI();
 
             slotDescriptions[i].text = PartIndexToNumeral(i) + ". " + campaignLevel.partName;
         }
