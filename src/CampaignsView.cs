@@ -56,7 +56,7 @@ public class CampaignsView : MonoBehaviour {
 
             // One display card per part. LoadCampaign overwrites each card's ID with that part's
             // reward, so the "waste" card is only a base to fill in.
-            for (int i=0;i<3;i++)
+            for (int i=0;i<MetagameManager.partsPerCampaign;i++)
             {
                 Card waste = GameData.instance.CreateCard("waste");
                 waste.transform.SetParent(partCardsParent, false);
@@ -65,7 +65,7 @@ public class CampaignsView : MonoBehaviour {
                 partCards.Add(waste);
             }
 
-            for (int i=0;i<3;i++)
+            for (int i=0;i<MetagameManager.partsPerCampaign;i++)
             {
                 Text desc = Instantiate(slotDescriptionPrefab).GetComponent<Text>();
                 desc.transform.SetParent(slotDescriptionsParent, false);
@@ -74,7 +74,7 @@ public class CampaignsView : MonoBehaviour {
             }
 
             // Two level cards per part, one for normal and one for hard.
-            for (int i=0;i<2;i++)
+            for (int i=0;i<MetagameManager.levelsPerCampaignPart;i++)
             {
                 var levelCard = Instantiate(campaignCardPrefab).GetComponent<CampaignLevelCard>();
                 levelCard.transform.SetParent(allCardsGrid.transform, false);
@@ -133,12 +133,12 @@ public class CampaignsView : MonoBehaviour {
         }
         
 
-        for (int i=0;i<3;i++)
+        for (int i=0;i<MetagameManager.partsPerCampaign;i++)
         {
             Card partCard = partCards[i];
             // The reward shown for part i comes from its hard level at i*2+1. For example, part 2
             // reads level 5.
-            CampaignLevel campaignLevel = campaign.levels[i*2+1];
+            CampaignLevel campaignLevel = campaign.levels[i*MetagameManager.levelsPerCampaignPart+1];
             string cardID = campaignLevel.rewardID;
             partCard.cardID = cardID;
             partCard.cardName = GameData.instance.GetCardName(cardID);
@@ -192,22 +192,22 @@ public class CampaignsView : MonoBehaviour {
     {
         Campaign campaign = CampaignManager.instance.GetCampaignByID(currentCampaignID);
         // Title, flavor text and the metric all come from the normal level of the part.
-        CampaignLevel campaignLevel = campaign.levels[part * 2 + 0];
+        CampaignLevel campaignLevel = campaign.levels[part * MetagameManager.levelsPerCampaignPart + 0];
 
         MetricsManager.instance.LogUserMetric("ViewCampaign", 1, campaignLevel.levelID);
 
         selectedPartTitle.text = "Part " + PartIndexToNumeral(part) +  ". " + campaignLevel.partName;
         selectedPartDescription.text = campaignLevel.flavorText;
 
-        for (int i=0;i<2;i++)
+        for (int i=0;i<MetagameManager.levelsPerCampaignPart;i++)
         {
             CampaignLevelCard levelCard = allCards[i];
         
             // Hides a level card when the campaign has no level at that slot.
-            if (campaign != null && campaign.levels.Count > part*2 + i)
+            if (campaign != null && campaign.levels.Count > part*MetagameManager.levelsPerCampaignPart + i)
             {
                 levelCard.gameObject.SetActive(true);
-                levelCard.campaignLevel = campaign.levels[part*2 + i];
+                levelCard.campaignLevel = campaign.levels[part*MetagameManager.levelsPerCampaignPart + i];
                 levelCard.RefreshUI();
             }
             else
