@@ -30,15 +30,13 @@ public class JoinAllianceDialog : MonoBehaviour
 	}
 
 	protected void SetupAllianceDataListView(List<AllianceDoc> allianceDocList, GameObject allianceDataParent, 
-		Text titleText, GameObject headerText,Text emptyText, string titleString, string emptyAllianceString)
+		Text titleText, GameObject headers,Text emptyText, string titleString, string emptyAllianceString)
 	{
 		titleText.gameObject.SetActive (true);
 
-		int childCnt = allianceDataParent.transform.childCount;
-
 		// Destroy is deferred to the end of the frame, so old rows stay under the parent and in
 		// childCount until then.
-		for (int i = childCnt - 1; i >=0 ; i--) 
+		for (int i = allianceDataParent.transform.childCount - 1; i >=0 ; i--) 
 		{
 			GameObject.Destroy(allianceDataParent.transform.GetChild(i).gameObject);
 		}
@@ -49,7 +47,7 @@ public class JoinAllianceDialog : MonoBehaviour
 		{
 			emptyText.gameObject.SetActive(true);
 			emptyText.text = emptyAllianceString;
-			headerText.gameObject.SetActive (false);
+			headers.gameObject.SetActive (false);
 			return;
 		}
 
@@ -57,7 +55,7 @@ public class JoinAllianceDialog : MonoBehaviour
 		{
 			emptyText.gameObject.SetActive(true);
 			emptyText.text = emptyAllianceString;
-			headerText.gameObject.SetActive (false);
+			headers.gameObject.SetActive (false);
 			return;
 		}
 		else
@@ -95,7 +93,7 @@ public class JoinAllianceDialog : MonoBehaviour
 		}
 
 		titleText.text = titleString;
-		headerText.SetActive (true);
+		headers.SetActive (true);
 	}
 
 	public void Close()
