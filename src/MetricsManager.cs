@@ -302,7 +302,7 @@ public class MetricsManager : MonoBehaviour
             {
                 return GAME_TYPE_CAMPAIGN;
             }
-            else if (GameEngine.instance.netPlayer1.GetComponent<AIPlayer>().difficulty == 0.5f)
+            else if (GameEngine.instance.netPlayer1.GetComponent<AIPlayer>().difficulty == AIPlayer.AI_NORMAL)
             {
                 return GAME_TYPE_SOLO_NORMAL;
             }
