@@ -680,7 +680,7 @@ using Opencoding.CommandHandlerSystem;
         /// <param name="lastQuestDismissTime"></param>
         /// <param name="onComplete"></param>
         public void SetCurrentQuests(List<User.QuestData> questDatas, string completedIntroQuestID, int? lastQuestTime, int? lastQuestDismissTime, System.Action<bool> onComplete = null) {
-			var el = new LogEventRequest().SetEventKey("SetCurrentQuests");
+			var request = new LogEventRequest().SetEventKey("SetCurrentQuests");
 			
 			//We need to serialize all of the questData to pass it to GameSparks. Serializing top-level arrays of objects is not supported by JsonUtility, so we wrap the array in another object, serialize it to JSON, then set it as this event attribute.
 			QuestDataList questDataList = new QuestDataList();
@@ -688,19 +688,19 @@ using Opencoding.CommandHandlerSystem;
 			var questDataJson = JsonUtility.ToJson(questDataList);
 					
 			var questDataGSData = new GSRequestData(questDataJson);
-			el.SetEventAttribute("currentQuests",questDataGSData);
+			request.SetEventAttribute("currentQuests",questDataGSData);
 			
 			if( completedIntroQuestID != null ) {
-				el.SetEventAttribute("completedIntroQuestID",completedIntroQuestID);
+				request.SetEventAttribute("completedIntroQuestID",completedIntroQuestID);
 			}
 			if( lastQuestTime != null ) {
-				el.SetEventAttribute("lastQuestTime",lastQuestTime.Value);
+				request.SetEventAttribute("lastQuestTime",lastQuestTime.Value);
 			}
 			if( lastQuestDismissTime != null ) {
-				el.SetEventAttribute("lastQuestDismissTime",lastQuestDismissTime.Value);
+				request.SetEventAttribute("lastQuestDismissTime",lastQuestDismissTime.Value);
 			}
 			
-			el.Send((response) => {
+			request.Send((response) => {
 				if (!response.HasErrors) {
 					//We should update the completed intro quests, because this may return from the server with a new one completed.
 					if( response.ScriptData != null && response.ScriptData.ContainsKey("completedIntroQuests")) {
