@@ -195,9 +195,9 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
 				// Without exposing C0 to the lobby, the SQL filter in JoinGame could never match
 				// this room.
 				roomOptions.CustomRoomPropertiesForLobby = new string[] { "C0" };	//Expose first custom property to lobby, so we can match against it
-				TypedLobby lon = new TypedLobby(LOBBY_NAME, LobbyType.SqlLobby);	
+				TypedLobby lobby = new TypedLobby(LOBBY_NAME, LobbyType.SqlLobby);	
 				
-				PhotonNetwork.CreateRoom(null, roomOptions, lon);
+				PhotonNetwork.CreateRoom(null, roomOptions, lobby);
 			} else {
 				_retryIndex++;
 				_retryCoroutine = StartCoroutine(JoinGameAfterWaiting(WAIT_BEFORE_RETRYING_ROOM_SEARCH));
