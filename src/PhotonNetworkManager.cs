@@ -150,17 +150,16 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
 				
 				int thresh = thresholds[_retryIndex];
 				
-				// Despite the names, AtMost is the lower bound and AtLeast the upper. Example: 50
-				// unlocked cards with threshold 10 matches rooms whose C0 is between 40 and 60.
-				int cardCountAtMost = MainMenuManager.instance.user.unlockedCards.Count - thresh;
-				int cardCountAtLeast = MainMenuManager.instance.user.unlockedCards.Count + thresh;
+				// Example: 50 unlocked cards with threshold 10 matches rooms whose C0 is between 40 and 60.
+				int minCardCount = MainMenuManager.instance.user.unlockedCards.Count - thresh;
+				int maxCardCount = MainMenuManager.instance.user.unlockedCards.Count + thresh;
 				if (GameSparksSettings.PreviewBuild) {
-					cardCountAtMost = cardCountAtLeast = 9000;
+					minCardCount = maxCardCount = 9000;
 				}
 				
 				TypedLobby joinLobby = new TypedLobby(LOBBY_NAME, LobbyType.SqlLobby);
 				
-				string sqlLobbyFilter = String.Format("C0 >= {0} AND C0 <= {1}", cardCountAtMost, cardCountAtLeast);
+				string sqlLobbyFilter = String.Format("C0 >= {0} AND C0 <= {1}", minCardCount, maxCardCount);
 				
 				PhotonNetwork.JoinRandomRoom(null, 2, MatchmakingMode.FillRoom, joinLobby, sqlLobbyFilter);
 			} else if (roomName != string.Empty && MainMenuManager.instance.reconnectInProgress) {
