@@ -125,9 +125,9 @@ public class GameTests
 		TestScene.Type("wait 30");
 		Assert.Equal(2, E.stats.GetStat(GameStats.STAT_KNOCK_OUT, them));
 		Assert.Equal(4, me.vp.amount);
-		Card[] out_ = mine.Take(2).ToArray();
-		Assert.Single(out_, c => c.type == "Ruins");
-		Card restored = out_.Single(c => c.type != "Ruins");
+		Card[] knockedOut = mine.Take(2).ToArray();
+		Assert.Single(knockedOut, c => c.type == "Ruins");
+		Card restored = knockedOut.Single(c => c.type != "Ruins");
 		Assert.Equal(restored.cardID == "herostomb" ? 2 : 1, restored.durability);
 		Assert.False(restored.discardedPreResolution);
 		Assert.Equal(1, E.currentRound);
