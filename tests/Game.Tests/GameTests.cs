@@ -7,7 +7,7 @@ using Xunit;
 // players and districts with cards from GameData and the engine's own methods.
 public class GameTests
 {
-	static GameEngine E => GameEngine.instance;
+	static GameEngine Engine => GameEngine.instance;
 
 	// The solo game's AI, making no pick of its own unless told to.
 	class PassiveAI : AIPlayer
@@ -24,9 +24,9 @@ public class GameTests
 	{
 		TestScene.Start();
 		TestScene.Register("bob", "secret1");
-		E.GetRemotePlayer().gameObject.AddComponent<PassiveAI>();
+		Engine.GetRemotePlayer().gameObject.AddComponent<PassiveAI>();
 		TestScene.Type("MainMenuManager.Solo 1", "wait 5");
-		return (E.GetLocalPlayer(), E.GetRemotePlayer());
+		return (Engine.GetLocalPlayer(), Engine.GetRemotePlayer());
 	}
 
 	// Each card bought as the engine places one: into the district, then its PLACE abilities.
@@ -38,7 +38,7 @@ public class GameTests
 			card.originalOwner = p;
 			card.SetPlayer(p);
 			p.district.PlaceCard(root, card, true);
-			E.TriggerAllCardAbilities(root, AbilityTrigger.PLACE, card, p);
+			Engine.TriggerAllCardAbilities(root, AbilityTrigger.PLACE, card, p);
 			TestScene.Type("wait 3");
 		}
 		return cards;
@@ -67,12 +67,12 @@ public class GameTests
 			TestScene.Start();
 			TestScene.Register("bob", "secret1");
 			string screen = TestScene.Type("AIOnly", "wait 600");
-			Player me = E.GetLocalPlayer(), them = E.GetRemotePlayer();
-			Assert.True(E.gameOver);
-			Assert.Equal((3, 24), (E.currentRound, E.turnsTaken));
+			Player me = Engine.GetLocalPlayer(), them = Engine.GetRemotePlayer();
+			Assert.True(Engine.gameOver);
+			Assert.Equal((3, 24), (Engine.currentRound, Engine.turnsTaken));
 			Assert.Contains("Round 4/4", screen);
 			Assert.Contains(me.vp.amount > them.vp.amount ? "You Won!" : me.vp.amount < them.vp.amount ? them.playerName + " Won" : "Tie Game!", screen);
-			return GameRandom.seed + " " + me.vp.amount + ":" + them.vp.amount + " " + E.replayLog.Count;
+			return GameRandom.seed + " " + me.vp.amount + ":" + them.vp.amount + " " + Engine.replayLog.Count;
 		}
 		Assert.Equal(Play(), Play());
 	}
@@ -93,8 +93,8 @@ public class GameTests
 		Assert.Equal("ballistas", me.district.GetCards().Single().cardID);
 		Assert.Equal("waste", them.district.GetCards().Single().cardID);
 		Assert.Equal(10 - 3 - 1, me.gold.amount);
-		Assert.Equal(2 + 1 + E.goldPerWaste, them.gold.amount);
-		Assert.Equal(1, E.turnsTaken);
+		Assert.Equal(2 + 1 + Engine.goldPerWaste, them.gold.amount);
+		Assert.Equal(1, Engine.turnsTaken);
 	}
 
 	[Fact]
@@ -104,12 +104,12 @@ public class GameTests
 		Place(me, "crossbows", "mangonels");                  // attack 3, 4
 		Place(them, "warelephants", "scouts", "skirmisher");  // attack 6, 1, 2
 		int gold = them.gold.amount;
-		E.HandleConquests(null);
+		Engine.HandleConquests(null);
 		TestScene.Type("wait 20");
 		// City 1 (3 VP, 1 gold): 3 attackers to 2. City 2 (2 VP): 2 to 2, 4 beats 2. City 3 (1 VP): 2 to 1.
 		Assert.Equal((2, 3 + 1), (me.vp.amount, them.vp.amount));
 		Assert.Equal(gold + 1, them.gold.amount);
-		Assert.Equal(StateEnum.STATE_COMBAT, E.state);
+		Assert.Equal(StateEnum.STATE_COMBAT, Engine.state);
 	}
 
 	[Fact]
@@ -118,34 +118,34 @@ public class GameTests
 		var (me, them) = Solo();
 		Card[] mine = Place(me, "meditationhall", "herostomb", "epicofgil"); // armor 2, 3, 1; culture 2, 3, 4
 		Place(them, "warelephants");                                        // one hit of 6
-		E.StartCombat(null);
+		Engine.StartCombat(null);
 		TestScene.Type("wait 10");
 		Move(me, Direction.UP);   // half of 6 is more than armor 2: 3 here, 3 more as the next hit
 		Move(me, Direction.DOWN); // 3 on armor 3
 		TestScene.Type("wait 30");
-		Assert.Equal(2, E.stats.GetStat(GameStats.STAT_KNOCK_OUT, them));
+		Assert.Equal(2, Engine.stats.GetStat(GameStats.STAT_KNOCK_OUT, them));
 		Assert.Equal(4, me.vp.amount);
 		Card[] knockedOut = mine.Take(2).ToArray();
 		Assert.Single(knockedOut, c => c.type == "Ruins");
 		Card restored = knockedOut.Single(c => c.type != "Ruins");
 		Assert.Equal(restored.cardID == "herostomb" ? 2 : 1, restored.durability);
 		Assert.False(restored.discardedPreResolution);
-		Assert.Equal(1, E.currentRound);
+		Assert.Equal(1, Engine.currentRound);
 	}
 
 	[Fact]
 	public void TheFinalRoundScoresGoldAndTheGameEndsWithTheWinnerByVP()
 	{
 		var (me, them) = Solo();
-		E.currentRound = 3;
-		E.round.Setup(RoundType.LAST_ROUND);
+		Engine.currentRound = 3;
+		Engine.round.Setup(RoundType.LAST_ROUND);
 		Place(me, "greatcouncil"); // culture 4
 		me.gold.counter.Set(9);
 		them.gold.counter.Set(30);
-		E.StartCombat(null); // nobody attacks, so the war ends at once
+		Engine.StartCombat(null); // nobody attacks, so the war ends at once
 		string screen = TestScene.Type("wait 30");
 		Assert.Equal((4 + 4, 15), (me.vp.amount, them.vp.amount));
-		Assert.True(E.gameOver);
+		Assert.True(Engine.gameOver);
 		Assert.Contains(them.playerName + " Won", screen);
 	}
 
