@@ -5,54 +5,54 @@ using UnityEngine.UI;
 
 namespace DG.Tweening {
 	public static class ShortcutExtensions {
-		internal static float L(float a, float b, float f) { return a + (b - a) * f; }
-		internal static Vector3 L(Vector3 a, Vector3 b, float f) { return new Vector3(L(a.x, b.x, f), L(a.y, b.y, f), L(a.z, b.z, f)); }
-		internal static Color L(Color a, Color b, float f) {
+		internal static float Lerp(float a, float b, float f) { return a + (b - a) * f; }
+		internal static Vector3 Lerp(Vector3 a, Vector3 b, float f) { return new Vector3(Lerp(a.x, b.x, f), Lerp(a.y, b.y, f), Lerp(a.z, b.z, f)); }
+		internal static Color Lerp(Color a, Color b, float f) {
 			Color c = a;
-			c.r = L(a.r, b.r, f);
-			c.g = L(a.g, b.g, f);
-			c.b = L(a.b, b.b, f);
-			c.a = L(a.a, b.a, f);
+			c.r = Lerp(a.r, b.r, f);
+			c.g = Lerp(a.g, b.g, f);
+			c.b = Lerp(a.b, b.b, f);
+			c.a = Lerp(a.a, b.a, f);
 			return c;
 		}
 
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
-			return new Tweener(target, duration, () => { Vector3 s = target.position; return f => target.position = L(s, endValue, f); });
+			return new Tweener(target, duration, () => { Vector3 s = target.position; return f => target.position = Lerp(s, endValue, f); });
 		}
 
 		public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
 			return new Tweener(target, duration, () => {
 				float s = target.position.x;
-				return f => { Vector3 p = target.position; p.x = L(s, endValue, f); target.position = p; };
+				return f => { Vector3 p = target.position; p.x = Lerp(s, endValue, f); target.position = p; };
 			});
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
-			return new Tweener(target, duration, () => { Vector3 s = target.localPosition; return f => target.localPosition = L(s, endValue, f); });
+			return new Tweener(target, duration, () => { Vector3 s = target.localPosition; return f => target.localPosition = Lerp(s, endValue, f); });
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
 			return new Tweener(target, duration, () => {
 				float s = target.localPosition.x;
-				return f => { Vector3 p = target.localPosition; p.x = L(s, endValue, f); target.localPosition = p; };
+				return f => { Vector3 p = target.localPosition; p.x = Lerp(s, endValue, f); target.localPosition = p; };
 			});
 		}
 
 		public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) {
 			return new Tweener(target, duration, () => {
 				float s = target.localPosition.y;
-				return f => { Vector3 p = target.localPosition; p.y = L(s, endValue, f); target.localPosition = p; };
+				return f => { Vector3 p = target.localPosition; p.y = Lerp(s, endValue, f); target.localPosition = p; };
 			});
 		}
 
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) {
-			return new Tweener(target, duration, () => { Vector3 s = target.localScale; return f => target.localScale = L(s, endValue, f); });
+			return new Tweener(target, duration, () => { Vector3 s = target.localScale; return f => target.localScale = Lerp(s, endValue, f); });
 		}
 
 		public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false) {
 			return new Tweener(target, duration, () => {
 				Vector3 s = target.localPosition;
-				return f => target.localPosition = f >= 1f ? s : L(s, new Vector3(s.x + punch.x, s.y + punch.y, s.z + punch.z), (float)Math.Sin(f * Math.PI));
+				return f => target.localPosition = f >= 1f ? s : Lerp(s, new Vector3(s.x + punch.x, s.y + punch.y, s.z + punch.z), (float)Math.Sin(f * Math.PI));
 			});
 		}
 
@@ -74,22 +74,22 @@ namespace DG.Tweening {
 
 	public static class DOTweenModuleUI {
 		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) {
-			return new Tweener(target, duration, () => { float s = target.alpha; return f => target.alpha = ShortcutExtensions.L(s, endValue, f); });
+			return new Tweener(target, duration, () => { float s = target.alpha; return f => target.alpha = ShortcutExtensions.Lerp(s, endValue, f); });
 		}
 
 		public static Tweener DOFade(this Image target, float endValue, float duration) {
 			return new Tweener(target, duration, () => {
 				float s = target.color.a;
-				return f => { Color c = target.color; c.a = ShortcutExtensions.L(s, endValue, f); target.color = c; };
+				return f => { Color c = target.color; c.a = ShortcutExtensions.Lerp(s, endValue, f); target.color = c; };
 			});
 		}
 
 		public static Tweener DOColor(this Image target, Color endValue, float duration) {
-			return new Tweener(target, duration, () => { Color s = target.color; return f => target.color = ShortcutExtensions.L(s, endValue, f); });
+			return new Tweener(target, duration, () => { Color s = target.color; return f => target.color = ShortcutExtensions.Lerp(s, endValue, f); });
 		}
 
 		public static Tweener DOColor(this Text target, Color endValue, float duration) {
-			return new Tweener(target, duration, () => { Color s = target.color; return f => target.color = ShortcutExtensions.L(s, endValue, f); });
+			return new Tweener(target, duration, () => { Color s = target.color; return f => target.color = ShortcutExtensions.Lerp(s, endValue, f); });
 		}
 	}
 }
