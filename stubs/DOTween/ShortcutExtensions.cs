@@ -17,42 +17,42 @@ namespace DG.Tweening {
 		}
 
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
-			return new Tweener(target, duration, () => { Vector3 s = target.position; return f => target.position = Lerp(s, endValue, f); });
+			return new Tweener(target, duration, () => { Vector3 start = target.position; return f => target.position = Lerp(start, endValue, f); });
 		}
 
 		public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
 			return new Tweener(target, duration, () => {
-				float s = target.position.x;
-				return f => { Vector3 p = target.position; p.x = Lerp(s, endValue, f); target.position = p; };
+				float start = target.position.x;
+				return f => { Vector3 p = target.position; p.x = Lerp(start, endValue, f); target.position = p; };
 			});
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
-			return new Tweener(target, duration, () => { Vector3 s = target.localPosition; return f => target.localPosition = Lerp(s, endValue, f); });
+			return new Tweener(target, duration, () => { Vector3 start = target.localPosition; return f => target.localPosition = Lerp(start, endValue, f); });
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
 			return new Tweener(target, duration, () => {
-				float s = target.localPosition.x;
-				return f => { Vector3 p = target.localPosition; p.x = Lerp(s, endValue, f); target.localPosition = p; };
+				float start = target.localPosition.x;
+				return f => { Vector3 p = target.localPosition; p.x = Lerp(start, endValue, f); target.localPosition = p; };
 			});
 		}
 
 		public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) {
 			return new Tweener(target, duration, () => {
-				float s = target.localPosition.y;
-				return f => { Vector3 p = target.localPosition; p.y = Lerp(s, endValue, f); target.localPosition = p; };
+				float start = target.localPosition.y;
+				return f => { Vector3 p = target.localPosition; p.y = Lerp(start, endValue, f); target.localPosition = p; };
 			});
 		}
 
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) {
-			return new Tweener(target, duration, () => { Vector3 s = target.localScale; return f => target.localScale = Lerp(s, endValue, f); });
+			return new Tweener(target, duration, () => { Vector3 start = target.localScale; return f => target.localScale = Lerp(start, endValue, f); });
 		}
 
 		public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false) {
 			return new Tweener(target, duration, () => {
-				Vector3 s = target.localPosition;
-				return f => target.localPosition = f >= 1f ? s : Lerp(s, new Vector3(s.x + punch.x, s.y + punch.y, s.z + punch.z), (float)Math.Sin(f * Math.PI));
+				Vector3 start = target.localPosition;
+				return f => target.localPosition = f >= 1f ? start : Lerp(start, new Vector3(start.x + punch.x, start.y + punch.y, start.z + punch.z), (float)Math.Sin(f * Math.PI));
 			});
 		}
 
@@ -74,22 +74,22 @@ namespace DG.Tweening {
 
 	public static class DOTweenModuleUI {
 		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) {
-			return new Tweener(target, duration, () => { float s = target.alpha; return f => target.alpha = ShortcutExtensions.Lerp(s, endValue, f); });
+			return new Tweener(target, duration, () => { float start = target.alpha; return f => target.alpha = ShortcutExtensions.Lerp(start, endValue, f); });
 		}
 
 		public static Tweener DOFade(this Image target, float endValue, float duration) {
 			return new Tweener(target, duration, () => {
-				float s = target.color.a;
-				return f => { Color c = target.color; c.a = ShortcutExtensions.Lerp(s, endValue, f); target.color = c; };
+				float start = target.color.a;
+				return f => { Color c = target.color; c.a = ShortcutExtensions.Lerp(start, endValue, f); target.color = c; };
 			});
 		}
 
 		public static Tweener DOColor(this Image target, Color endValue, float duration) {
-			return new Tweener(target, duration, () => { Color s = target.color; return f => target.color = ShortcutExtensions.Lerp(s, endValue, f); });
+			return new Tweener(target, duration, () => { Color start = target.color; return f => target.color = ShortcutExtensions.Lerp(start, endValue, f); });
 		}
 
 		public static Tweener DOColor(this Text target, Color endValue, float duration) {
-			return new Tweener(target, duration, () => { Color s = target.color; return f => target.color = ShortcutExtensions.Lerp(s, endValue, f); });
+			return new Tweener(target, duration, () => { Color start = target.color; return f => target.color = ShortcutExtensions.Lerp(start, endValue, f); });
 		}
 	}
 }
