@@ -223,7 +223,7 @@ public class Player : MonoBehaviour {
 	}
 
 	public void AddAI( float difficulty, string aiType = null ) {
-		if(aiType == null) aiType = "AI_BALANCED";
+		if(aiType == null) aiType = AIWeights.AI_BALANCED_USERID;
 
 		if( GetComponent<AIPlayer>() == null ) {
 			gameObject.AddComponent<AIPlayer>();
