@@ -192,9 +192,9 @@ public class District : MonoBehaviour
         }
 
         // The new card takes the next free slot, one past the current count.
-        int i = GetCards().Count;
+        int slot = GetCards().Count;
         // The target is turned into world space because MoveToNewParent takes a world point.
-        card.MoveToNewParent(invoker, transform, transform.TransformPoint(GetPosForSlot(i)), false, true, AudioManager.instance.clipBuild);
+        card.MoveToNewParent(invoker, transform, transform.TransformPoint(GetPosForSlot(slot)), false, true, AudioManager.instance.clipBuild);
 
         AnimationManager2.AddAction((tempInvoker) => {
             // These flags are set in a queued action, so they change only after the move animation
