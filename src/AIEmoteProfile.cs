@@ -228,14 +228,12 @@ public class AIEmoteProfile
 				// Good Luck and Good Game are one-off: both the event chance and the matching
 				// reply chance drop to zero, whichever path chose them.
 				startGameProbabilities[emotes.IndexOf(EMOTE_GOODLUCK)] = 0;
-				List<float> goodluckResponse = responseProbabilities[emotes.IndexOf(EMOTE_GOODLUCK)];
-				goodluckResponse[emotes.IndexOf(EMOTE_GOODLUCK)] = 0;
+				responseProbabilities[emotes.IndexOf(EMOTE_GOODLUCK)][emotes.IndexOf(EMOTE_GOODLUCK)] = 0;
 			}
 			
 			if(randomEmote == EMOTE_GOODGAME) {
 				endProbabilities[emotes.IndexOf(EMOTE_GOODGAME)] = 0;
-				List<float> goodgameResponse = responseProbabilities[emotes.IndexOf(EMOTE_GOODGAME)];
-				goodgameResponse[emotes.IndexOf(EMOTE_GOODGAME)] = 0;
+				responseProbabilities[emotes.IndexOf(EMOTE_GOODGAME)][emotes.IndexOf(EMOTE_GOODGAME)] = 0;
 			}
 			
 			return randomEmote;
