@@ -26,8 +26,7 @@ public class SwapCard : Ability {
 		
 		// Which card moves first is chosen at random. The state read below is symmetric, so the
 		// end result is the same.
-		int random = GameRandom.Range(0, 2);
-		if (random == 0) {
+		if (GameRandom.Range(0, 2) == 0) {
 			Card temp = card1;
 			card1 = card2;
 			card2 = temp;
