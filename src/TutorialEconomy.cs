@@ -172,9 +172,9 @@ public class TutorialEconomy : Tutorial{
 
 			// Picks the first opponent resource the local player lacks; if there is none, resource
 			// stays empty and the resource[0] below throws.
-			foreach(string str in GameEngine.instance.GetRemotePlayer().resourcePool.resources){
-				if( ! GameEngine.instance.GetLocalPlayer().resourcePool.resources.Contains(str)){
-					resource = str;
+			foreach(string opponentResource in GameEngine.instance.GetRemotePlayer().resourcePool.resources){
+				if( ! GameEngine.instance.GetLocalPlayer().resourcePool.resources.Contains(opponentResource)){
+					resource = opponentResource;
 					break;
 				}
 			}
