@@ -214,8 +214,7 @@ public class TutorialWar : Tutorial{
             }
 			break;
 		case "ruination":
-			List<Card> cards = GameEngine.instance.GetAllDistrictCards();
-			foreach( Card card in cards){
+			foreach( Card card in GameEngine.instance.GetAllDistrictCards()){
 				// Marks every card flagged discardedPreResolution on either side, using the
 				// owner's location and the card's sibling index in its district.
 				if(card.discardedPreResolution){
