@@ -389,25 +389,25 @@ public class TutorialBasicsMerged : Tutorial {
 				// higher value.
 				string[] playerCards = new string[]{"pikemen","ballistas","mountedguard"};
 				for(int i = 0; i < playerCards.Length; i++){
-					Card c = GameData.instance.CreateCard(playerCards[i]);
-					c.transform.SetParent(GameEngine.instance.netPlayer0.district.transform,false);
-					c.placed = true;
+					Card card = GameData.instance.CreateCard(playerCards[i]);
+					card.transform.SetParent(GameEngine.instance.netPlayer0.district.transform,false);
+					card.placed = true;
 					// Cards are added straight to the district rather than drafted, so each one
 					// needs its placement round, owner and original owner set by hand.
-					c.roundsPlaced.Add(GameEngine.instance.currentRound);
-					c.SetPlayer(GameEngine.instance.netPlayer0);
-					c.originalOwner = GameEngine.instance.netPlayer0;
-					c.RefreshUI();
+					card.roundsPlaced.Add(GameEngine.instance.currentRound);
+					card.SetPlayer(GameEngine.instance.netPlayer0);
+					card.originalOwner = GameEngine.instance.netPlayer0;
+					card.RefreshUI();
 				}
 				playerCards = new string[]{"phalanx","phalanx"};
 				for(int i = 0; i < playerCards.Length; i++){
-					Card c = GameData.instance.CreateCard(playerCards[i]);
-					c.transform.SetParent(GameEngine.instance.netPlayer1.district.transform,false);
-					c.placed = true;
-					c.roundsPlaced.Add(GameEngine.instance.currentRound);
-					c.SetPlayer(GameEngine.instance.netPlayer1);
-					c.originalOwner = GameEngine.instance.netPlayer1;
-					c.RefreshUI();
+					Card card = GameData.instance.CreateCard(playerCards[i]);
+					card.transform.SetParent(GameEngine.instance.netPlayer1.district.transform,false);
+					card.placed = true;
+					card.roundsPlaced.Add(GameEngine.instance.currentRound);
+					card.SetPlayer(GameEngine.instance.netPlayer1);
+					card.originalOwner = GameEngine.instance.netPlayer1;
+					card.RefreshUI();
 				}
 				// Positions are laid out only after every card is parented, so each district is
 				// arranged once with its full set.
