@@ -165,27 +165,27 @@ public class TutorialAdvanced : Tutorial
                 string[] decklist = new string[]{"pikemen", "ballistas", "mountedguard"};
                 for(int i = 0; i < decklist.Length; i++)
                 {
-                    Card c = GameData.instance.CreateCard(decklist[i]);
-                    c.transform.SetParent(GameEngine.instance.netPlayer0.district.transform, false);
-                    c.placed = true;
+                    Card card = GameData.instance.CreateCard(decklist[i]);
+                    card.transform.SetParent(GameEngine.instance.netPlayer0.district.transform, false);
+                    card.placed = true;
                     // Marked as placed in the current round. This gives the cards the same
                     // placement order a drafted card would have.
-                    c.roundsPlaced.Add(GameEngine.instance.currentRound);
-                    c.SetPlayer(GameEngine.instance.netPlayer0);
-                    c.originalOwner = GameEngine.instance.netPlayer0;
-                    c.RefreshUI();
+                    card.roundsPlaced.Add(GameEngine.instance.currentRound);
+                    card.SetPlayer(GameEngine.instance.netPlayer0);
+                    card.originalOwner = GameEngine.instance.netPlayer0;
+                    card.RefreshUI();
                 }
 
                 decklist = new string[]{"phalanx", "phalanx"};
                 for(int i = 0; i < decklist.Length; i++)
                 {
-                    Card c = GameData.instance.CreateCard(decklist[i]);
-                    c.transform.SetParent(GameEngine.instance.netPlayer1.district.transform, false);
-                    c.placed = true;
-                    c.roundsPlaced.Add(GameEngine.instance.currentRound);
-                    c.SetPlayer(GameEngine.instance.netPlayer1);
-                    c.originalOwner = GameEngine.instance.netPlayer1;
-                    c.RefreshUI();
+                    Card card = GameData.instance.CreateCard(decklist[i]);
+                    card.transform.SetParent(GameEngine.instance.netPlayer1.district.transform, false);
+                    card.placed = true;
+                    card.roundsPlaced.Add(GameEngine.instance.currentRound);
+                    card.SetPlayer(GameEngine.instance.netPlayer1);
+                    card.originalOwner = GameEngine.instance.netPlayer1;
+                    card.RefreshUI();
                 }
 
                 // Positions are updated before conquests are handled, so the animation starts from
