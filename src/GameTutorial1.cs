@@ -430,9 +430,9 @@ public class GameTutorial1 : Tutorial {
 		case "discount3":
 			// find resource the opponent has and I don't, set it
 			resource = string.Empty;
-			foreach (string r in GameEngine.instance.GetRemotePlayer().resourcePool.resources) {
-				if (!GameEngine.instance.GetLocalPlayer().resourcePool.resources.Contains(r)) {
-					resource = r;
+			foreach (string opponentResource in GameEngine.instance.GetRemotePlayer().resourcePool.resources) {
+				if (!GameEngine.instance.GetLocalPlayer().resourcePool.resources.Contains(opponentResource)) {
+					resource = opponentResource;
 					break;
 				}
 			}
