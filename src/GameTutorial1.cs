@@ -500,12 +500,12 @@ public class GameTutorial1 : Tutorial {
 			break;
 
 		case "damage":
-			int ohFuck = GameEngine.instance.GetLocalPlayer().GetCurrentDamageValue();
-			if (ohFuck > 0) {
+			int damage = GameEngine.instance.GetLocalPlayer().GetCurrentDamageValue();
+			if (damage > 0) {
 				// Replacing from originalContent rather than content keeps "{damage}" available on
 				// every run. The damage steps are kept with doNotRemove and fire again for each
 				// attack. When no damage is left, the previous text stays as it is.
-				step.content = step.originalContent.Replace("{damage}", ".a" + ohFuck + ".");
+				step.content = step.originalContent.Replace("{damage}", ".a" + damage + ".");
 			}
 			break;
 
