@@ -41,24 +41,24 @@ public class GameTutorial1 : Tutorial {
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
 		// These handles are kept so that the grouped steps can remove a specific arrow later. They
 		// are reassigned again for the abilities section.
-		TutorialFocusTarget attackFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		TutorialFocusTarget downArrowTarget = GetLastStep().GetLastFocusTarget();
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.UP);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
-		TutorialFocusTarget armorFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		TutorialFocusTarget upArrowTarget = GetLastStep().GetLastFocusTarget();
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.LEFT);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
-		TutorialFocusTarget goldFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		TutorialFocusTarget leftArrowTarget = GetLastStep().GetLastFocusTarget();
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.RIGHT);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
-		TutorialFocusTarget cultureFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		TutorialFocusTarget rightArrowTarget = GetLastStep().GetLastFocusTarget();
 		// The steps inside the group are fired by tap position rather than in sequence, so the
 		// player can explore the cards in any order.
 		StartBuildingGroup();
 			AddTutorialStep("Attack", "This red number is \nAttack (.a .).\n\nAttacks damage your opponent’s cards during combat.", TutorialTrigger.TOP_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.ATTACK, 0, Direction.UP);
-			// Tapping the top card removes the arrow that was created with Direction.UP, not the
-			// one named after attack. Each step pairs its trigger with one arrow in this way.
-			GetLastStep().removeFocusTargets.Add(armorFocusTarget1);
+			// Tapping the top card removes the arrow that was created with Direction.UP. Each step
+			// pairs its trigger with one arrow in this way.
+			GetLastStep().removeFocusTargets.Add(upArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			// These fill-in steps prompt the player to tap another card if the same position is
 			// tapped again.
@@ -67,20 +67,20 @@ public class GameTutorial1 : Tutorial {
 			AddTutorialStep("Gold", "This yellow number tells you how much Gold (.g .) a card costs.\n\nYou have 20 Gold right now and this card costs .g1.", TutorialTrigger.BOTTOM_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.CARD_GOLD_COST, 0, Direction.DOWN);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.GOLD, 0, Direction.NONE);
-			GetLastStep().removeFocusTargets.Add(attackFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(downArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.BOTTOM_DRAFT_CARD_TAPPED);
 		
 			AddTutorialStep("Armor", "This grey number is \nArmor (.d .).\n\nThis is how much damage a card can absorb before it gets knocked out.", TutorialTrigger.LEFT_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.DURABILITY, 0, Direction.LEFT);
-			GetLastStep().removeFocusTargets.Add(goldFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(leftArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.LEFT_DRAFT_CARD_TAPPED);
 		
 			AddTutorialStep("Culture", "This purple number is \nCulture (.c .).\n\nCulture is worth \npoints (.v .) at the end of each round, and whoever scores the most points wins the game.", TutorialTrigger.RIGHT_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.CULTURE, 0, Direction.RIGHT);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.VP, 0, Direction.NONE);
-			GetLastStep().removeFocusTargets.Add(cultureFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(rightArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.RIGHT_DRAFT_CARD_TAPPED);
 		FinishBuildingGroup();
@@ -188,38 +188,38 @@ public class GameTutorial1 : Tutorial {
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.DOWN);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
 		// The arrow handles are reused here for the second tap-to-explore group.
-		attackFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		downArrowTarget = GetLastStep().GetLastFocusTarget();
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.UP);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
-		armorFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		upArrowTarget = GetLastStep().GetLastFocusTarget();
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.LEFT);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
-		goldFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		leftArrowTarget = GetLastStep().GetLastFocusTarget();
 		GetLastStep().AddFocusArrow(TutorialFocusTargetEnum.CARD, 0, Direction.RIGHT);
 		GetLastStep().GetLastFocusTarget().noAutoDestroy = true;
-		cultureFocusTarget1 = GetLastStep().GetLastFocusTarget();
+		rightArrowTarget = GetLastStep().GetLastFocusTarget();
 		StartBuildingGroup();
 			AddTutorialStep("Abilities", "The Temple of Wisdom temporarily has extra culture (.c .) when you have 3\nHoly (.wH.) cards out at the same time.", TutorialTrigger.TOP_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.ABILITIES, 0, Direction.UP);
-			GetLastStep().removeFocusTargets.Add(armorFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(upArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.TOP_DRAFT_CARD_TAPPED);
 		
 			AddTutorialStep("Abilities", "The Poisoner will automatically knock out a random enemy after combat.", TutorialTrigger.BOTTOM_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.ABILITIES, 0, Direction.DOWN);
-			GetLastStep().removeFocusTargets.Add(attackFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(downArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.BOTTOM_DRAFT_CARD_TAPPED);
 		
 			AddTutorialStep("Abilities", "The Warrior Poets permanently gain more culture (.c .) after every combat.", TutorialTrigger.LEFT_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.ABILITIES, 0, Direction.LEFT);
-			GetLastStep().removeFocusTargets.Add(goldFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(leftArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.LEFT_DRAFT_CARD_TAPPED);
 		
 			AddTutorialStep("Abilities", "The Gambling Hall has a chance of giving you 4 gold at the end of the round.", TutorialTrigger.RIGHT_DRAFT_CARD_TAPPED, autoAdvance: true, preventCardsFromBeingBought: true);
 			GetLastStep().AddFocusTarget(TutorialFocusTargetEnum.ABILITIES, 0, Direction.RIGHT);
-			GetLastStep().removeFocusTargets.Add(cultureFocusTarget1);
+			GetLastStep().removeFocusTargets.Add(rightArrowTarget);
 			GetLastStep().hideOtherFocusArrows = true;
 			AddTapADifferentCardSteps(TutorialTrigger.RIGHT_DRAFT_CARD_TAPPED);
 		FinishBuildingGroup();
