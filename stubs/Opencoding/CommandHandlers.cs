@@ -15,27 +15,27 @@ namespace Opencoding.CommandHandlerSystem {
 	public static class CommandHandlers {
 		static readonly Dictionary<string, (object target, MethodInfo method)> handlers = new Dictionary<string, (object, MethodInfo)>(StringComparer.OrdinalIgnoreCase);
 
-		public static void RegisterCommandHandlers(object obj) {
-			foreach (MethodInfo m in obj.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (m.IsDefined(typeof(CommandHandlerAttribute), true)) handlers[m.Name] = (m.IsStatic ? null : obj, m);
+		public static void RegisterCommandHandlers(object target) {
+			foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (method.IsDefined(typeof(CommandHandlerAttribute), true)) handlers[method.Name] = (method.IsStatic ? null : target, method);
 		}
 
 		// Runs "Name arg1 "arg two" ..."; false if no such command (or its object was destroyed).
 		public static bool Execute(string line) {
 			List<string> words = Split(line);
-			if (words.Count == 0 || !handlers.TryGetValue(words[0], out var h)) return false;
-			if (h.target is UnityEngine.Object o && o == null) {
+			if (words.Count == 0 || !handlers.TryGetValue(words[0], out var handler)) return false;
+			if (handler.target is UnityEngine.Object o && o == null) {
 				handlers.Remove(words[0]);
 				return false;
 			}
 			object[] args;
 			try {
-				args = ParseArgs(h.method, words.Skip(1).ToList());
+				args = ParseArgs(handler.method, words.Skip(1).ToList());
 			} catch (ArgumentException e) {
 				System.Console.Error.WriteLine(e.Message);
 				return true;
 			}
-			Invoke(h.method, h.target, args);
+			Invoke(handler.method, handler.target, args);
 			return true;
 		}
 
@@ -46,20 +46,20 @@ namespace Opencoding.CommandHandlerSystem {
 
 		// Converts words to the method's parameters (string, numbers, bool, enums; omitted optional ones default).
 		public static object[] ParseArgs(MethodInfo method, IList<string> words) {
-			ParameterInfo[] ps = method.GetParameters();
-			string usage = method.Name + "(" + string.Join(", ", ps.Select(p => p.ParameterType.Name + " " + p.Name)) + ")";
-			if (words.Count > ps.Length || ps.Skip(words.Count).Any(p => !p.HasDefaultValue)) throw new ArgumentException("Usage: " + usage);
-			object[] args = new object[ps.Length];
-			for (int i = 0; i < ps.Length; i++) {
-				Type t = ps[i].ParameterType;
+			ParameterInfo[] parameters = method.GetParameters();
+			string usage = method.Name + "(" + string.Join(", ", parameters.Select(p => p.ParameterType.Name + " " + p.Name)) + ")";
+			if (words.Count > parameters.Length || parameters.Skip(words.Count).Any(p => !p.HasDefaultValue)) throw new ArgumentException("Usage: " + usage);
+			object[] args = new object[parameters.Length];
+			for (int i = 0; i < parameters.Length; i++) {
+				Type type = parameters[i].ParameterType;
 				try {
-					if (i >= words.Count) args[i] = ps[i].DefaultValue;
-					else if (t == typeof(string)) args[i] = words[i];
-					else if (t.IsEnum) args[i] = Enum.Parse(t, words[i], true);
-					else if (t == typeof(bool)) args[i] = bool.Parse(words[i]);
-					else args[i] = Convert.ChangeType(words[i], t, CultureInfo.InvariantCulture);
+					if (i >= words.Count) args[i] = parameters[i].DefaultValue;
+					else if (type == typeof(string)) args[i] = words[i];
+					else if (type.IsEnum) args[i] = Enum.Parse(type, words[i], true);
+					else if (type == typeof(bool)) args[i] = bool.Parse(words[i]);
+					else args[i] = Convert.ChangeType(words[i], type, CultureInfo.InvariantCulture);
 				} catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException) {
-					throw new ArgumentException("Usage: " + usage + " (" + ps[i].Name + ": " + e.Message + ")");
+					throw new ArgumentException("Usage: " + usage + " (" + parameters[i].Name + ": " + e.Message + ")");
 				}
 			}
 			return args;
