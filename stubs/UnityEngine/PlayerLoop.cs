@@ -343,24 +343,24 @@ namespace UnityEngine.StandIn {
 			return root;
 		}
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs) {
-			GameObject c = new GameObject(src.name);
-			c.activeSelfFlag = parent != null && src.activeSelfFlag;
-			Transform st = src.transform, ct = c.transform;
-			ct.localPosition = st.localPosition;
-			ct.localScale = st.localScale;
-			((RectTransform)ct).sizeDelta = ((RectTransform)st).sizeDelta;
-			if (parent != null) { ct.parentT = parent; parent.children.Add(ct); }
-			map[src] = c;
-			map[st] = ct;
-			foreach (Component sc in src.components) {
-				if (sc is Transform || sc.destroyed) continue;
-				Component cc = Construct(c, sc.GetType());
-				if (sc is Behaviour sb) ((Behaviour)cc).enabledFlag = sb.enabledFlag;
-				map[sc] = cc;
-				pairs.Add(new KeyValuePair<Component, Component>(sc, cc));
+			GameObject copy = new GameObject(src.name);
+			copy.activeSelfFlag = parent != null && src.activeSelfFlag;
+			Transform srcTransform = src.transform, copyTransform = copy.transform;
+			copyTransform.localPosition = srcTransform.localPosition;
+			copyTransform.localScale = srcTransform.localScale;
+			((RectTransform)copyTransform).sizeDelta = ((RectTransform)srcTransform).sizeDelta;
+			if (parent != null) { copyTransform.parentT = parent; parent.children.Add(copyTransform); }
+			map[src] = copy;
+			map[srcTransform] = copyTransform;
+			foreach (Component srcComponent in src.components) {
+				if (srcComponent is Transform || srcComponent.destroyed) continue;
+				Component copyComponent = Construct(copy, srcComponent.GetType());
+				if (srcComponent is Behaviour srcBehaviour) ((Behaviour)copyComponent).enabledFlag = srcBehaviour.enabledFlag;
+				map[srcComponent] = copyComponent;
+				pairs.Add(new KeyValuePair<Component, Component>(srcComponent, copyComponent));
 			}
-			foreach (Transform child in st.children) CloneTree(child.go, ct, map, pairs);
-			return c;
+			foreach (Transform child in srcTransform.children) CloneTree(child.go, copyTransform, map, pairs);
+			return copy;
 		}
 
 		static bool OwnerDead(Coroutine co) {
