@@ -413,31 +413,31 @@ namespace UnityEngine.StandIn {
 					co.routines.Pop();
 					if (co.routines.Count > 0) continue;
 					co.done = true;
-					foreach (Coroutine w in coroutines.ToArray()) {
-						if (!w.done && w.wait == Coroutine.Wait.Routine && w.waitRoutine == co) Resume(w);
+					foreach (Coroutine waiting in coroutines.ToArray()) {
+						if (!waiting.done && waiting.wait == Coroutine.Wait.Routine && waiting.waitRoutine == co) Resume(waiting);
 					}
 					return;
 				}
-				object y = top.Current;
-				if (y is IEnumerator inner) { co.routines.Push(inner); continue; }
-				if (y is Coroutine other) {
+				object yielded = top.Current;
+				if (yielded is IEnumerator inner) { co.routines.Push(inner); continue; }
+				if (yielded is Coroutine other) {
 					if (other.done) continue;
 					co.wait = Coroutine.Wait.Routine;
 					co.waitRoutine = other;
 					return;
 				}
-				if (y is WaitForEndOfFrame) {
+				if (yielded is WaitForEndOfFrame) {
 					co.wait = Coroutine.Wait.EndOfFrame;
 					co.waitFrame = phase != Phase.Idle && phase < Phase.EndOfFrame ? frameCount : frameCount + 1;
 					return;
 				}
-				if (y is WaitForSeconds ws && ws.seconds > 0) {
+				if (yielded is WaitForSeconds ws && ws.seconds > 0) {
 					co.wait = Coroutine.Wait.Time;
 					co.waitFrame = frameCount + 1;
 					co.waitUntil = time + ws.seconds;
 					return;
 				}
-				if (y is IAsyncWait aw) {
+				if (yielded is IAsyncWait aw) {
 					co.wait = Coroutine.Wait.Async;
 					co.waitAsync = aw;
 					return;
