@@ -110,11 +110,11 @@ namespace UnityEngine.StandIn {
 		}
 
 		internal static void RegisterSystem(string name, Action tick, Func<bool> pending, Action reset) {
-			SystemEntry e = systems.Find(s => s.name == name);
-			if (e == null) { e = new SystemEntry { name = name }; systems.Add(e); }
-			e.tick = tick ?? (() => { });
-			e.pending = pending ?? (() => false);
-			e.reset = reset ?? (() => { });
+			SystemEntry entry = systems.Find(s => s.name == name);
+			if (entry == null) { entry = new SystemEntry { name = name }; systems.Add(entry); }
+			entry.tick = tick ?? (() => { });
+			entry.pending = pending ?? (() => false);
+			entry.reset = reset ?? (() => { });
 		}
 
 		internal static void Reset() {
@@ -141,27 +141,27 @@ namespace UnityEngine.StandIn {
 		}
 
 		static Messages GetMessages(Type t) {
-			Messages m;
-			if (messageCache.TryGetValue(t, out m)) return m;
-			m = new Messages {
+			Messages messages;
+			if (messageCache.TryGetValue(t, out messages)) return messages;
+			messages = new Messages {
 				awake = FindMessage(t, "Awake"), start = FindMessage(t, "Start"), update = FindMessage(t, "Update"),
 				onEnable = FindMessage(t, "OnEnable"), onDisable = FindMessage(t, "OnDisable"), onDestroy = FindMessage(t, "OnDestroy")
 			};
-			messageCache[t] = m;
-			return m;
+			messageCache[t] = messages;
+			return messages;
 		}
 		static MethodInfo FindMessage(Type t, string name) {
-			const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-				MethodInfo m = t.GetMethod(name, f, null, Type.EmptyTypes, null);
+				MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
 				if (m != null && !m.IsGenericMethodDefinition) return m;
 			}
 			return null;
 		}
 		internal static MethodInfo FindMethod(Type t, string name) {
-			const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (; t != null; t = t.BaseType) {
-				MethodInfo m = t.GetMethod(name, f, null, Type.EmptyTypes, null);
+				MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
 				if (m != null) return m;
 			}
 			return null;
@@ -169,8 +169,8 @@ namespace UnityEngine.StandIn {
 		static void Send(MonoBehaviour mb, MethodInfo m) {
 			if (m == null) return;
 			try {
-				object r = m.Invoke(mb, null);
-				if (r is IEnumerator e && m.Name == "Start") StartCoroutine(mb, e);
+				object result = m.Invoke(mb, null);
+				if (result is IEnumerator e && m.Name == "Start") StartCoroutine(mb, e);
 			} catch (TargetInvocationException e) {
 				Debug.LogException(e.InnerException ?? e);
 			} catch (Exception e) {
