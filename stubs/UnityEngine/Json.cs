@@ -33,12 +33,12 @@ namespace UnityEngine {
 				return list;
 			}
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization) {
-				JsonProperty p = base.CreateProperty(member, memberSerialization);
-				FieldInfo f = (FieldInfo)member;
-				p.Readable = true;
-				p.Writable = true;
-				p.ValueProvider = new DefaultingValueProvider(f);
-				return p;
+				JsonProperty property = base.CreateProperty(member, memberSerialization);
+				FieldInfo field = (FieldInfo)member;
+				property.Readable = true;
+				property.Writable = true;
+				property.ValueProvider = new DefaultingValueProvider(field);
+				return property;
 			}
 			protected override JsonContract CreateContract(Type objectType) {
 				if (objectType != typeof(string) && !objectType.IsPrimitive && !objectType.IsEnum && !objectType.IsArray
@@ -54,13 +54,13 @@ namespace UnityEngine {
 			public DefaultingValueProvider(FieldInfo field) { this.field = field; }
 			public void SetValue(object target, object value) { field.SetValue(target, value); }
 			public object GetValue(object target) {
-				object v = field.GetValue(target);
-				if (v != null) return v;
-				Type t = field.FieldType;
-				if (t == typeof(string)) return "";
-				if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-				if (t != field.DeclaringType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(t, true);
+				object value = field.GetValue(target);
+				if (value != null) return value;
+				Type type = field.FieldType;
+				if (type == typeof(string)) return "";
+				if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+				if (type != field.DeclaringType && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(type, true);
 				return null;
 			}
 		}
@@ -126,9 +126,9 @@ namespace UnityEngine {
 			Type t = v.GetType();
 			if (t.IsPrimitive || t.IsEnum || v is string || depth > 8) return v;
 			if (v is Array a) {
-				Type et = t.GetElementType();
-				if (typeof(Delegate).IsAssignableFrom(et)) return Array.CreateInstance(et, 0);
-				Array copy = Array.CreateInstance(et, a.Length);
+				Type elementType = t.GetElementType();
+				if (typeof(Delegate).IsAssignableFrom(elementType)) return Array.CreateInstance(elementType, 0);
+				Array copy = Array.CreateInstance(elementType, a.Length);
 				for (int i = 0; i < a.Length; i++) copy.SetValue(Copy(a.GetValue(i), map, depth + 1), i);
 				return copy;
 			}
