@@ -24,9 +24,9 @@ namespace UnityEngine {
 			task = Run(url, form);
 		}
 		public static WWW LoadFromCacheOrDownload(string url, int version) {
-			WWW w = new WWW(url);
-			w.isBundle = true;
-			return w;
+			WWW www = new WWW(url);
+			www.isBundle = true;
+			return www;
 		}
 
 		async Task Run(string url, WWWForm form) {
