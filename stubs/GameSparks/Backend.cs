@@ -171,9 +171,9 @@ namespace GameSparks.Core {
 					if (data != null) foreach (string kind in new[] { "userEvents", "gameEvents" }) foreach (object e in List(data, kind)) Keep(List(account, kind), e, KeptEvents);
 					// A finished game counts as the client counts it: game types 2 and 3 are multiplayer, 1 and 5 solo.
 					foreach (object e in List(data, "userEvents")) {
-						Dictionary<string, object> u = e as Dictionary<string, object>;
-						if (Str(u, "category") != "FinishedGame") continue;
-						string sc = Str(u, "sc");
+						Dictionary<string, object> userEvent = e as Dictionary<string, object>;
+						if (Str(userEvent, "category") != "FinishedGame") continue;
+						string sc = Str(userEvent, "sc");
 						string counter = sc == "2" || sc == "3" ? "completedMPGames" : sc == "1" || sc == "5" ? "completedSoloGames" : null;
 						if (counter != null) account[counter] = Int(account, counter) + 1;
 					}
