@@ -91,10 +91,10 @@ namespace GameSparks.Core {
 				if (Authenticated) Call(() => { if (GameSparksAuthenticated != null) GameSparksAuthenticated(platform.UserId); });
 			}
 			while (Available && queue.Count > 0 && queue[0].frame < PlayerLoop.frameCount) {
-				Pending p = queue[0];
+				Pending pending = queue[0];
 				queue.RemoveAt(0);
 				Dictionary<string, object> reply = null;
-				Call(() => reply = Backend.Handle(p.requestClass, p.request, platform.AuthToken));
+				Call(() => reply = Backend.Handle(pending.requestClass, pending.request, platform.AuthToken));
 				if (reply == null) reply = new Dictionary<string, object> {
 					{ "error", new Dictionary<string, object> { { "error", "server" } } }, { "scriptData", new Dictionary<string, object>() }
 				};
@@ -104,7 +104,7 @@ namespace GameSparks.Core {
 					platform.UserId = GSDataString(reply, "userId");
 					Call(() => { if (GameSparksAuthenticated != null) GameSparksAuthenticated(platform.UserId); });
 				}
-				Call(() => p.reply(reply));
+				Call(() => pending.reply(reply));
 			}
 		}
 
@@ -113,8 +113,8 @@ namespace GameSparks.Core {
 			return d.TryGetValue(key, out v) ? v as string : null;
 		}
 
-		static void Call(Action a) {
-			try { a(); } catch (Exception e) { Debug.LogException(e); }
+		static void Call(Action action) {
+			try { action(); } catch (Exception e) { Debug.LogException(e); }
 		}
 	}
 }
