@@ -52,9 +52,9 @@ namespace DG.Tweening {
 			if (!alive) return;
 			alive = false;
 			Fire(onKill);
-			Sequence s = this as Sequence;
-			if (s != null) {
-				foreach (Sequence.Item item in s.items) {
+			Sequence sequence = this as Sequence;
+			if (sequence != null) {
+				foreach (Sequence.Item item in sequence.items) {
 					if (item.tween != null) item.tween.Die();
 				}
 			}
@@ -82,18 +82,18 @@ namespace DG.Tweening {
 
 		internal override void Goto(float position) {
 			if (apply == null) apply = setup();
-			float f = 1f;
+			float fraction = 1f;
 			if (duration > 0f) {
-				int i = (int)(position / duration);
-				float r = position - i * duration;
-				if (loops >= 0 && i >= loops) {
-					i = loops - 1;
-					r = duration;
+				int loop = (int)(position / duration);
+				float intoLoop = position - loop * duration;
+				if (loops >= 0 && loop >= loops) {
+					loop = loops - 1;
+					intoLoop = duration;
 				}
-				f = r / duration;
-				if (loopType == LoopType.Yoyo && (i & 1) == 1) f = 1f - f;
+				fraction = intoLoop / duration;
+				if (loopType == LoopType.Yoyo && (loop & 1) == 1) fraction = 1f - fraction;
 			}
-			apply(f);
+			apply(fraction);
 		}
 
 		internal override void Reset() {
