@@ -45,9 +45,9 @@ namespace UnityEngine {
 
 		public void SetActive(bool value) {
 			if (activeSelfFlag == value || destroyed) return;
-			bool was = activeInHierarchy;
+			bool wasActive = activeInHierarchy;
 			activeSelfFlag = value;
-			Engine.ActivityChanged(this, was);
+			Engine.ActivityChanged(this, wasActive);
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

@@ -214,10 +214,10 @@ namespace UnityEngine.StandIn {
 			}
 		}
 
-		internal static void ActivityChanged(GameObject go, bool was) {
+		internal static void ActivityChanged(GameObject go, bool wasActive) {
 			if (go == null || go.destroyed) return;
 			bool now = go.activeInHierarchy;
-			if (now == was) return;
+			if (now == wasActive) return;
 			if (now) Activate(go); else Deactivate(go);
 		}
 		static void Activate(GameObject go) {
@@ -274,9 +274,9 @@ namespace UnityEngine.StandIn {
 		}
 		static void DestroyGameObject(GameObject go) {
 			if (go.dying) return;
-			bool was = go.activeInHierarchy;
+			bool wasActive = go.activeInHierarchy;
 			SetDying(go, true);
-			if (was) DisableTree(go);
+			if (wasActive) DisableTree(go);
 			DestroyNode(go);
 			Transform t = go.transform;
 			if (t.parentT != null) t.parentT.children.Remove(t);

@@ -30,14 +30,14 @@ namespace UnityEngine {
 			if (p != null && p.destroyed) p = null;
 			for (Transform t = p; t != null; t = t.parentT) if (t == this) return;
 			Vector3 world = position;
-			bool was = go.activeInHierarchy;
+			bool wasActive = go.activeInHierarchy;
 			if (parentT != null) parentT.children.Remove(this);
 			parentT = p;
 			if (p != null) p.children.Add(this);
 			bool dying = p != null && p.go.dying;
 			if (go.dying != dying) Engine.SetDying(go, dying);
 			if (worldPositionStays) position = world;
-			Engine.ActivityChanged(go, was);
+			Engine.ActivityChanged(go, wasActive);
 		}
 
 		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
