@@ -25,16 +25,16 @@ namespace UnityEngine {
 		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays) {
-			if (p != null && p.destroyed) p = null;
-			for (Transform t = p; t != null; t = t.parentT) if (t == this) return;
+		public void SetParent(Transform parent) { SetParent(parent, true); }
+		public void SetParent(Transform parent, bool worldPositionStays) {
+			if (parent != null && parent.destroyed) parent = null;
+			for (Transform t = parent; t != null; t = t.parentT) if (t == this) return;
 			Vector3 world = position;
 			bool wasActive = go.activeInHierarchy;
 			if (parentT != null) parentT.children.Remove(this);
-			parentT = p;
-			if (p != null) p.children.Add(this);
-			bool dying = p != null && p.go.dying;
+			parentT = parent;
+			if (parent != null) parent.children.Add(this);
+			bool dying = parent != null && parent.go.dying;
 			if (go.dying != dying) Engine.SetDying(go, dying);
 			if (worldPositionStays) position = world;
 			Engine.ActivityChanged(go, wasActive);
