@@ -68,41 +68,41 @@ namespace GameSparks.Core {
 			}
 		}
 
-		static object Plain(JToken t) {
-			switch (t.Type) {
+		static object Plain(JToken token) {
+			switch (token.Type) {
 				case JTokenType.Object:
 					Dictionary<string, object> d = new Dictionary<string, object>();
-					foreach (JProperty p in ((JObject)t).Properties()) d[p.Name] = Plain(p.Value);
+					foreach (JProperty p in ((JObject)token).Properties()) d[p.Name] = Plain(p.Value);
 					return d;
 				case JTokenType.Array:
 					List<object> l = new List<object>();
-					foreach (JToken e in (JArray)t) l.Add(Plain(e));
+					foreach (JToken e in (JArray)token) l.Add(Plain(e));
 					return l;
 				case JTokenType.Integer:
-					long n = t.Value<long>();
+					long n = token.Value<long>();
 					return n >= int.MinValue && n <= int.MaxValue ? (object)(int)n : n;
-				case JTokenType.Float: return t.Value<double>();
-				case JTokenType.Boolean: return t.Value<bool>();
-				case JTokenType.String: return t.Value<string>();
+				case JTokenType.Float: return token.Value<double>();
+				case JTokenType.Boolean: return token.Value<bool>();
+				case JTokenType.String: return token.Value<string>();
 				case JTokenType.Null:
 				case JTokenType.Undefined: return null;
-				default: return t.ToString();
+				default: return token.ToString();
 			}
 		}
 
-		internal static object Copy(object o) {
-			if (o is Dictionary<string, object> d) {
-				Dictionary<string, object> c = new Dictionary<string, object>();
-				foreach (KeyValuePair<string, object> kv in d) c[kv.Key] = Copy(kv.Value);
-				return c;
+		internal static object Copy(object value) {
+			if (value is Dictionary<string, object> d) {
+				Dictionary<string, object> copy = new Dictionary<string, object>();
+				foreach (KeyValuePair<string, object> kv in d) copy[kv.Key] = Copy(kv.Value);
+				return copy;
 			}
-			if (o is List<object> l) {
-				List<object> c = new List<object>();
-				foreach (object e in l) c.Add(Copy(e));
-				return c;
+			if (value is List<object> l) {
+				List<object> copy = new List<object>();
+				foreach (object e in l) copy.Add(Copy(e));
+				return copy;
 			}
-			if (o is long n && n >= int.MinValue && n <= int.MaxValue) return (int)n;
-			return o;
+			if (value is long n && n >= int.MinValue && n <= int.MaxValue) return (int)n;
+			return value;
 		}
 	}
 
