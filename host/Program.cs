@@ -45,7 +45,7 @@ public static class Program {
 		UnityEngine.Random.InitState(seed);
 		GameRandom.SetSeed(seed);
 		// A line after `key` runs in the key's frame, as a click does while a key is held.
-		PlayerLoop.RegisterSystem("Host", () => { string l = heldLine; heldLine = null; if (l != null) Interpret(l); }, () => heldLine != null, () => heldLine = null);
+		PlayerLoop.RegisterSystem("Host", () => { string line = heldLine; heldLine = null; if (line != null) Interpret(line); }, () => heldLine != null, () => heldLine = null);
 		PlayerLoop.RegisterSystem("Said", Listen, null, () => { spoken.Clear(); heard.Clear(); });
 		if (scene == "simulator") GameScene.LoadSimulator();
 		else if (scene == "status") GameScene.LoadStatusMonitor();
@@ -179,8 +179,8 @@ public static class Program {
 			InputField field = fields.FirstOrDefault(f => f.placeholder == t);
 			string text = field == null ? Strip(t.text) : field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
 			if (text.Length == 0) continue;
-			Button b = t.GetComponentInParent<Button>();
-			screen.Append(b != null && b.isActiveAndEnabled && b.interactable && b.GetComponentInChildren<Text>() == t ? "[" + text + "]\n" : text + "\n");
+			Button button = t.GetComponentInParent<Button>();
+			screen.Append(button != null && button.isActiveAndEnabled && button.interactable && button.GetComponentInChildren<Text>() == t ? "[" + text + "]\n" : text + "\n");
 		}
 		return screen.Append("---\n").ToString();
 	}
