@@ -110,11 +110,11 @@ namespace UnityEngine.StandIn {
 		}
 
 		internal static void RegisterSystem(string name, Action tick, Func<bool> pending, Action reset) {
-			SystemEntry e = systems.Find(s => s.name == name);
-			if (e == null) { e = new SystemEntry { name = name }; systems.Add(e); }
-			e.tick = tick ?? (() => { });
-			e.pending = pending ?? (() => false);
-			e.reset = reset ?? (() => { });
+			SystemEntry entry = systems.Find(s => s.name == name);
+			if (entry == null) { entry = new SystemEntry { name = name }; systems.Add(entry); }
+			entry.tick = tick ?? (() => { });
+			entry.pending = pending ?? (() => false);
+			entry.reset = reset ?? (() => { });
 		}
 
 		internal static void Reset() {
@@ -141,27 +141,27 @@ namespace UnityEngine.StandIn {
 		}
 
 		static Messages GetMessages(Type t) {
-			Messages m;
-			if (messageCache.TryGetValue(t, out m)) return m;
-			m = new Messages {
+			Messages messages;
+			if (messageCache.TryGetValue(t, out messages)) return messages;
+			messages = new Messages {
 				awake = FindMessage(t, "Awake"), start = FindMessage(t, "Start"), update = FindMessage(t, "Update"),
 				onEnable = FindMessage(t, "OnEnable"), onDisable = FindMessage(t, "OnDisable"), onDestroy = FindMessage(t, "OnDestroy")
 			};
-			messageCache[t] = m;
-			return m;
+			messageCache[t] = messages;
+			return messages;
 		}
 		static MethodInfo FindMessage(Type t, string name) {
-			const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-				MethodInfo m = t.GetMethod(name, f, null, Type.EmptyTypes, null);
+				MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
 				if (m != null && !m.IsGenericMethodDefinition) return m;
 			}
 			return null;
 		}
 		internal static MethodInfo FindMethod(Type t, string name) {
-			const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (; t != null; t = t.BaseType) {
-				MethodInfo m = t.GetMethod(name, f, null, Type.EmptyTypes, null);
+				MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
 				if (m != null) return m;
 			}
 			return null;
@@ -169,8 +169,8 @@ namespace UnityEngine.StandIn {
 		static void Send(MonoBehaviour mb, MethodInfo m) {
 			if (m == null) return;
 			try {
-				object r = m.Invoke(mb, null);
-				if (r is IEnumerator e && m.Name == "Start") StartCoroutine(mb, e);
+				object result = m.Invoke(mb, null);
+				if (result is IEnumerator e && m.Name == "Start") StartCoroutine(mb, e);
 			} catch (TargetInvocationException e) {
 				Debug.LogException(e.InnerException ?? e);
 			} catch (Exception e) {
@@ -214,10 +214,10 @@ namespace UnityEngine.StandIn {
 			}
 		}
 
-		internal static void ActivityChanged(GameObject go, bool was) {
+		internal static void ActivityChanged(GameObject go, bool wasActive) {
 			if (go == null || go.destroyed) return;
 			bool now = go.activeInHierarchy;
-			if (now == was) return;
+			if (now == wasActive) return;
 			if (now) Activate(go); else Deactivate(go);
 		}
 		static void Activate(GameObject go) {
@@ -274,9 +274,9 @@ namespace UnityEngine.StandIn {
 		}
 		static void DestroyGameObject(GameObject go) {
 			if (go.dying) return;
-			bool was = go.activeInHierarchy;
+			bool wasActive = go.activeInHierarchy;
 			SetDying(go, true);
-			if (was) DisableTree(go);
+			if (wasActive) DisableTree(go);
 			DestroyNode(go);
 			Transform t = go.transform;
 			if (t.parentT != null) t.parentT.children.Remove(t);
@@ -343,24 +343,24 @@ namespace UnityEngine.StandIn {
 			return root;
 		}
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs) {
-			GameObject c = new GameObject(src.name);
-			c.activeSelfFlag = parent != null && src.activeSelfFlag;
-			Transform st = src.transform, ct = c.transform;
-			ct.localPosition = st.localPosition;
-			ct.localScale = st.localScale;
-			((RectTransform)ct).sizeDelta = ((RectTransform)st).sizeDelta;
-			if (parent != null) { ct.parentT = parent; parent.children.Add(ct); }
-			map[src] = c;
-			map[st] = ct;
-			foreach (Component sc in src.components) {
-				if (sc is Transform || sc.destroyed) continue;
-				Component cc = Construct(c, sc.GetType());
-				if (sc is Behaviour sb) ((Behaviour)cc).enabledFlag = sb.enabledFlag;
-				map[sc] = cc;
-				pairs.Add(new KeyValuePair<Component, Component>(sc, cc));
+			GameObject copy = new GameObject(src.name);
+			copy.activeSelfFlag = parent != null && src.activeSelfFlag;
+			Transform srcTransform = src.transform, copyTransform = copy.transform;
+			copyTransform.localPosition = srcTransform.localPosition;
+			copyTransform.localScale = srcTransform.localScale;
+			((RectTransform)copyTransform).sizeDelta = ((RectTransform)srcTransform).sizeDelta;
+			if (parent != null) { copyTransform.parentT = parent; parent.children.Add(copyTransform); }
+			map[src] = copy;
+			map[srcTransform] = copyTransform;
+			foreach (Component srcComponent in src.components) {
+				if (srcComponent is Transform || srcComponent.destroyed) continue;
+				Component copyComponent = Construct(copy, srcComponent.GetType());
+				if (srcComponent is Behaviour srcBehaviour) ((Behaviour)copyComponent).enabledFlag = srcBehaviour.enabledFlag;
+				map[srcComponent] = copyComponent;
+				pairs.Add(new KeyValuePair<Component, Component>(srcComponent, copyComponent));
 			}
-			foreach (Transform child in st.children) CloneTree(child.go, ct, map, pairs);
-			return c;
+			foreach (Transform child in srcTransform.children) CloneTree(child.go, copyTransform, map, pairs);
+			return copy;
 		}
 
 		static bool OwnerDead(Coroutine co) {
@@ -413,31 +413,31 @@ namespace UnityEngine.StandIn {
 					co.routines.Pop();
 					if (co.routines.Count > 0) continue;
 					co.done = true;
-					foreach (Coroutine w in coroutines.ToArray()) {
-						if (!w.done && w.wait == Coroutine.Wait.Routine && w.waitRoutine == co) Resume(w);
+					foreach (Coroutine waiting in coroutines.ToArray()) {
+						if (!waiting.done && waiting.wait == Coroutine.Wait.Routine && waiting.waitRoutine == co) Resume(waiting);
 					}
 					return;
 				}
-				object y = top.Current;
-				if (y is IEnumerator inner) { co.routines.Push(inner); continue; }
-				if (y is Coroutine other) {
+				object yielded = top.Current;
+				if (yielded is IEnumerator inner) { co.routines.Push(inner); continue; }
+				if (yielded is Coroutine other) {
 					if (other.done) continue;
 					co.wait = Coroutine.Wait.Routine;
 					co.waitRoutine = other;
 					return;
 				}
-				if (y is WaitForEndOfFrame) {
+				if (yielded is WaitForEndOfFrame) {
 					co.wait = Coroutine.Wait.EndOfFrame;
 					co.waitFrame = phase != Phase.Idle && phase < Phase.EndOfFrame ? frameCount : frameCount + 1;
 					return;
 				}
-				if (y is WaitForSeconds ws && ws.seconds > 0) {
+				if (yielded is WaitForSeconds ws && ws.seconds > 0) {
 					co.wait = Coroutine.Wait.Time;
 					co.waitFrame = frameCount + 1;
 					co.waitUntil = time + ws.seconds;
 					return;
 				}
-				if (y is IAsyncWait aw) {
+				if (yielded is IAsyncWait aw) {
 					co.wait = Coroutine.Wait.Async;
 					co.waitAsync = aw;
 					return;
