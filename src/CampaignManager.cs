@@ -86,8 +86,6 @@ public class CampaignManager : MonoBehaviour {
     /// </summary>
     public List<ShopItem> GetShopItemsForShop()
     {
-        List<ShopItem> campaignShopItems = new List<ShopItem>();
-
-        return campaignShopItems;
+        return new List<ShopItem>();
     }
 }
