@@ -34,8 +34,7 @@ public class PrinceInHidingCampaignLevel : CampaignLevel
             // optional emote line.
             AddScriptedTurn(0, "gems", null, null, "It is past time I retire. It is a good thing I have been training a successor in secret.");
             AddScriptedTurn(2, "princeinhiding", null, null, "I now introduce my chosen heir, the Prince!");
-            // Each entry pairs a card with the list of cards it targets, here the two eastern
-            // cards.
+            // The fourth argument is the human's draft for the turn, here the two eastern cards.
             AddScriptedTurn(4, "navalblockade", null, new string[]{"easterntrade", "easternraids"}, null);
             AddScriptedTurn(6, "weaponsmith", null, null, null);
             
