@@ -345,7 +345,7 @@ public class MetagameManager : MonoBehaviour {
             goldCoinShower.transform.localScale = new Vector3(1f, 1f, 1f);
             ParticleSystem ps = goldCoinShower.GetComponent<ParticleSystem>();
             ParticleSystem.EmissionModule psem = ps.emission;
-            psem.rate = (float)coinsWon;
+            psem.rate = coinsWon;
 
             if (coinsWon == MetagameManager.coinsPerWin) {
                 AudioManager.instance.PlayEffect(AudioManager.instance.clipTrumpetFanfare);
