@@ -219,7 +219,7 @@ public class MetagameManager : MonoBehaviour {
         bool isCoinEarningGame = this.IsCoinEarningGame(result == GameResult.WON || result == GameResult.WON_BY_FORFEIT);
         bool isMultiplayer = this.IsMultiplayerGameForRewards();
         // Alliance wins are recorded only for multiplayer games.
-        bool shouldRefreshQuests = this.IsMultiplayerGameForRewards();
+        bool shouldRecordAllianceWin = this.IsMultiplayerGameForRewards();
         bool hasUpdatedQuests = false;
         bool isFinishedGame = false;
 
@@ -237,7 +237,7 @@ public class MetagameManager : MonoBehaviour {
                 content = "Play vs. Anyone or Computer to earn rewards!";
             }
 
-            if (shouldRefreshQuests) {
+            if (shouldRecordAllianceWin) {
                 AllianceManager.instance.AllianceUpdateWin();
             }
 
