@@ -369,10 +369,10 @@ public class MetagameManager : MonoBehaviour {
                 AudioManager.instance.PlayEffect(AudioManager.instance.clipTrumpetFanfare);
             }
             Dialog d = null;
-            GameRewardSelector cs = GameObject.Instantiate(gameRewardSelectorPrefab).GetComponent<GameRewardSelector>();
-            cs.Load(result);
+            GameRewardSelector rewardSelector = GameObject.Instantiate(gameRewardSelectorPrefab).GetComponent<GameRewardSelector>();
+            rewardSelector.Load(result);
 
-            d = DialogManager.instance.Show("Choose Reward!", "Earn the highest rewards playing vs. Anyone!", "Okay", null, null, null, cs.gameObject, false, (Dialog dlg2) => {
+            d = DialogManager.instance.Show("Choose Reward!", "Earn the highest rewards playing vs. Anyone!", "Okay", null, null, null, rewardSelector.gameObject, false, (Dialog dlg2) => {
                 // Assumes the dialog contains a particle system from the reward selector;
                 // otherwise the call throws.
                 dlg2.GetComponentInChildren<ParticleSystem>().Stop();
