@@ -105,11 +105,10 @@ public class LoadoutDialog : MonoBehaviour
             foreach (string type in Card.ORDERED_TYPES)
             {
                 Stat.AddStat(statsParent, null, SpriteReferences.GetSpriteKeyForType(type), null, null, StatSize.SIZE_LARGE);
-                GameObject GO = Instantiate(textToDuplicateForLabels);
-                Text tt = GO.GetComponent<Text>();
-                tt.text = "0";
-                labels.Add(tt);
-                tt.transform.SetParent(labelsParent, false);
+                Text label = Instantiate(textToDuplicateForLabels).GetComponent<Text>();
+                label.text = "0";
+                labels.Add(label);
+                label.transform.SetParent(labelsParent, false);
             }
         }
 
