@@ -121,10 +121,10 @@ public class LoadoutDialog : MonoBehaviour
             // Exactly three slots, matching the fixed loop in UpdatePinnedCards.
             for (int i = 0; i < 3; i++)
             {
-                LockedRivalSlot instance = Instantiate(lockedSlotPrefab).GetComponent<LockedRivalSlot>();
-                instance.transform.SetParent(lockedSlotsParent, false);
-                instance.gameObject.SetActive(false);
-                lockedSlots.Add(instance);
+                LockedRivalSlot lockedSlot = Instantiate(lockedSlotPrefab).GetComponent<LockedRivalSlot>();
+                lockedSlot.transform.SetParent(lockedSlotsParent, false);
+                lockedSlot.gameObject.SetActive(false);
+                lockedSlots.Add(lockedSlot);
             }
         }
         lockedSlotsParent.gameObject.SetActive(!onFirstRun);
