@@ -194,12 +194,12 @@ public class LoadoutDialog : MonoBehaviour
 
         foreach (string id in IDs)
         {
-            Card c = GameData.instance.CreateCard(id);
-            c.noClick = true;
-            c.transform.SetParent(pinnedCardsParent, false);
-            c.transform.localPosition = new Vector3(0f, 0f, 0f);
-            pinnedCards.Add(c);
-            c.RefreshUI(null);
+            Card card = GameData.instance.CreateCard(id);
+            card.noClick = true;
+            card.transform.SetParent(pinnedCardsParent, false);
+            card.transform.localPosition = new Vector3(0f, 0f, 0f);
+            pinnedCards.Add(card);
+            card.RefreshUI(null);
         }
 
         for (int i = 0; i < 3; i++)
@@ -218,9 +218,9 @@ public class LoadoutDialog : MonoBehaviour
 
     public void ReleaseCards()
     {
-        foreach (Card c in pinnedCards)
+        foreach (Card card in pinnedCards)
         {
-            c.Release();
+            card.Release();
         }
         pinnedCards = new List<Card>();
     }
