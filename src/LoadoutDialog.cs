@@ -267,7 +267,7 @@ public class LoadoutDialog : MonoBehaviour
 
         // Rounds the index down to the start of its row, then divides by the child count; e.g.
         // index 5 with 4 columns and 10 children gives 4/10 = 0.4.
-        float normalizePosition = (float)(obj.transform.GetSiblingIndex() - (obj.transform.GetSiblingIndex() % numColumns)) / (float)scroll.content.transform.childCount;
+        float normalizePosition = (float)(obj.transform.GetSiblingIndex() - (obj.transform.GetSiblingIndex() % numColumns)) / scroll.content.transform.childCount;
         // Items within the last two children scroll fully to the end.
         if (scroll.content.transform.childCount - obj.transform.GetSiblingIndex() <= 2)
         {
