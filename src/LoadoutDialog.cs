@@ -260,16 +260,16 @@ public class LoadoutDialog : MonoBehaviour
         });
     }
 
-    public IEnumerator CenterToItem(ScrollRect scroll, RectTransform obj, int numColumns = 4)
+    public IEnumerator CenterToItem(ScrollRect scroll, RectTransform item, int numColumns = 4)
     {
         // Waits a frame so layout has placed the content before scrolling.
         yield return new WaitForEndOfFrame();
 
         // Rounds the index down to the start of its row, then divides by the child count; e.g.
         // index 5 with 4 columns and 10 children gives 4/10 = 0.4.
-        float normalizePosition = (float)(obj.transform.GetSiblingIndex() - (obj.transform.GetSiblingIndex() % numColumns)) / scroll.content.transform.childCount;
+        float normalizePosition = (float)(item.transform.GetSiblingIndex() - (item.transform.GetSiblingIndex() % numColumns)) / scroll.content.transform.childCount;
         // Items within the last two children scroll fully to the end.
-        if (scroll.content.transform.childCount - obj.transform.GetSiblingIndex() <= 2)
+        if (scroll.content.transform.childCount - item.transform.GetSiblingIndex() <= 2)
         {
             normalizePosition = 1f;
         }
