@@ -23,7 +23,7 @@ public class QuestsView : MonoBehaviour
 		// state.
 		if (questCards.Count == 0)
 		{
-			for (int index = 0; index < 3; ++index)
+			for (int index = 0; index < MetagameManager.maxQuests; ++index)
 			{
 				QuestCard questCard = Instantiate(questCardPrefab).GetComponent<QuestCard>();
 				questCard.transform.SetParent(questsGrid.transform, false);
@@ -32,7 +32,7 @@ public class QuestsView : MonoBehaviour
 		}
 		
 		int questCardIndex = 0;
-		for (; questCardIndex < 3; ++questCardIndex)
+		for (; questCardIndex < MetagameManager.maxQuests; ++questCardIndex)
 		{
 			QuestCard questCard = questCards[questCardIndex];
 			if (questCardIndex < MainMenuManager.instance.user.currentQuests.Count)
