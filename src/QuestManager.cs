@@ -247,7 +247,7 @@ public class QuestManager : MonoBehaviour
 		
 		// Each quest added sets lastQuestTime to now, while questDuration keeps counting from the
 		// old time, so a backlog of intervals can still fill several slots.
-		while (MainMenuManager.instance.user.currentQuests.Count < 3)
+		while (MainMenuManager.instance.user.currentQuests.Count < MetagameManager.maxQuests)
 		{
 			User.QuestData questData = GetNextQuest();
 			if (questData != null)
