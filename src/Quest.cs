@@ -234,11 +234,11 @@ public class Quest
 		
 		if (_gameTypes == null)
 			return gameType;
-		else if (_gameTypes.Length == 2 && _gameTypes.Contains(1) && _gameTypes.Contains(5))
+		else if (_gameTypes.Length == 2 && _gameTypes.Contains(MetricsManager.GAME_TYPE_SOLO_HARD) && _gameTypes.Contains(MetricsManager.GAME_TYPE_SOLO_NORMAL))
 		{
 			gameType = "vs Computer";
 		}
-		else if (_gameTypes.Length == 2 && _gameTypes.Contains(2) && _gameTypes.Contains(3))
+		else if (_gameTypes.Length == 2 && _gameTypes.Contains(MetricsManager.GAME_TYPE_MATCH_MP) && _gameTypes.Contains(MetricsManager.GAME_TYPE_FAKE_MP))
 		{
 			gameType = "vs Anyone";
 		}
@@ -252,23 +252,23 @@ public class Quest
 			{
 				switch (qgameType)
 				{
-				case 0:
+				case MetricsManager.GAME_TYPE_TUTORIAL:
 					gameType = gameType + "Tutorial ";
 					break;
-				case 1:
+				case MetricsManager.GAME_TYPE_SOLO_HARD:
 					gameType = gameType + "vs Hard Computer ";
 					break;
-				case 2:
-				case 3:
+				case MetricsManager.GAME_TYPE_MATCH_MP:
+				case MetricsManager.GAME_TYPE_FAKE_MP:
 					gameType = gameType + "vs Anyone ";
 					break;
-				case 4:
+				case MetricsManager.GAME_TYPE_FRIEND_MP:
 					gameType = gameType + "vs Friend ";
 					break;
-				case 5:
+				case MetricsManager.GAME_TYPE_SOLO_NORMAL:
 					gameType = gameType + "vs Normal Computer ";
 					break;
-				case 6:
+				case MetricsManager.GAME_TYPE_CAMPAIGN:
 					gameType = gameType + "Campaign ";
 					break;
 				}
