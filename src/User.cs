@@ -523,7 +523,7 @@ public class User
             {
                 // Percent of players ranked below: position 30 of 200 gives 100 − 15 = 85 (REALM);
                 // position 1 of 100 gives 99 (EMPIRE, "1st Place").
-                rankPercent = 100.0f - ((float)userStatsData.position / (float)userStatsData.leaderboardEntryCount) * 100;
+                rankPercent = 100.0f - ((float)userStatsData.position / userStatsData.leaderboardEntryCount) * 100;
                 Debug.Log("CalculateUserRank: position: " + userStatsData.position + " Entry count: " + userStatsData.leaderboardEntryCount + " rankPercentage: " + rankPercent);
             }
             else
