@@ -394,7 +394,7 @@ public class User
     {
         // Intro-line quests cannot be dismissed, except iComplete1Friend. Any dismissal needs more
         // than 86400 seconds (24 hours) since the last one.
-        return ((quest.questLine != Quest.QuestLine.Intro || quest.id == "iComplete1Friend") && GameEngine.instance.UnixTimestamp(true) - lastQuestDismissTime > 86400);
+        return ((quest.questLine != Quest.QuestLine.Intro || quest.id == "iComplete1Friend") && GameEngine.instance.UnixTimestamp(true) - lastQuestDismissTime > MetagameManager.questDismissInterval);
     }
 
     public bool HasACompleteQuest()
