@@ -97,11 +97,11 @@ public class User
         /// </summary>
         public RivalData GetCopy()
         {
-            RivalData r = new RivalData(rivalID);
-            r.xp = xp;
-            r.pinnedCards = pinnedCards;
-            r.excessXP = excessXP;
-            return r;
+            RivalData copy = new RivalData(rivalID);
+            copy.xp = xp;
+            copy.pinnedCards = pinnedCards;
+            copy.excessXP = excessXP;
+            return copy;
         }
     }
 
