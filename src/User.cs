@@ -365,16 +365,16 @@ public class User
                 shuffledCardIDs.Insert(0, rival.defaultCard);
 
             // Takes the first card that passes; if none does, the slot is left empty.
-            foreach (string s in shuffledCardIDs)
+            foreach (string cardID in shuffledCardIDs)
             {
                 // A card is a candidate if it is a starter card, the user has unlocked it, or all
                 // cards are unlocked.
-                if (GameData.instance.GetCardRarity(s) == RarityEnum.RARITY_STARTER_CARD || MainMenuManager.instance.user.unlockedCards.Contains(s) || MetagameManager.instance.allCardsUnlocked)
+                if (GameData.instance.GetCardRarity(cardID) == RarityEnum.RARITY_STARTER_CARD || MainMenuManager.instance.user.unlockedCards.Contains(cardID) || MetagameManager.instance.allCardsUnlocked)
                 {
-                    if (rival.slots[i].IsCardEligible(s) && !GetPinnedCardsForRival(rivalID, false).Contains(s))
+                    if (rival.slots[i].IsCardEligible(cardID) && !GetPinnedCardsForRival(rivalID, false).Contains(cardID))
                     {
                         // Appended: the pins are packed, so an earlier slot left empty leaves no gap.
-                        PinRivalCard(rivalID, s, -1);
+                        PinRivalCard(rivalID, cardID, -1);
                         break;
                     }
                 }
