@@ -162,7 +162,7 @@ public class OpenCardPackView : MonoBehaviour
         doneButton.SetActive(false);
 
         //Play Card Pack burst effect  
-        GameObject cardPackburst = (GameObject)Instantiate(cardPackBurstPrefab);
+        GameObject cardPackburst = Instantiate(cardPackBurstPrefab);
         cardPackburst.GetComponent<ParticleSystem>().Play();
         // The burst object lives for twice the particle duration, leaving time for emitted
         // particles to finish before it is destroyed.
@@ -292,7 +292,7 @@ public class OpenCardPackView : MonoBehaviour
             savingDlg.Close();
             if (!success) return;
             //Play Card Pack burst effect  
-            GameObject cardPackburst = (GameObject)Instantiate(cardPackBurstPrefab);
+            GameObject cardPackburst = Instantiate(cardPackBurstPrefab);
             cardPackburst.GetComponent<ParticleSystem>().Play();
             Destroy(cardPackburst.gameObject, cardPackburst.GetComponent<ParticleSystem>().duration * 2f);
             AudioManager.instance.PlayEffect(AudioManager.instance.clipPoints);
