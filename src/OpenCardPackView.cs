@@ -175,7 +175,7 @@ public class OpenCardPackView : MonoBehaviour
 
         // Always adds three XP to one fixed rival, turning to science and excessXP once max XP is
         // reached.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MetagameManager.cardsPerCardPack; i++)
         {
             string rivalID = "lorenzo";
             User.RivalData rivalData = addedRivalPack.GetOrAddRivalDataCopy(rivalID);
@@ -211,7 +211,7 @@ public class OpenCardPackView : MonoBehaviour
 
         // After 49 packs without an epic this flag is set, but nothing below reads it, so it does
         // not change the draw.
-        if (MainMenuManager.instance.user.packsSinceEpic >= 49)
+        if (MainMenuManager.instance.user.packsSinceEpic >= MetagameManager.maxPacksWithoutEpic)
         {
             forceEpicPrize = true;
         }
@@ -246,7 +246,7 @@ public class OpenCardPackView : MonoBehaviour
             return;
         }
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MetagameManager.cardsPerCardPack; i++)
         {
            
             AudioManager.instance.PlayEffect(AudioManager.instance.clipDeal);
@@ -314,7 +314,7 @@ public class OpenCardPackView : MonoBehaviour
 
         // Three drops are simulated per pack. rivalIDXpGain is checked together with saved XP so
         // the simulated gains respect the cap.
-        for (int i = 0; i < 3 * packsToSimulate; i++)
+        for (int i = 0; i < MetagameManager.cardsPerCardPack * packsToSimulate; i++)
         {
             RarityEnum drop = MetagameManager.instance.GetRandomCardDrop();
 
