@@ -259,10 +259,9 @@ public class OpenCardPackView : MonoBehaviour
             }
 
             // Picks a new unlockable card with probability possibleCards.Count / possibleDrops and
-            // rival XP otherwise, so despite its name isRival is true for a regular card. With 2
-            // cards and 6 rival slots, a card comes up 2 times in 8.
-            bool isRival = (UnityEngine.Random.Range(0, possibleDrops) < possibleCards.Count);
-            if (isRival)
+            // rival XP otherwise. With 2 cards and 6 rival slots, a card comes up 2 times in 8.
+            bool isCard = (UnityEngine.Random.Range(0, possibleDrops) < possibleCards.Count);
+            if (isCard)
             {
                 string cardID = possibleCards[UnityEngine.Random.Range(0, possibleCards.Count)];
                 addedCardPack.cardIDs.Add(cardID);
