@@ -230,9 +230,9 @@ public class OpenCardPackView : MonoBehaviour
         {
             // Each rival adds one slot per missing XP point, so a rival needing 3 more XP is three
             // times as likely as one needing 1. Zero or negative gaps add nothing.
-            int num = MetagameManager.instance.maxRivalXP-MainMenuManager.instance.user.GetRivalXP(rival.rivalID);
+            int missingXP = MetagameManager.instance.maxRivalXP-MainMenuManager.instance.user.GetRivalXP(rival.rivalID);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < missingXP; i++)
             {
                 possibleRivalCardIDs.Add(rival.rivalID);
             }
