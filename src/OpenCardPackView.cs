@@ -86,17 +86,17 @@ public class OpenCardPackView : MonoBehaviour
             ce.StopFloating();
         }
 
-        Card c = go.GetComponent<Card>();
-        if (c != null)
+        Card card = go.GetComponent<Card>();
+        if (card != null)
         {
-            c.Release();
+            card.Release();
         }
         else
         {
-            RivalCard r = go.GetComponent<RivalCard>();
-            if (r != null)
+            RivalCard rivalCard = go.GetComponent<RivalCard>();
+            if (rivalCard != null)
             {
-                Destroy(r.gameObject);
+                Destroy(rivalCard.gameObject);
             }
         }
     }
@@ -493,10 +493,10 @@ public class OpenCardPackView : MonoBehaviour
         for (int i = 0; i < openCardPackViewCards.Count; i++)
         {
             GameObject go = openCardPackViewCards[i];
-            Card c = go.GetComponent<Card>();
-            if (c != null)
+            Card card = go.GetComponent<Card>();
+            if (card != null)
             {
-                c.RefreshUI();
+                card.RefreshUI();
             }
         }
     }
