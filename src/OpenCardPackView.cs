@@ -136,14 +136,12 @@ public class OpenCardPackView : MonoBehaviour
         {
             for (int i = 0; i < openCardPackViewCards.Count; i++)
             {
-                GameObject go = openCardPackViewCards[i];
-                ReleaseOneCard(go);
+                ReleaseOneCard(openCardPackViewCards[i]);
             }
 
             for (int i = 0; i < doneCardPackViewCards.Count; i++)
             {
-                GameObject go = doneCardPackViewCards[i];
-                ReleaseOneCard(go);
+                ReleaseOneCard(doneCardPackViewCards[i]);
             }
         }
         openCardPackViewCards = new List<GameObject>();
