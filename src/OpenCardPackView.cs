@@ -518,11 +518,11 @@ public class OpenCardPackView : MonoBehaviour
 
     protected void AddOrUpdateDictionary(Dictionary<string, int> dictionary, string key, int newValue)
     {
-        int getValue;
-        if (dictionary.TryGetValue(key, out getValue))
+        int currentValue;
+        if (dictionary.TryGetValue(key, out currentValue))
         {
             // newValue is added to any existing count, so a negative value lowers it.
-            dictionary[key] = getValue + newValue;
+            dictionary[key] = currentValue + newValue;
         }
         else
         {
