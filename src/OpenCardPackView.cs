@@ -548,8 +548,8 @@ public class OpenCardPackView : MonoBehaviour
             // Subtracting it from the saved XP and adding 1 gives the XP once this card is added,
             // which ShowRivalLevelUpIfNecessary takes. With saved XP 5 and 2 still hidden it gives
             // 4, and the count then drops to 1.
-            int prevRivalXP = MainMenuManager.instance.user.GetRivalXP(rivalCard.GetRivalID()) - notifiedRivalXP[rivalCard.GetRivalID()] + 1;
-            MetagameManager.instance.ShowRivalLevelUpIfNecessary(rivalCard.GetRivalID(), prevRivalXP);
+            int xpAfterAdd = MainMenuManager.instance.user.GetRivalXP(rivalCard.GetRivalID()) - notifiedRivalXP[rivalCard.GetRivalID()] + 1;
+            MetagameManager.instance.ShowRivalLevelUpIfNecessary(rivalCard.GetRivalID(), xpAfterAdd);
             AddOrUpdateDictionary(notifiedRivalXP, rivalCard.GetRivalID(), -1);
 
             if (cardEffects.GetScienceStat() != null)
