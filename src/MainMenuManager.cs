@@ -1148,8 +1148,8 @@ public class MainMenuManager : MonoBehaviour {
             if (dialog.input3.isActiveAndEnabled) {
                 // registering
                 MetricsManager.instance.LogUserMetric("StartRegistration", Mathf.RoundToInt(Time.timeSinceLevelLoad), GetVendor());
-                string email = dialog.input2.text;
-                GameSparksManager.instance.RegisterPlayer(email, dialog.input3.text, dialog.input2.text, (bool regSuccess) => {
+                string userName = dialog.input2.text;
+                GameSparksManager.instance.RegisterPlayer(userName, dialog.input3.text, dialog.input2.text, (bool regSuccess) => {
                     if (regSuccess) {
                         MetricsManager.instance.LogUserMetric("RegistrationSuccess", Mathf.RoundToInt(Time.timeSinceLevelLoad), GetVendor());
                         Debug.Log("MainMenuManager.cs RegisterPlayerSuccess calling RefreshAccountDetails");
