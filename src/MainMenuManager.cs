@@ -1408,7 +1408,7 @@ public class MainMenuManager : MonoBehaviour {
         // Moves the last quest time back by one refill interval and the dismiss time back one day
         // (86400 s), so both timers read as expired.
         user.lastQuestTime = GameEngine.instance.UnixTimestamp() - MetagameManager.questRefillInterval;
-        user.lastQuestDismissTime = GameEngine.instance.UnixTimestamp() - 86400;
+        user.lastQuestDismissTime = GameEngine.instance.UnixTimestamp() - MetagameManager.questDismissInterval;
         QuestManager.instance.SaveCurrentQuests(null, user.lastQuestTime, user.lastQuestDismissTime);
     }
 }
