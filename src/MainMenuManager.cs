@@ -458,7 +458,7 @@ public class MainMenuManager : MonoBehaviour {
         if (user.loaded && !TutorialManager.instance.inTutorial && _newUserDialog == null && !DialogManager.instance.IsTutorialDialogShowing()) {
 
             // new user (existing user coming after welcome screen)
-            bool hasCompleteTutorial = user.GetNextTutorialToComplete() != null;
+            bool hasTutorialToComplete = user.GetNextTutorialToComplete() != null;
             // This is true when the next tutorial is not the first one, meaning at least one
             // tutorial is done. The welcome dialog is meant for players who have finished none.
             bool isPlayerNewEnoughForTutorialWarning = user.GetNextTutorialToComplete() != TutorialManager.instance.orderedTutorials[0];
@@ -468,10 +468,10 @@ public class MainMenuManager : MonoBehaviour {
 
             // Each branch ends with return, so at most one dialog opens per call. Closing it calls
             // back into this method to offer the next one.
-            if (hasCompleteTutorial && !isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog) {
+            if (hasTutorialToComplete && !isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog) {
                 _newUserDialog = DialogManager.instance.Show("Welcome to Age of Rivals!", "A quick 2 player strategy card game.", "Tutorial", "Rulebook", null, true, HandleIntroDialogSubmit);
                 return;
-            } else if(hasCompleteTutorial && isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog)
+            } else if(hasTutorialToComplete && isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog)
             {
                 DialogManager.instance.ShowTutorialDialog();
                 return;
