@@ -461,17 +461,17 @@ public class MainMenuManager : MonoBehaviour {
             bool hasTutorialToComplete = user.GetNextTutorialToComplete() != null;
             // This is true when the next tutorial is not the first one, meaning at least one
             // tutorial is done. The welcome dialog is meant for players who have finished none.
-            bool isPlayerNewEnoughForTutorialWarning = user.GetNextTutorialToComplete() != TutorialManager.instance.orderedTutorials[0];
+            bool hasCompletedFirstTutorial = user.GetNextTutorialToComplete() != TutorialManager.instance.orderedTutorials[0];
             bool appropriateToShowNewUserDialog = afterAction != ShowDialogAfterAction.JustSkippedWelcomeScreen && !user.HasFlag("NoShowNewUserScreen");
             bool appropriateToShowLearnTip = !user.HasFlag("NoShowLearnTip");
             bool appropriateToShowBuyPackTip = !user.HasFlag("NoShowBuyPackTip");
 
             // Each branch ends with return, so at most one dialog opens per call. Closing it calls
             // back into this method to offer the next one.
-            if (hasTutorialToComplete && !isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog) {
+            if (hasTutorialToComplete && !hasCompletedFirstTutorial && appropriateToShowNewUserDialog) {
                 _newUserDialog = DialogManager.instance.Show("Welcome to Age of Rivals!", "A quick 2 player strategy card game.", "Tutorial", "Rulebook", null, true, HandleIntroDialogSubmit);
                 return;
-            } else if(hasTutorialToComplete && isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog)
+            } else if(hasTutorialToComplete && hasCompletedFirstTutorial && appropriateToShowNewUserDialog)
             {
                 DialogManager.instance.ShowTutorialDialog();
                 return;
