@@ -57,9 +57,9 @@ public class ShopView : MonoBehaviour {
 			// The shop always has 6 tiles, so a page shows at most 6 items and the rest are not
 			// shown.
 			for(int i=0;i<6;i++) {
-				ShopCard c = GameObject.Instantiate(shopCardPrefab).GetComponent<ShopCard>();
-				c.transform.SetParent(allCardsGrid.transform,false);
-				allCards.Add(c);
+				ShopCard shopCard = GameObject.Instantiate(shopCardPrefab).GetComponent<ShopCard>();
+				shopCard.transform.SetParent(allCardsGrid.transform,false);
+				allCards.Add(shopCard);
             }
 		}
 		foreach (FilterButton filterButton in filterButtons)
@@ -83,9 +83,9 @@ public class ShopView : MonoBehaviour {
 
 	public void HandleFilterButtonClick(object selected) {
 		LoadPage((string)selected);
-		foreach (Transform t in filterButtonsParent)
+		foreach (Transform filterButton in filterButtonsParent)
 		{
-			t.GetComponent<FilterButton>().RefreshUI();
+			filterButton.GetComponent<FilterButton>().RefreshUI();
 		}
 	}
 
@@ -111,15 +111,15 @@ public class ShopView : MonoBehaviour {
         }
 
 		for(int i=0;i<6;i++) {
-			ShopCard w = allCards[i];
+			ShopCard shopCard = allCards[i];
 			// Tiles past the item count are hidden rather than destroyed, so they can be reused.
 			if(items.Count > i) {
-				w.gameObject.SetActive(true);
-				w.item = items[i];
-				w.RefreshUI();
+				shopCard.gameObject.SetActive(true);
+				shopCard.item = items[i];
+				shopCard.RefreshUI();
 			}
 			else {
-				w.gameObject.SetActive(false);
+				shopCard.gameObject.SetActive(false);
 			}
 		}
 	}
