@@ -31,8 +31,8 @@ public class ShopCard : MonoBehaviour
 
         if (item.payload is ShopCardPackPayload)
         {
-            ShopCardPackPayload casted = (ShopCardPackPayload)item.payload;
-            cardPackCountText.text = casted.numPacks.ToString();
+            ShopCardPackPayload cardPackPayload = (ShopCardPackPayload)item.payload;
+            cardPackCountText.text = cardPackPayload.numPacks.ToString();
 
             // Each payload kind moves the count text and the image to fixed heights and sets its
             // own font size. Every branch sets both, so a reused tile does not keep the last
@@ -49,7 +49,7 @@ public class ShopCard : MonoBehaviour
         }
         else if (item.payload is ShopCampaignPayload)
         {
-            ShopCampaignPayload casted = (ShopCampaignPayload)item.payload;
+            ShopCampaignPayload campaignPayload = (ShopCampaignPayload)item.payload;
 
             Vector3 pos = cardPackCountText.transform.localPosition;
             pos.y = 84f;
@@ -58,11 +58,11 @@ public class ShopCard : MonoBehaviour
 
             // 3 parts reads as the full campaign, 2 as parts II and III. Any other count, 0
             // included, shows "Part III".
-            if (casted.numParts == 3)
+            if (campaignPayload.numParts == 3)
             {
                 cardPackCountText.text = "Full Campaign";
             }
-            else if (casted.numParts == 2)
+            else if (campaignPayload.numParts == 2)
             {
                 cardPackCountText.text = "Parts II and III";
             }
