@@ -58,7 +58,7 @@ public class ShopCard : MonoBehaviour
 
             // 3 parts reads as the full campaign, 2 as parts II and III. Any other count, 0
             // included, shows "Part III".
-            if (campaignPayload.numParts == 3)
+            if (campaignPayload.numParts == MetagameManager.partsPerCampaign)
             {
                 cardPackCountText.text = "Full Campaign";
             }
