@@ -14,10 +14,9 @@ public class WordFilter : MonoBehaviour
 
 	public void Awake()
 	{
-		string text = badwordsData.text;
 		// Splits on '\n'. A trailing '\r' is removed by Trim in FilterText, and a blank line gives
 		// an empty pattern that changes nothing.
-		filteredWords = text.Split("\n"[0]);
+		filteredWords = badwordsData.text.Split("\n"[0]);
 	}
 	
     public string FilterText(string text, bool removeNonAlphaNumeric = false)
