@@ -884,34 +884,34 @@ public class MetagameSimulator : MonoBehaviour
 			float value = 0f;
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)newCards[i]) / divisor;
+				value = newCards[i] / divisor;
 				result += "n" + i + ":" + value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)duplicateCards[i]) / divisor;
+				value = duplicateCards[i] / divisor;
 				result += "d" + i + ":" + value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < MetagameManager.xpPerRivalLevel.Count; i++)
 			{
-				value = ((float)rivalLevelUps[i]) / divisor;
+				value = rivalLevelUps[i] / divisor;
 				result += "rlu:" + i + ":" + value.ToString("F2") + ",";
 			}
-			value = ((float)totalNewCards) / divisor;
+			value = totalNewCards / divisor;
 			result += "tnc:" + value.ToString("F2") + ",";
-			value = ((float)totalDuplicateCards) / divisor;
+			value = totalDuplicateCards / divisor;
 			result += "tdc:" + value.ToString("F2") + ",";
-			value = ((float)totalRivalCards) / divisor;
+			value = totalRivalCards / divisor;
 			result += "trc:" + value.ToString("F2") + ",";
-			value = ((float)totalRivalLevelUps) / divisor;
+			value = totalRivalLevelUps / divisor;
 			result += "trlu:" + value.ToString("F2") + ",";
-			value = ((float)totalScienceAdded) / divisor;
+			value = totalScienceAdded / divisor;
 			result += "tsa:" + value.ToString("F2") + ",";
-			value = ((float)totalPurchasedCards) / divisor;
+			value = totalPurchasedCards / divisor;
 			result += "tpc:" + value.ToString("F2") + ",";
-			value = ((float)totalPurchasedRivals) / divisor;
+			value = totalPurchasedRivals / divisor;
 			result += "tpr:" + value.ToString("F2") + ",";
-			value = ((float)totalGoldAdded) / divisor;
+			value = totalGoldAdded / divisor;
 			result += "tga:" + value.ToString("F2");
 			return result; 
 		}
@@ -925,31 +925,31 @@ public class MetagameSimulator : MonoBehaviour
 			float value = 0f;
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)newCards[i]) / divisor;
+				value = newCards[i] / divisor;
 				result += value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)duplicateCards[i]) / divisor;
+				value = duplicateCards[i] / divisor;
 				result += value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < MetagameManager.xpPerRivalLevel.Count; i++)
 			{
-				value = ((float)rivalLevelUps[i]) / divisor;
+				value = rivalLevelUps[i] / divisor;
 				result += value.ToString("F2") + ",";
 			}
-			value = ((float)totalNewCards) / divisor;
+			value = totalNewCards / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalDuplicateCards) / divisor;
+			value = totalDuplicateCards / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalRivalCards) / divisor;
+			value = totalRivalCards / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalRivalLevelUps) / divisor;
+			value = totalRivalLevelUps / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalScienceAdded) / divisor;
+			value = totalScienceAdded / divisor;
 			result += value.ToString("F2") + ",";
 
-			value = ((float)totalGoldAdded) / divisor;
+			value = totalGoldAdded / divisor;
 			result += value.ToString("F2");
 			return result; 
 		}
