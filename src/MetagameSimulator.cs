@@ -880,7 +880,7 @@ public class MetagameSimulator : MonoBehaviour
 		/// </summary>
 		public string printSessionData(float divisor)
 		{ 
-			string result = ((int)(sessionNumber + 1)) + ",";
+			string result = (sessionNumber + 1) + ",";
 			float value = 0f;
 			for(int i = 0; i < newCards.Length; i++)
 			{
@@ -921,7 +921,7 @@ public class MetagameSimulator : MonoBehaviour
 		/// </summary>
 		public string outputSessionData(float divisor)
 		{ 
-			string result =  ((int)(sessionNumber + 1)) + ",";
+			string result =  (sessionNumber + 1) + ",";
 			float value = 0f;
 			for(int i = 0; i < newCards.Length; i++)
 			{
