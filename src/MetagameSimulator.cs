@@ -677,13 +677,13 @@ public class MetagameSimulator : MonoBehaviour
 
 		int overallScienceGain = 0;
 
-		bool montlyUpgradeEpicCard = false;
+		bool forceEpicDrop = false;
 
 		// After 49 packs without an epic, this pack's drops use the epic table until one epic
 		// appears, which bounds the gap at about 50 packs.
 		if(simulationUser.packsSinceEpic >= 49)
 		{
-			montlyUpgradeEpicCard = true;
+			forceEpicDrop = true;
 			if(debugSim)
 			{
 				Debug.Log("forcing epic card since it's been too long without one");
@@ -692,12 +692,12 @@ public class MetagameSimulator : MonoBehaviour
 
 		for(int i = 0; i < 3; i++)
 		{
-			RarityEnum dropRarity = montlyUpgradeEpicCard ? MetagameManager.instance.GetRandomEpicCardDrop() : MetagameManager.instance.GetRandomCardDrop();
+			RarityEnum dropRarity = forceEpicDrop ? MetagameManager.instance.GetRandomEpicCardDrop() : MetagameManager.instance.GetRandomCardDrop();
 
 			if(dropRarity == RarityEnum.RARITY_EPIC_CARD || dropRarity == RarityEnum.RARITY_EPIC_RIVAL)
 			{
 				cardPackData.hasEpic = true;
-				montlyUpgradeEpicCard = false;
+				forceEpicDrop = false;
 			}
 
 			if(dropRarity == RarityEnum.RARITY_RARE_RIVAL || dropRarity == RarityEnum.RARITY_EPIC_RIVAL)
