@@ -136,12 +136,12 @@ public class MetagameSimulator : MonoBehaviour
 
 				// Each session rolls twice, independently, for a bonus rare rival with 25% chance
 				// each, so it averages 0.5 rival grants per session.
-				float missChance = 0.25f;
-				if(UnityEngine.Random.Range(0f,1f) < missChance)
+				float bonusRivalChance = 0.25f;
+				if(UnityEngine.Random.Range(0f,1f) < bonusRivalChance)
 				{
 					GrantRivalOfRarity(ref currentSession, RarityEnum.RARITY_RARE_RIVAL);
 				}
-				if(UnityEngine.Random.Range(0f,1f) < missChance)
+				if(UnityEngine.Random.Range(0f,1f) < bonusRivalChance)
 				{
 					GrantRivalOfRarity(ref currentSession, RarityEnum.RARITY_RARE_RIVAL);
 				}
