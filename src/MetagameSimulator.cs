@@ -120,9 +120,9 @@ public class MetagameSimulator : MonoBehaviour
 				currentSession.totalGoldAdded += coinsPerSession;
 
 				// Open card packs
-				while(simulationUser.coins >= 100)
+				while(simulationUser.coins >= MetagameManager.baseCoinsPerCardPack)
 				{
-					simulationUser.coins -= 100;
+					simulationUser.coins -= MetagameManager.baseCoinsPerCardPack;
 					currentSession.AddSessionData(SimulateOpenCardPack(j));
 				}
 
@@ -681,7 +681,7 @@ public class MetagameSimulator : MonoBehaviour
 
 		// After 49 packs without an epic, this pack's drops use the epic table until one epic
 		// appears, which bounds the gap at about 50 packs.
-		if(simulationUser.packsSinceEpic >= 49)
+		if(simulationUser.packsSinceEpic >= MetagameManager.maxPacksWithoutEpic)
 		{
 			forceEpicDrop = true;
 			if(debugSim)
@@ -690,7 +690,7 @@ public class MetagameSimulator : MonoBehaviour
 			}
 		}
 
-		for(int i = 0; i < 3; i++)
+		for(int i = 0; i < MetagameManager.cardsPerCardPack; i++)
 		{
 			RarityEnum dropRarity = forceEpicDrop ? MetagameManager.instance.GetRandomEpicCardDrop() : MetagameManager.instance.GetRandomCardDrop();
 
