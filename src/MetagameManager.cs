@@ -351,7 +351,7 @@ public class MetagameManager : MonoBehaviour {
                 AudioManager.instance.PlayEffect(AudioManager.instance.clipTrumpetFanfare);
             }
 
-            Dialog d = DialogManager.instance.Show("You earned " + coinsWon + " coins!", string.Empty, null, "Okay", null, null, goldCoinChest, false, (Dialog dialog) => {
+            Dialog rewardDialog = DialogManager.instance.Show("You earned " + coinsWon + " coins!", string.Empty, null, "Okay", null, null, goldCoinChest, false, (Dialog dialog) => {
                 // Cleanup and moving on happen only when the second button is pressed, since it is
                 // the only button shown.
                 if (dialog.button2Pressed) {
@@ -361,26 +361,26 @@ public class MetagameManager : MonoBehaviour {
                     GameObject.Destroy(goldCoinChest);
                 }
             });
-            d.SetBackgroundActive(false);
-            d.SetTitleTextColor(Color.white);
-            d.SetContentTextColor(Color.white);
+            rewardDialog.SetBackgroundActive(false);
+            rewardDialog.SetTitleTextColor(Color.white);
+            rewardDialog.SetContentTextColor(Color.white);
         } else if (showRewardSelector) {
             if (result == GameResult.WON || result == GameResult.WON_BY_FORFEIT) {
                 AudioManager.instance.PlayEffect(AudioManager.instance.clipTrumpetFanfare);
             }
-            Dialog d = null;
+            Dialog rewardDialog = null;
             GameRewardSelector rewardSelector = GameObject.Instantiate(gameRewardSelectorPrefab).GetComponent<GameRewardSelector>();
             rewardSelector.Load(result);
 
-            d = DialogManager.instance.Show("Choose Reward!", "Earn the highest rewards playing vs. Anyone!", "Okay", null, null, null, rewardSelector.gameObject, false, (Dialog dlg2) => {
+            rewardDialog = DialogManager.instance.Show("Choose Reward!", "Earn the highest rewards playing vs. Anyone!", "Okay", null, null, null, rewardSelector.gameObject, false, (Dialog dlg2) => {
                 // Assumes the dialog contains a particle system from the reward selector;
                 // otherwise the call throws.
                 dlg2.GetComponentInChildren<ParticleSystem>().Stop();
                 this.HandleEndOfRewardDisplay();
             });
-            d.SetBackgroundActive(false);
-            d.SetTitleTextColor(Color.white);
-            d.SetContentTextColor(Color.white);
+            rewardDialog.SetBackgroundActive(false);
+            rewardDialog.SetTitleTextColor(Color.white);
+            rewardDialog.SetContentTextColor(Color.white);
         } else {
             this.HandleEndOfRewardDisplay();
         }
@@ -488,16 +488,16 @@ public class MetagameManager : MonoBehaviour {
 
             MetricsManager.instance.LogUserMetric("UnlockRivalSlot", newLevel, rivalID);
 
-            Dialog d = DialogManager.instance.Show(title, content, null, "Okay", null, null, rc, false, (Dialog dialog) => {
+            Dialog levelUpDialog = DialogManager.instance.Show(title, content, null, "Okay", null, null, rc, false, (Dialog dialog) => {
                 // Reads the component again from rc at close time; the closure captures the
                 // variable ce, not a copy.
                 ce = rc.GetComponent<CardEffects>();
                 ce.Explode();
                 ce.GlowBurst(false);
             });
-            d.SetBackgroundActive(false);
-            d.SetTitleTextColor(Color.white);
-            d.SetContentTextColor(Color.white);
+            levelUpDialog.SetBackgroundActive(false);
+            levelUpDialog.SetTitleTextColor(Color.white);
+            levelUpDialog.SetContentTextColor(Color.white);
         } else {
             UnityEngine.Debug.Log("MetagameManager.cs ShowRivalLevelUpIfNecessary rival: " + rivalID + " at xp: " + xpAfterAdd);
         }
