@@ -105,11 +105,10 @@ public class LoadoutDialog : MonoBehaviour
             foreach (string type in Card.ORDERED_TYPES)
             {
                 Stat.AddStat(statsParent, null, SpriteReferences.GetSpriteKeyForType(type), null, null, StatSize.SIZE_LARGE);
-                GameObject GO = Instantiate(textToDuplicateForLabels);
-                Text tt = GO.GetComponent<Text>();
-                tt.text = "0";
-                labels.Add(tt);
-                tt.transform.SetParent(labelsParent, false);
+                Text label = Instantiate(textToDuplicateForLabels).GetComponent<Text>();
+                label.text = "0";
+                labels.Add(label);
+                label.transform.SetParent(labelsParent, false);
             }
         }
 
@@ -122,10 +121,10 @@ public class LoadoutDialog : MonoBehaviour
             // Exactly three slots, matching the fixed loop in UpdatePinnedCards.
             for (int i = 0; i < 3; i++)
             {
-                LockedRivalSlot instance = Instantiate(lockedSlotPrefab).GetComponent<LockedRivalSlot>();
-                instance.transform.SetParent(lockedSlotsParent, false);
-                instance.gameObject.SetActive(false);
-                lockedSlots.Add(instance);
+                LockedRivalSlot lockedSlot = Instantiate(lockedSlotPrefab).GetComponent<LockedRivalSlot>();
+                lockedSlot.transform.SetParent(lockedSlotsParent, false);
+                lockedSlot.gameObject.SetActive(false);
+                lockedSlots.Add(lockedSlot);
             }
         }
         lockedSlotsParent.gameObject.SetActive(!onFirstRun);
@@ -195,12 +194,12 @@ public class LoadoutDialog : MonoBehaviour
 
         foreach (string id in IDs)
         {
-            Card c = GameData.instance.CreateCard(id);
-            c.noClick = true;
-            c.transform.SetParent(pinnedCardsParent, false);
-            c.transform.localPosition = new Vector3(0f, 0f, 0f);
-            pinnedCards.Add(c);
-            c.RefreshUI(null);
+            Card card = GameData.instance.CreateCard(id);
+            card.noClick = true;
+            card.transform.SetParent(pinnedCardsParent, false);
+            card.transform.localPosition = new Vector3(0f, 0f, 0f);
+            pinnedCards.Add(card);
+            card.RefreshUI(null);
         }
 
         for (int i = 0; i < 3; i++)
@@ -219,9 +218,9 @@ public class LoadoutDialog : MonoBehaviour
 
     public void ReleaseCards()
     {
-        foreach (Card c in pinnedCards)
+        foreach (Card card in pinnedCards)
         {
-            c.Release();
+            card.Release();
         }
         pinnedCards = new List<Card>();
     }
@@ -261,16 +260,16 @@ public class LoadoutDialog : MonoBehaviour
         });
     }
 
-    public IEnumerator CenterToItem(ScrollRect scroll, RectTransform obj, int numColumns = 4)
+    public IEnumerator CenterToItem(ScrollRect scroll, RectTransform item, int numColumns = 4)
     {
         // Waits a frame so layout has placed the content before scrolling.
         yield return new WaitForEndOfFrame();
 
         // Rounds the index down to the start of its row, then divides by the child count; e.g.
         // index 5 with 4 columns and 10 children gives 4/10 = 0.4.
-        float normalizePosition = (float)(obj.transform.GetSiblingIndex() - (obj.transform.GetSiblingIndex() % numColumns)) / (float)scroll.content.transform.childCount;
+        float normalizePosition = (float)(item.transform.GetSiblingIndex() - (item.transform.GetSiblingIndex() % numColumns)) / scroll.content.transform.childCount;
         // Items within the last two children scroll fully to the end.
-        if (scroll.content.transform.childCount - obj.transform.GetSiblingIndex() <= 2)
+        if (scroll.content.transform.childCount - item.transform.GetSiblingIndex() <= 2)
         {
             normalizePosition = 1f;
         }

@@ -458,20 +458,20 @@ public class MainMenuManager : MonoBehaviour {
         if (user.loaded && !TutorialManager.instance.inTutorial && _newUserDialog == null && !DialogManager.instance.IsTutorialDialogShowing()) {
 
             // new user (existing user coming after welcome screen)
-            bool hasCompleteTutorial = user.GetNextTutorialToComplete() != null;
+            bool hasTutorialToComplete = user.GetNextTutorialToComplete() != null;
             // This is true when the next tutorial is not the first one, meaning at least one
             // tutorial is done. The welcome dialog is meant for players who have finished none.
-            bool isPlayerNewEnoughForTutorialWarning = user.GetNextTutorialToComplete() != TutorialManager.instance.orderedTutorials[0];
+            bool hasCompletedFirstTutorial = user.GetNextTutorialToComplete() != TutorialManager.instance.orderedTutorials[0];
             bool appropriateToShowNewUserDialog = afterAction != ShowDialogAfterAction.JustSkippedWelcomeScreen && !user.HasFlag("NoShowNewUserScreen");
             bool appropriateToShowLearnTip = !user.HasFlag("NoShowLearnTip");
             bool appropriateToShowBuyPackTip = !user.HasFlag("NoShowBuyPackTip");
 
             // Each branch ends with return, so at most one dialog opens per call. Closing it calls
             // back into this method to offer the next one.
-            if (hasCompleteTutorial && !isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog) {
+            if (hasTutorialToComplete && !hasCompletedFirstTutorial && appropriateToShowNewUserDialog) {
                 _newUserDialog = DialogManager.instance.Show("Welcome to Age of Rivals!", "A quick 2 player strategy card game.", "Tutorial", "Rulebook", null, true, HandleIntroDialogSubmit);
                 return;
-            } else if(hasCompleteTutorial && isPlayerNewEnoughForTutorialWarning && appropriateToShowNewUserDialog)
+            } else if(hasTutorialToComplete && hasCompletedFirstTutorial && appropriateToShowNewUserDialog)
             {
                 DialogManager.instance.ShowTutorialDialog();
                 return;
@@ -1148,8 +1148,8 @@ public class MainMenuManager : MonoBehaviour {
             if (dialog.input3.isActiveAndEnabled) {
                 // registering
                 MetricsManager.instance.LogUserMetric("StartRegistration", Mathf.RoundToInt(Time.timeSinceLevelLoad), GetVendor());
-                string email = dialog.input2.text;
-                GameSparksManager.instance.RegisterPlayer(email, dialog.input3.text, dialog.input2.text, (bool regSuccess) => {
+                string userName = dialog.input2.text;
+                GameSparksManager.instance.RegisterPlayer(userName, dialog.input3.text, dialog.input2.text, (bool regSuccess) => {
                     if (regSuccess) {
                         MetricsManager.instance.LogUserMetric("RegistrationSuccess", Mathf.RoundToInt(Time.timeSinceLevelLoad), GetVendor());
                         Debug.Log("MainMenuManager.cs RegisterPlayerSuccess calling RefreshAccountDetails");
@@ -1408,7 +1408,7 @@ public class MainMenuManager : MonoBehaviour {
         // Moves the last quest time back by one refill interval and the dismiss time back one day
         // (86400 s), so both timers read as expired.
         user.lastQuestTime = GameEngine.instance.UnixTimestamp() - MetagameManager.questRefillInterval;
-        user.lastQuestDismissTime = GameEngine.instance.UnixTimestamp() - 86400;
+        user.lastQuestDismissTime = GameEngine.instance.UnixTimestamp() - MetagameManager.questDismissInterval;
         QuestManager.instance.SaveCurrentQuests(null, user.lastQuestTime, user.lastQuestDismissTime);
     }
 }

@@ -120,9 +120,9 @@ public class MetagameSimulator : MonoBehaviour
 				currentSession.totalGoldAdded += coinsPerSession;
 
 				// Open card packs
-				while(simulationUser.coins >= 100)
+				while(simulationUser.coins >= MetagameManager.baseCoinsPerCardPack)
 				{
-					simulationUser.coins -= 100;
+					simulationUser.coins -= MetagameManager.baseCoinsPerCardPack;
 					currentSession.AddSessionData(SimulateOpenCardPack(j));
 				}
 
@@ -136,12 +136,12 @@ public class MetagameSimulator : MonoBehaviour
 
 				// Each session rolls twice, independently, for a bonus rare rival with 25% chance
 				// each, so it averages 0.5 rival grants per session.
-				float missChance = 0.25f;
-				if(UnityEngine.Random.Range(0f,1f) < missChance)
+				float bonusRivalChance = 0.25f;
+				if(UnityEngine.Random.Range(0f,1f) < bonusRivalChance)
 				{
 					GrantRivalOfRarity(ref currentSession, RarityEnum.RARITY_RARE_RIVAL);
 				}
-				if(UnityEngine.Random.Range(0f,1f) < missChance)
+				if(UnityEngine.Random.Range(0f,1f) < bonusRivalChance)
 				{
 					GrantRivalOfRarity(ref currentSession, RarityEnum.RARITY_RARE_RIVAL);
 				}
@@ -677,27 +677,27 @@ public class MetagameSimulator : MonoBehaviour
 
 		int overallScienceGain = 0;
 
-		bool montlyUpgradeEpicCard = false;
+		bool forceEpicDrop = false;
 
 		// After 49 packs without an epic, this pack's drops use the epic table until one epic
 		// appears, which bounds the gap at about 50 packs.
-		if(simulationUser.packsSinceEpic >= 49)
+		if(simulationUser.packsSinceEpic >= MetagameManager.maxPacksWithoutEpic)
 		{
-			montlyUpgradeEpicCard = true;
+			forceEpicDrop = true;
 			if(debugSim)
 			{
 				Debug.Log("forcing epic card since it's been too long without one");
 			}
 		}
 
-		for(int i = 0; i < 3; i++)
+		for(int i = 0; i < MetagameManager.cardsPerCardPack; i++)
 		{
-			RarityEnum dropRarity = montlyUpgradeEpicCard ? MetagameManager.instance.GetRandomEpicCardDrop() : MetagameManager.instance.GetRandomCardDrop();
+			RarityEnum dropRarity = forceEpicDrop ? MetagameManager.instance.GetRandomEpicCardDrop() : MetagameManager.instance.GetRandomCardDrop();
 
 			if(dropRarity == RarityEnum.RARITY_EPIC_CARD || dropRarity == RarityEnum.RARITY_EPIC_RIVAL)
 			{
 				cardPackData.hasEpic = true;
-				montlyUpgradeEpicCard = false;
+				forceEpicDrop = false;
 			}
 
 			if(dropRarity == RarityEnum.RARITY_RARE_RIVAL || dropRarity == RarityEnum.RARITY_EPIC_RIVAL)
@@ -880,38 +880,38 @@ public class MetagameSimulator : MonoBehaviour
 		/// </summary>
 		public string printSessionData(float divisor)
 		{ 
-			string result = ((int)(sessionNumber + 1)) + ",";
+			string result = (sessionNumber + 1) + ",";
 			float value = 0f;
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)newCards[i]) / divisor;
+				value = newCards[i] / divisor;
 				result += "n" + i + ":" + value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)duplicateCards[i]) / divisor;
+				value = duplicateCards[i] / divisor;
 				result += "d" + i + ":" + value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < MetagameManager.xpPerRivalLevel.Count; i++)
 			{
-				value = ((float)rivalLevelUps[i]) / divisor;
+				value = rivalLevelUps[i] / divisor;
 				result += "rlu:" + i + ":" + value.ToString("F2") + ",";
 			}
-			value = ((float)totalNewCards) / divisor;
+			value = totalNewCards / divisor;
 			result += "tnc:" + value.ToString("F2") + ",";
-			value = ((float)totalDuplicateCards) / divisor;
+			value = totalDuplicateCards / divisor;
 			result += "tdc:" + value.ToString("F2") + ",";
-			value = ((float)totalRivalCards) / divisor;
+			value = totalRivalCards / divisor;
 			result += "trc:" + value.ToString("F2") + ",";
-			value = ((float)totalRivalLevelUps) / divisor;
+			value = totalRivalLevelUps / divisor;
 			result += "trlu:" + value.ToString("F2") + ",";
-			value = ((float)totalScienceAdded) / divisor;
+			value = totalScienceAdded / divisor;
 			result += "tsa:" + value.ToString("F2") + ",";
-			value = ((float)totalPurchasedCards) / divisor;
+			value = totalPurchasedCards / divisor;
 			result += "tpc:" + value.ToString("F2") + ",";
-			value = ((float)totalPurchasedRivals) / divisor;
+			value = totalPurchasedRivals / divisor;
 			result += "tpr:" + value.ToString("F2") + ",";
-			value = ((float)totalGoldAdded) / divisor;
+			value = totalGoldAdded / divisor;
 			result += "tga:" + value.ToString("F2");
 			return result; 
 		}
@@ -921,35 +921,35 @@ public class MetagameSimulator : MonoBehaviour
 		/// </summary>
 		public string outputSessionData(float divisor)
 		{ 
-			string result =  ((int)(sessionNumber + 1)) + ",";
+			string result =  (sessionNumber + 1) + ",";
 			float value = 0f;
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)newCards[i]) / divisor;
+				value = newCards[i] / divisor;
 				result += value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < newCards.Length; i++)
 			{
-				value = ((float)duplicateCards[i]) / divisor;
+				value = duplicateCards[i] / divisor;
 				result += value.ToString("F2") + ",";
 			}
 			for(int i = 0; i < MetagameManager.xpPerRivalLevel.Count; i++)
 			{
-				value = ((float)rivalLevelUps[i]) / divisor;
+				value = rivalLevelUps[i] / divisor;
 				result += value.ToString("F2") + ",";
 			}
-			value = ((float)totalNewCards) / divisor;
+			value = totalNewCards / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalDuplicateCards) / divisor;
+			value = totalDuplicateCards / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalRivalCards) / divisor;
+			value = totalRivalCards / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalRivalLevelUps) / divisor;
+			value = totalRivalLevelUps / divisor;
 			result += value.ToString("F2") + ",";
-			value = ((float)totalScienceAdded) / divisor;
+			value = totalScienceAdded / divisor;
 			result += value.ToString("F2") + ",";
 
-			value = ((float)totalGoldAdded) / divisor;
+			value = totalGoldAdded / divisor;
 			result += value.ToString("F2");
 			return result; 
 		}

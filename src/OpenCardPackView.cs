@@ -86,17 +86,17 @@ public class OpenCardPackView : MonoBehaviour
             ce.StopFloating();
         }
 
-        Card c = go.GetComponent<Card>();
-        if (c != null)
+        Card card = go.GetComponent<Card>();
+        if (card != null)
         {
-            c.Release();
+            card.Release();
         }
         else
         {
-            RivalCard r = go.GetComponent<RivalCard>();
-            if (r != null)
+            RivalCard rivalCard = go.GetComponent<RivalCard>();
+            if (rivalCard != null)
             {
-                Destroy(r.gameObject);
+                Destroy(rivalCard.gameObject);
             }
         }
     }
@@ -136,14 +136,12 @@ public class OpenCardPackView : MonoBehaviour
         {
             for (int i = 0; i < openCardPackViewCards.Count; i++)
             {
-                GameObject go = openCardPackViewCards[i];
-                ReleaseOneCard(go);
+                ReleaseOneCard(openCardPackViewCards[i]);
             }
 
             for (int i = 0; i < doneCardPackViewCards.Count; i++)
             {
-                GameObject go = doneCardPackViewCards[i];
-                ReleaseOneCard(go);
+                ReleaseOneCard(doneCardPackViewCards[i]);
             }
         }
         openCardPackViewCards = new List<GameObject>();
@@ -162,7 +160,7 @@ public class OpenCardPackView : MonoBehaviour
         doneButton.SetActive(false);
 
         //Play Card Pack burst effect  
-        GameObject cardPackburst = (GameObject)Instantiate(cardPackBurstPrefab);
+        GameObject cardPackburst = Instantiate(cardPackBurstPrefab);
         cardPackburst.GetComponent<ParticleSystem>().Play();
         // The burst object lives for twice the particle duration, leaving time for emitted
         // particles to finish before it is destroyed.
@@ -175,7 +173,7 @@ public class OpenCardPackView : MonoBehaviour
 
         // Always adds three XP to one fixed rival, turning to science and excessXP once max XP is
         // reached.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MetagameManager.cardsPerCardPack; i++)
         {
             string rivalID = "lorenzo";
             User.RivalData rivalData = addedRivalPack.GetOrAddRivalDataCopy(rivalID);
@@ -211,7 +209,7 @@ public class OpenCardPackView : MonoBehaviour
 
         // After 49 packs without an epic this flag is set, but nothing below reads it, so it does
         // not change the draw.
-        if (MainMenuManager.instance.user.packsSinceEpic >= 49)
+        if (MainMenuManager.instance.user.packsSinceEpic >= MetagameManager.maxPacksWithoutEpic)
         {
             forceEpicPrize = true;
         }
@@ -230,9 +228,9 @@ public class OpenCardPackView : MonoBehaviour
         {
             // Each rival adds one slot per missing XP point, so a rival needing 3 more XP is three
             // times as likely as one needing 1. Zero or negative gaps add nothing.
-            int num = MetagameManager.instance.maxRivalXP-MainMenuManager.instance.user.GetRivalXP(rival.rivalID);
+            int missingXP = MetagameManager.instance.maxRivalXP-MainMenuManager.instance.user.GetRivalXP(rival.rivalID);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < missingXP; i++)
             {
                 possibleRivalCardIDs.Add(rival.rivalID);
             }
@@ -246,7 +244,7 @@ public class OpenCardPackView : MonoBehaviour
             return;
         }
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MetagameManager.cardsPerCardPack; i++)
         {
            
             AudioManager.instance.PlayEffect(AudioManager.instance.clipDeal);
@@ -259,10 +257,9 @@ public class OpenCardPackView : MonoBehaviour
             }
 
             // Picks a new unlockable card with probability possibleCards.Count / possibleDrops and
-            // rival XP otherwise, so despite its name isRival is true for a regular card. With 2
-            // cards and 6 rival slots, a card comes up 2 times in 8.
-            bool isRival = (UnityEngine.Random.Range(0, possibleDrops) < possibleCards.Count);
-            if (isRival)
+            // rival XP otherwise. With 2 cards and 6 rival slots, a card comes up 2 times in 8.
+            bool isCard = (UnityEngine.Random.Range(0, possibleDrops) < possibleCards.Count);
+            if (isCard)
             {
                 string cardID = possibleCards[UnityEngine.Random.Range(0, possibleCards.Count)];
                 addedCardPack.cardIDs.Add(cardID);
@@ -292,7 +289,7 @@ public class OpenCardPackView : MonoBehaviour
             savingDlg.Close();
             if (!success) return;
             //Play Card Pack burst effect  
-            GameObject cardPackburst = (GameObject)Instantiate(cardPackBurstPrefab);
+            GameObject cardPackburst = Instantiate(cardPackBurstPrefab);
             cardPackburst.GetComponent<ParticleSystem>().Play();
             Destroy(cardPackburst.gameObject, cardPackburst.GetComponent<ParticleSystem>().duration * 2f);
             AudioManager.instance.PlayEffect(AudioManager.instance.clipPoints);
@@ -314,7 +311,7 @@ public class OpenCardPackView : MonoBehaviour
 
         // Three drops are simulated per pack. rivalIDXpGain is checked together with saved XP so
         // the simulated gains respect the cap.
-        for (int i = 0; i < 3 * packsToSimulate; i++)
+        for (int i = 0; i < MetagameManager.cardsPerCardPack * packsToSimulate; i++)
         {
             RarityEnum drop = MetagameManager.instance.GetRandomCardDrop();
 
@@ -494,10 +491,10 @@ public class OpenCardPackView : MonoBehaviour
         for (int i = 0; i < openCardPackViewCards.Count; i++)
         {
             GameObject go = openCardPackViewCards[i];
-            Card c = go.GetComponent<Card>();
-            if (c != null)
+            Card card = go.GetComponent<Card>();
+            if (card != null)
             {
-                c.RefreshUI();
+                card.RefreshUI();
             }
         }
     }
@@ -521,11 +518,11 @@ public class OpenCardPackView : MonoBehaviour
 
     protected void AddOrUpdateDictionary(Dictionary<string, int> dictionary, string key, int newValue)
     {
-        int getValue;
-        if (dictionary.TryGetValue(key, out getValue))
+        int currentValue;
+        if (dictionary.TryGetValue(key, out currentValue))
         {
             // newValue is added to any existing count, so a negative value lowers it.
-            dictionary[key] = getValue + newValue;
+            dictionary[key] = currentValue + newValue;
         }
         else
         {
@@ -551,8 +548,8 @@ public class OpenCardPackView : MonoBehaviour
             // Subtracting it from the saved XP and adding 1 gives the XP once this card is added,
             // which ShowRivalLevelUpIfNecessary takes. With saved XP 5 and 2 still hidden it gives
             // 4, and the count then drops to 1.
-            int prevRivalXP = MainMenuManager.instance.user.GetRivalXP(rivalCard.GetRivalID()) - notifiedRivalXP[rivalCard.GetRivalID()] + 1;
-            MetagameManager.instance.ShowRivalLevelUpIfNecessary(rivalCard.GetRivalID(), prevRivalXP);
+            int xpAfterAdd = MainMenuManager.instance.user.GetRivalXP(rivalCard.GetRivalID()) - notifiedRivalXP[rivalCard.GetRivalID()] + 1;
+            MetagameManager.instance.ShowRivalLevelUpIfNecessary(rivalCard.GetRivalID(), xpAfterAdd);
             AddOrUpdateDictionary(notifiedRivalXP, rivalCard.GetRivalID(), -1);
 
             if (cardEffects.GetScienceStat() != null)

@@ -97,11 +97,11 @@ public class User
         /// </summary>
         public RivalData GetCopy()
         {
-            RivalData r = new RivalData(rivalID);
-            r.xp = xp;
-            r.pinnedCards = pinnedCards;
-            r.excessXP = excessXP;
-            return r;
+            RivalData copy = new RivalData(rivalID);
+            copy.xp = xp;
+            copy.pinnedCards = pinnedCards;
+            copy.excessXP = excessXP;
+            return copy;
         }
     }
 
@@ -365,16 +365,16 @@ public class User
                 shuffledCardIDs.Insert(0, rival.defaultCard);
 
             // Takes the first card that passes; if none does, the slot is left empty.
-            foreach (string s in shuffledCardIDs)
+            foreach (string cardID in shuffledCardIDs)
             {
                 // A card is a candidate if it is a starter card, the user has unlocked it, or all
                 // cards are unlocked.
-                if (GameData.instance.GetCardRarity(s) == RarityEnum.RARITY_STARTER_CARD || MainMenuManager.instance.user.unlockedCards.Contains(s) || MetagameManager.instance.allCardsUnlocked)
+                if (GameData.instance.GetCardRarity(cardID) == RarityEnum.RARITY_STARTER_CARD || MainMenuManager.instance.user.unlockedCards.Contains(cardID) || MetagameManager.instance.allCardsUnlocked)
                 {
-                    if (rival.slots[i].IsCardEligible(s) && !GetPinnedCardsForRival(rivalID, false).Contains(s))
+                    if (rival.slots[i].IsCardEligible(cardID) && !GetPinnedCardsForRival(rivalID, false).Contains(cardID))
                     {
                         // Appended: the pins are packed, so an earlier slot left empty leaves no gap.
-                        PinRivalCard(rivalID, s, -1);
+                        PinRivalCard(rivalID, cardID, -1);
                         break;
                     }
                 }
@@ -394,7 +394,7 @@ public class User
     {
         // Intro-line quests cannot be dismissed, except iComplete1Friend. Any dismissal needs more
         // than 86400 seconds (24 hours) since the last one.
-        return ((quest.questLine != Quest.QuestLine.Intro || quest.id == "iComplete1Friend") && GameEngine.instance.UnixTimestamp(true) - lastQuestDismissTime > 86400);
+        return ((quest.questLine != Quest.QuestLine.Intro || quest.id == "iComplete1Friend") && GameEngine.instance.UnixTimestamp(true) - lastQuestDismissTime > MetagameManager.questDismissInterval);
     }
 
     public bool HasACompleteQuest()
@@ -523,7 +523,7 @@ public class User
             {
                 // Percent of players ranked below: position 30 of 200 gives 100 − 15 = 85 (REALM);
                 // position 1 of 100 gives 99 (EMPIRE, "1st Place").
-                rankPercent = 100.0f - ((float)userStatsData.position / (float)userStatsData.leaderboardEntryCount) * 100;
+                rankPercent = 100.0f - ((float)userStatsData.position / userStatsData.leaderboardEntryCount) * 100;
                 Debug.Log("CalculateUserRank: position: " + userStatsData.position + " Entry count: " + userStatsData.leaderboardEntryCount + " rankPercentage: " + rankPercent);
             }
             else
